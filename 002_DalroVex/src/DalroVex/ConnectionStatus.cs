@@ -1,0 +1,7 @@
+namespace DalroVex
+{
+    public enum ConnectionStatus
+    {
+        Unknown, StartingUp, Online, ShuttingDown, Offline
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace Quavatia.CustomControls
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EntryLayout
+    {
+        public EntryLayout()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using DalroVex.Bluetooth;
+using DalroVex.Quavatia.BLEConfiguration;
+using Quavatia.ViewModels;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+
+namespace Quavatia.Models.Devices.BLEClients
+{
+    public class StrainMeasurementClient : MeasurementClientBase
+    {
+        public override Guid ServiceUuid { get; set; } = Guid.Parse("889d1400-1f62-49a9-8ea2-84906cb278d5");
+
+        public async Task ResetAll()
+        {
+            await ResetCharacteristic?.WriteValueAsync(new byte[] { 0x01 });
+        }
+        
+        public override void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
+        {
+            // Strain sensor does NOT send its resolution, it is hardcoded
+            sensor.Resolution = 0.1;
+            base.ReadValue(sensor, reader);
+        }
+    }
+}

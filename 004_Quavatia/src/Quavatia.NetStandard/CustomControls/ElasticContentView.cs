@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Quavatia.CustomControls
+{
+    public class ElasticContentView : ElasticViewBase
+    {
+        public ElasticContentView()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Quavatia.Effects
+{
+    public enum TooltipPosition
+    {
+        Bottom,
+        Right,
+        Left,
+        Top
+    }
+}

@@ -1,0 +1,10 @@
+using Quavatia.IPC;
+using System.Collections.Generic;
+
+namespace Quavatia
+{
+    class AppStatusBase : IAppState
+    {
+        public List<IPCAction> Actions { get; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Quavatia
+{
+    public interface IElasticView
+    {
+        #region Methods
+
+        void Rearrange();
+
+        void Resize();
+
+        #endregion
+    }
+}

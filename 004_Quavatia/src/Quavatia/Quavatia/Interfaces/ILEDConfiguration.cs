@@ -1,0 +1,11 @@
+namespace Quavatia.Models
+{
+    public interface ILEDConfiguration
+    {
+        #region Properties
+
+        LEDMode LEDMode { get; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+namespace Quavatia.Models
+{
+    public enum MeasurementType
+    {
+        Strain,
+        XAcceleration,
+        YAcceleration,
+        ZAcceleration,
+        Temperature,
+        Angle,
+        BendingAngle
+    }
+}

@@ -1,0 +1,10 @@
+namespace Quavatia.Models
+{
+    public enum NetworkConnectionStatus
+    {
+        Unknown,
+        Online,
+        Offline,
+        Provisioning
+    }
+}

@@ -1,0 +1,13 @@
+namespace Quavatia.Models
+{
+    public enum SensorStatus
+    {
+        Disconnected,
+        Connected,
+        Synchronized,
+        LowBatt,
+        Damaged,
+        DamagedAndLowBatt,
+        Disabled
+    }
+}

@@ -1,0 +1,13 @@
+using DalroVex.Data;
+using Xamarin.Forms;
+
+namespace Quavatia.Models
+{
+    public class LEDFade : ILEDConfiguration
+    {
+        public Color Color { get; set; }
+        public ushort OnTime { get; set; }
+        public ushort OffTime { get; set; }
+        public LEDMode LEDMode { get; } = LEDMode.Fade;
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+
+namespace Quavatia.ViewModels
+{
+    public class User : ViewModelBase
+    {
+        public bool IsConnected { get; set; }
+
+        public string Username { get; set; }
+
+        public Dictionary<string, Permission<bool>> QESettings { get; set; }
+
+        public void Connect() 
+        {
+        }
+
+    }
+
+    public class Permission<T> : ViewModelBase
+    {
+        T _Value;
+        public T Value 
+        {
+            get => _Value; 
+            set
+            { 
+                if (!value.Equals(Value))
+                { 
+                    _Value = value;
+                    OnPropertyChanged(nameof(Value));
+                }
+            } 
+        }
+
+        public Permission(T value)
+        {
+            Value = value;
+        }
+    }
+}

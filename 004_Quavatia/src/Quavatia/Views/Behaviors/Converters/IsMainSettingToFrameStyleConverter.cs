@@ -1,0 +1,32 @@
+using System;
+using System.Globalization;
+using Quavatia.Styles;
+using Xamarin.Forms;
+
+namespace Quavatia.Converters
+{
+    internal class IsMainSettingToFrameStyleConverter : IValueConverter
+    {
+        #region Public methods
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is bool)
+            {
+                var isMain = (bool)value;
+                if (isMain)
+                    return FrameStyles.Default;
+                return FrameStyles.Invisible;
+            }
+
+            throw new Exception("Unknown Sensor State");
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+    }
+}
