@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 using Quavatia.Resx;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Quavatia.Models.Devices.BLEClients;
+using Quavatia.Models.Devices.QEClients;
 
 namespace Quavatia
 {

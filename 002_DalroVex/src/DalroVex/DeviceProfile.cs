@@ -15,7 +15,7 @@ namespace DalroVex
         };
         public enum Manufacturer
         {
-            Nordic, Quavatia
+            Nordic, Quavatia, Alrania, BelvoVo, Daytum, QE, Intrummit
         }
         public Manufacturer? ManufacturerID { get; set; } = null;
         byte[] _DeviceModelID {get;set;}

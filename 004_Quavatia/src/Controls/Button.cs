@@ -62,7 +62,7 @@ namespace Quavatia.CustomControls
         protected override void OnTouchedAction(object sender, ButtonBehavior.TouchEventArgs e)
         {
 
-            if (e.Action == ButtonBehavior.TouchEventArgs.TouchAction.Released && TrackingID == null && ShouldBeTracked)
+            if (e.Action == TouchAction.Up && TrackingID == null && ShouldBeTracked)
             {
                 TrackingID = Translate.FromCurrentTo(Label.Text, new CultureInfo("en-US"));
                 

@@ -3,7 +3,6 @@ using System.Linq;
 using Quavatia.Util;
 using Xamarin.Forms;
 using Syncfusion.SfCarousel.XForms;
-using Quavatia.Services;
 using Quavatia.Views;
 
 namespace Quavatia.CustomControls

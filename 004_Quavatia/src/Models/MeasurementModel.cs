@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
-using static Quavatia.Models.PhysicsModel;
 
 namespace Quavatia.Models 
 {

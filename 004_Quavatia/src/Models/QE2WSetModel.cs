@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using static Quavatia.Models.MeasurementListModel;
 using static Quavatia.Models.QEBSetModel;
 using static Quavatia.Models.SensorModelBase;
-using static Quavatia.Utils;
 
 namespace Quavatia.Models
 {

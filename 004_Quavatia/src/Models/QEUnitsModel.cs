@@ -1,6 +1,5 @@
 using Quavatia.Util;
 using Quavatia.Resx;
-using static Quavatia.Models.PhysicsModel;
 
 namespace Quavatia.Models
 {

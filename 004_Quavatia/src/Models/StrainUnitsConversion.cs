@@ -1,6 +1,5 @@
 using Quavatia.Resx;
 using Quavatia.Util;
-using static Quavatia.Models.PhysicsModel;
 
 namespace Quavatia.Models
 {

@@ -16,8 +16,6 @@ using System.Security.Cryptography;
 using Quavatia.Devices;
 using Xamarin.Essentials;
 using Xamarin.CommunityToolkit.Extensions;
-using Quavatia.Renders.Page;
-using Quavatia.Renders.DeviceList;
 using Quavatia.CustomControls;
 using System.Threading.Channels;
 using Quavatia.IPC;

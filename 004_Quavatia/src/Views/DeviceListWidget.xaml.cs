@@ -9,6 +9,7 @@ using Quavatia.CustomControls;
 using Quavatia.Styles;
 using Quavatia.ViewModels;
 using System.Collections.Generic;
+using Xamarin.Forms.Xaml;
 
 namespace Quavatia.Views
 {

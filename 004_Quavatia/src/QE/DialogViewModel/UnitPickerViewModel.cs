@@ -1,4 +1,3 @@
-using Quavatia.Controls;
 using Quavatia.Resx;
 using Quavatia.ViewModels.SystemSpecific.QE;
 

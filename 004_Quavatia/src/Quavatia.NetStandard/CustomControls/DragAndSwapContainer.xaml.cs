@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 using Quavatia.Util;
 using Quavatia.Styles;
+using Xamarin.Forms.Xaml;
 
 namespace Quavatia.CustomControls
 {

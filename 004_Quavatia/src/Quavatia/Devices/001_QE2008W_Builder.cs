@@ -16,7 +16,6 @@ using Quavatia.Models;
 using Quavatia.Models.Devices;
 using Quavatia.ViewModels;
 using Quavatia.CustomControls;
-using Quavatia.CustomListViewItems;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.Resx;
 using Quavatia.Models.Devices.Scanning;

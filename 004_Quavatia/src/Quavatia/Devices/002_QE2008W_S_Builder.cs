@@ -8,7 +8,6 @@ using Quavatia.Models.Devices;
 using Quavatia.Models;
 using Quavatia.ViewModels;
 using Quavatia.CustomControls;
-using Quavatia.CustomListViewItems;
 using Quavatia.Resx;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.Views.SystemSpecific.QE.QE2008;

@@ -9,7 +9,6 @@ using Quavatia.Models.Devices.Scanning;
 using Quavatia.Util;
 using Quavatia.ViewModels;
 using Quavatia.CustomControls;
-using Quavatia.CustomListViewItems;
 using Quavatia.Resx;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.Views.SystemSpecific.QE.QE2008;

@@ -8,7 +8,6 @@ using Quavatia.ViewModels;
 using Quavatia.Views;
 using Quavatia.Views.Components;
 using Quavatia.Resx;
-using Quavatia.Constant;
 
 namespace Quavatia.Util
 {

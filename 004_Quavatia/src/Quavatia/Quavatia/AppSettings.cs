@@ -1,4 +1,3 @@
-using Quavatia.Helpers;
 using Quavatia.Models;
 using Quavatia.Models.Devices;
 using Quavatia.ViewModels;

@@ -1,7 +1,5 @@
 using DalroVex.Bluetooth;
 
-using DalroVex.Devices;
-using Quavatia.Messages;
 using Quavatia.Models;
 using Quavatia.Models.Devices;
 using Quavatia.Resx;
@@ -70,7 +68,7 @@ namespace Quavatia.ViewModels
                 }
             }
         }
-        public PickerSetting<string> SelectedNewPosition { get; set; } = new PickerSetting<string>()
+        public PickerSetting<string> SelectedNewPosition { get; set; } = new PickerSetting<string>(null)
         {
             Hint = AppResources.NewPositionPickerHint,
             Options = new ObservableCollection<string>(),

@@ -4,7 +4,6 @@ using System;
 using Xamarin.Forms;
 using System.Threading.Tasks;
 using Quavatia.Util;
-using DalroVex.Devices;
 using DalroVex.Bluetooth;
 
 namespace Quavatia.ViewModels

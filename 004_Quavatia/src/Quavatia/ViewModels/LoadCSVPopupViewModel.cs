@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Quavatia.CustomControls;
-using Quavatia.Controller;
-using Quavatia.Engines.LogEngine;
 using Quavatia.Util;
 using Quavatia.Resx;
 using Quavatia.Views.Components;

@@ -1,5 +1,4 @@
 using Syncfusion.SfChart.XForms;
-using Quavatia.Engines.LogEngine;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading;

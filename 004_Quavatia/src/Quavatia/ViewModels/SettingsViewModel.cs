@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
-using Quavatia.Models.DiskAccess;
 using Quavatia.Resx;
 using Quavatia.Views;
 using Xamarin.Essentials;

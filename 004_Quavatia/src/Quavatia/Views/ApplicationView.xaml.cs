@@ -2,7 +2,6 @@ using Quavatia.CustomControls;
 using Quavatia.Models;
 using Quavatia.Util;
 using Quavatia.ViewModels;
-using Quavatia.Views.Base;
 using Quavatia.Views.Components;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Quavatia.Behaviors;
 using Quavatia.Styles;
-using Quavatia.CustomControls.ScreenReaderBehaviour;
 using Rectangle = Xamarin.Forms.Rectangle;
 
 namespace Quavatia.Views

@@ -1,5 +1,4 @@
 using Quavatia.Behaviors;
-using Quavatia.Resources;
 using Quavatia.Styles;
 using Quavatia.Util;
 using System;

@@ -1,7 +1,6 @@
 using DalroVex;
 using Quavatia.Models;
 using Quavatia.Models.Devices;
-using DalroVex.Util;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

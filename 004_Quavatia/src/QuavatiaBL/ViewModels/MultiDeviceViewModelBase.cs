@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using DalroVex;
-using DalroVex.BasicImpl.Sensors;
-using DalroVex.Util;
 using Quavatia.CustomControls;
 using Quavatia.Models;
 using Quavatia.Models.Devices;

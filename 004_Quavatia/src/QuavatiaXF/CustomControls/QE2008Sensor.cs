@@ -5,7 +5,6 @@ using System;
 using System.ComponentModel;
 using Quavatia.Styles;
 using Xamarin.Forms;
-using Quavatia.Utils;
 
 namespace Quavatia.CustomControls
 {

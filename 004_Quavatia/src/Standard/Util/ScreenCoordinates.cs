@@ -76,7 +76,7 @@ namespace Quavatia.Util
         /// <remarks><see cref="GetOriginalCoordinates(View)" /> gets the <i>logical</i> coordinates only of the
         /// top left corner of a view whereas the results of this function offer coverage on all points of the
         /// rectangle defining the view's area, top left corner and bottom right corner included.</remarks>
-        public static Rect GetAbsoluteBounds(View view, View relativeTo = null)
+        public static Rect GetAbsoluteBounds(this View view, View relativeTo = null)
         {
             var target = DependencyService.Get<IScreenCoordinatesFetcher>();
             var bounds = target.GetAbsoluteBounds(view, relativeTo);

@@ -12,11 +12,11 @@ namespace Quavatia.Util
     using System.Linq;
     using Resx;
 
-    public class Translate
+    public static class Translate
     {
         public static string FromTo(string value, CultureInfo from, CultureInfo to) => GetResourceValue(GetResourceKey(value, from), to) ?? value;
 
-        public static string FromCurrentTo(string value, CultureInfo culture) => GetResourceValue(GetResourceKey(value, App.Localizer.CurrentNeutralCultureInfo), culture) ?? value;
+        public static string FromCurrentTo(this string value, CultureInfo culture) => GetResourceValue(GetResourceKey(value, App.Localizer.CurrentNeutralCultureInfo), culture) ?? value;
 
         public static string ToCurrentLanguage(string value, CultureInfo culture) => GetResourceValue(GetResourceKey(value, culture), null) ?? value;
 

@@ -12,7 +12,7 @@ namespace Quavatia.Views
         public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(string), typeof(MultiDeviceStatusView), default(string), BindingMode.OneWay,
                                                                                                 propertyChanged: (bindable, oldValue, newValue) =>
                                                                                                 {
-                                                                                                    (bindable as MultiDeviceStatusView).DeviceImage.Source = (newValue as string).ProvideValue();
+                                                                                                    (bindable as MultiDeviceStatusView).DeviceImage.Source = PlatformImageExtension.ProvideValue(newValue as string);
                                                                                                 });
 
         public string ImageSource

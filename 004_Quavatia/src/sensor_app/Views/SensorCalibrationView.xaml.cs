@@ -2,14 +2,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Quavatia.Styles;
 using Xamarin.Essentials;
-using Quavatia.Controllers;
 using Syncfusion.SfPullToRefresh.XForms;
 using Quavatia.Models;
 using Quavatia.ReportModels;
 using Syncfusion.SfChart.XForms;
 using Quavatia.CustomControls;
 using Quavatia.Views.Components.Settings;
-using Quavatia.Views.Popup;
 
 namespace Quavatia.Views
 {

@@ -1,5 +1,4 @@
 using DalroVex.Bluetooth;
-using DalroVex.Quavatia.BLEConfiguration;
 using Quavatia.ViewModels;
 using System;
 using System.Threading.Tasks;

@@ -1,8 +1,6 @@
 using DalroVex;
 using DalroVex.Bluetooth;
-using Quavatia.Database;
 using Quavatia.Devices;
-using Quavatia.Exceptions;
 using Quavatia.Models.Devices.BLEClients;
 using Quavatia.Models.Sensors.Interfaces;
 using Quavatia.ViewModels;
@@ -196,11 +194,11 @@ namespace Quavatia.Models.Devices
             StrainClient.HandledMeasurements += OnStrainMeasurementsHandled;
             MotionClient.HandledMeasurements += OnMotionMeasurementsHandled;
             BatteryClient.HandledBatteriesStatus += OnBatteriesStatusHandled;
-            bool configOK = await ClientManager.Start(DeviceConfigClient, keepOtherConnections: true);
-            bool battOK = await ClientManager.Start(BatteryClient, keepOtherConnections: true);
-            bool strainOK = await ClientManager.Start(StrainClient, keepOtherConnections: true);
-            bool motionOK = await ClientManager.Start(MotionClient, keepOtherConnections: true);
-            bool uiOK = await ClientManager.Start(UIClient, keepOtherConnections: true);
+            bool configOK = await ClientManager.Start(DeviceConfigClient, disablingEnabled: true);
+            bool battOK = await ClientManager.Start(BatteryClient, disablingEnabled: true);
+            bool strainOK = await ClientManager.Start(StrainClient, disablingEnabled: true);
+            bool motionOK = await ClientManager.Start(MotionClient, disablingEnabled: true);
+            bool uiOK = await ClientManager.Start(UIClient, disablingEnabled: true);
             await FetchDeviceConfig();
             await CheckFirmwareUpdate();
 
@@ -222,7 +220,7 @@ namespace Quavatia.Models.Devices
             {
                 Device = Device as BLEDeviceBase,
             };
-            await ClientManager.Start(aggregatorConfigClient, keepOtherConnections: true);
+            await ClientManager.Start(aggregatorConfigClient, disablingEnabled: true);
 
             var netWriteOK = await DeviceConfigClient.WriteNetworkID(networkID);
             await Task.Delay(1000);

@@ -1,4 +1,3 @@
-using Quavatia.Helpers;
 using Quavatia.IPC;
 using System.Collections.Generic;
 

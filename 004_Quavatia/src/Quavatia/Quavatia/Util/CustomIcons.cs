@@ -1,4 +1,3 @@
-using Quavatia.Util.Converters;
 
 namespace Quavatia.Util
 {

@@ -13,7 +13,7 @@ namespace Quavatia.ViewModels
 
         public UnitsViewModelBase()
 		{
-			UnitsPicker = new PickerSetting<UnitsConversion>()
+			UnitsPicker = new PickerSetting<UnitsConversion>(null)
             {
 				Hint = AppResources.Unit,
 				Options = new ObservableCollection<UnitsConversion>(),

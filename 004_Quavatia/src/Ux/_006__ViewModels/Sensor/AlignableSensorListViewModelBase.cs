@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using Quavatia.Models;
 using Quavatia.Util;
-using Quavatia.Resources.Strings;
 using System.Collections.Generic;
-using Quavatia.UI.ViewModels.Sensor;
 using Quavatia.ViewModels.Sensor.Interfaces;
 using System.Runtime.CompilerServices;
 

@@ -1,5 +1,4 @@
 using Quavatia.Behaviors;
-using Quavatia.Services;
 using Quavatia.Styles;
 using Quavatia.ViewModels;
 using Quavatia.Util;

@@ -1,6 +1,5 @@
 using Quavatia.Behaviors;
 using Quavatia.CustomControls;
-using Quavatia.Extensions;
 using Quavatia.Util;
 using Quavatia.ViewModels;
 using Syncfusion.ListView.XForms;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DalroVex;
 using Quavatia.CustomControls;
-using Quavatia.Messages;
 using Quavatia.Models.Devices.FakeDevice.QE2008_W;
 using Quavatia.ViewModels;
 using Quavatia.ViewModels.SystemSpecific.QE;

@@ -1,6 +1,4 @@
-using Quavatia.Messages;
 using Quavatia.Models.Devices.BLEClients;
-using Quavatia.Models.Sensors.Comparators;
 using Quavatia.Models.Sensors.Interfaces;
 using Quavatia.Resx;
 using Quavatia.Util;
@@ -12,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Quavatia.Models.Devices.QEClients;
 
 namespace Quavatia.Models.Devices.FakeDevice
 {

@@ -1,5 +1,4 @@
 using DalroVex.Bluetooth;
-using Quavatia.Controllers;
 using Quavatia.Models.Sensors.Interfaces;
 using Quavatia.ViewModels;
 using Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration;

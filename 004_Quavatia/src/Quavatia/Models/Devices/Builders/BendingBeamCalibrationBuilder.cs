@@ -4,15 +4,13 @@ using Quavatia.CustomControls;
 using Quavatia.Models.Devices.BLEClients;
 using Quavatia.Models.Sensors.Interfaces;
 using Quavatia.ViewModels;
-using Quavatia.ViewModels.SystemSpecific.QE.QETest_Tool;
 using Quavatia.Views;
-using Quavatia.Views.SystemSpecific.QE.QETest_Tool;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Xamarin.Forms;
-using static Quavatia.Models.Devices.DeviceFactory;
+using static Quavatia.DeviceFactory;
 
 namespace Quavatia.Models.Devices.Builders
 {

@@ -8,6 +8,9 @@ namespace Quavatia.Models
         LowBatt,
         Damaged,
         DamagedAndLowBatt,
-        Disabled
+        Disabled,
+        Updating,
+        NotPresent,
+        NotAvailable
     }
 }

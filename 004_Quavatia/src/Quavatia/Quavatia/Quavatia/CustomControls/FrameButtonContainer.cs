@@ -59,7 +59,7 @@ namespace Quavatia.CustomControls
 
 		protected virtual void OnTouchedAction (object sender, ButtonBehavior.TouchEventArgs e)
 		{
-			if (e.Action == ButtonBehavior.TouchActionType.Pressed) {
+			if (e.Action == TouchAction.Down) {
 				if (this.TrackingID != null && this.ShouldBeTracked)
 					App.AnalyticsManager.ButtonPressed (this.TrackingID + " at " + this.BindingContext.GetType ().Name);
 			}

@@ -2,11 +2,13 @@ using System;
 using Xamarin.Forms;
 using Quavatia.Views.Components;
 using Quavatia.ViewModels;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Quavatia.CustomControls
 {
-	public class MenuItemStack : ElasticViewBase
+	public class MenuItemStack : ElasticViewBase, IEnumerable<MenuItemViewModel>
 	{
 		MenuTemplateSelector MenuTemplateSelector;
 		StackLayout Stack { get; } = new StackLayout ()
@@ -28,6 +30,12 @@ namespace Quavatia.CustomControls
 
 			this.Stack.Children.Add (item);
 		}
+
+		public void Add (MenuItemViewModel model) => AddItem (model);
+
+		public IEnumerator<MenuItemViewModel> GetEnumerator () => Stack.Children.Select (item => (MenuItemViewModel)item.BindingContext).GetEnumerator ();
+
+		IEnumerator IEnumerable.GetEnumerator () => GetEnumerator ();
 
 		public void AddItem (MenuItemViewModel model, int index)
 		{

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 using Quavatia.Behaviors;
 using Quavatia.Styles;
 using Quavatia.Util;
-using Quavatia.Util.Logs;
 using Quavatia.ViewModels.ProgressTracker;
 
 namespace Quavatia.Views

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Quavatia.Models;
 using Quavatia.Models.Devices.BLEClients;
-using Quavatia.Models.Interfaces;
 using Quavatia.ViewModels.Sensor.Interfaces;
 
 namespace Quavatia.ViewModels

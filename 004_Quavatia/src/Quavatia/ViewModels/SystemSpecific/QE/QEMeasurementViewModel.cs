@@ -245,7 +245,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
                             },
                             view,
                             popupPosition,
-                            revertAction: () =>
+                            onInvisibleAction: () =>
                             {
                                 if (view.BindingContext is ILocatableSensor locatable)
                                     locatable.IsLocating = false;
@@ -553,7 +553,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
                     {"T<Unbalance>", (Deviation.IsReady? $"{Deviation.GetMeasurement[MeasurementType.Strain].ValueString}%" : null)??Resx.AppResources.Placeholder}
                 };
                 });
-            }, pdfFileName: "ClampingMeasurementReport.docx", new Quavatia.Util.FontRequest {
+            }, defaultTemplatePath: "ClampingMeasurementReport.docx", new Quavatia.Util.FontRequest {
                 FontName = "Go Noto CJKCore",
                 BoldResourceName = "GoNotoCJKCore.ttf",
                 ItalicResourceName = "GoNotoCJKCore.ttf",
@@ -709,7 +709,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
                             {
                                 BindingContext = QEBoosterMappingModel
                             },
-                            onCancelAction: () => sensor.IsSelected = false);
+                            onInvisibleAction: () => sensor.IsSelected = false);
 
                         // Close contexual menu
                         SensorContextMenuVM.IsVisible = false;

@@ -15,7 +15,7 @@ namespace Quavatia.Converters
             var progressStatus = (ProgressTracker.ProgressStatus)value;
             switch (progressStatus)
             {
-                case ProgressTracker.ProgressStatus.Commenced:
+                case ProgressTracker.ProgressStatus.Running:
                     break;
                 case ProgressTracker.ProgressStatus.Completed:
                     return Colors.Success;

@@ -1,4 +1,3 @@
-using FontAwesome;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using System;
 using System.Linq;

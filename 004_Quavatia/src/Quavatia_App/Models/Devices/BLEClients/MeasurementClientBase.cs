@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DalroVex.Bluetooth;
-using DalroVex.Quavatia.BLEConfiguration;
 
 namespace Quavatia.Models.Devices.BLEClients
 {

@@ -1,4 +1,3 @@
-using DalroVex.Quavatia.BLEConfiguration;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Quavatia.Models.Devices.QEClients;
 
 namespace Quavatia
 {

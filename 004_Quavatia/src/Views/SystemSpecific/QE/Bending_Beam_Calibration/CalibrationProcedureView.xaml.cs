@@ -1,4 +1,3 @@
-using Quavatia.Configuration;
 using Quavatia.CustomControls;
 using Quavatia.ViewModels;
 using System;

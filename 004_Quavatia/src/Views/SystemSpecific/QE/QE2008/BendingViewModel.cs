@@ -6,7 +6,7 @@ using Quavatia.Resx;
 using Quavatia.Styles;
 using Quavatia.Util;
 using Quavatia.Util.FileExporter;
-using Quavatia.Util.Screenshot;
+using static Quavatia.Util.Screenshot;
 using Quavatia.ViewModels.Sensor;
 using Quavatia.ViewModels.Sensor.Interfaces;
 using Quavatia.Views;
@@ -257,7 +257,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
                     },
                     sensorView,
                     relPos,
-                    onPopupHidingAction: () =>
+                    onInvisibleAction: () =>
                     {
                         if (!IsSensorPickerVisible)
                             sensor.IsSelected = false;
@@ -603,7 +603,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
                 pinnedValue.SetBinding(Views.Components.PinnedValue.ValueProperty,
                     new Binding($"{nameof(sensor.GetMeasurement)}[{nameof(MeasurementType.Strain)}].{nameof(MeasurementViewModel.ValueString)}", source: sensor));
                 pinnedValue.SetBinding(Views.Components.PinnedValue.UnitProperty,
-                    new Binding($"{nameof(UnitsModel.SelectedUnits)}.{nameof(UnitsPickerItemModel.ShortLabel)}", source: UnitsModel));
+                    new Binding($"{nameof(UnitsModel.SelectedUnits)}.{nameof(UnitsConversion.ShortLabel)}", source: UnitsModel));
                 App.AppModel.SetPagePopupContentRelativeToAction(pinnedValue,
                     sensor.AssociatedView,
                     pinRelativePosition);

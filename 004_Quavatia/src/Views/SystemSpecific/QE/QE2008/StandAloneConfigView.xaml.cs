@@ -1,4 +1,3 @@
-using Quavatia.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

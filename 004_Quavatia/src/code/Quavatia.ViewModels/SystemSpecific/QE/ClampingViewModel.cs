@@ -96,7 +96,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
         /// <param name="isTiebarSingleSensor">Flag denoting whether to make one or eight sensors per tiebar. True for one sensor, false for eight.</param>
         public static ClampingViewModel SerialDevices(QESetModelBase qeSetModel, QEStrainUnitsViewModel unitsVM, bool isTiebarSingleSensor)
         {
-            var clampingModel = new ClampingViewModel(qeSetModel, unitsVM, (sensor) => isTiebarSingleSensor ? new SensorViewModelBase(sensor) as ISensorViewModel : new SensorListViewModel(sensor as SensorListModel, null), isTiebarSingleSensor);
+            var clampingModel = new ClampingViewModel(qeSetModel, unitsVM, (sensor) => isTiebarSingleSensor ? new SensorViewModelBase(sensor) as ISensorViewModel : new SensorListViewModel(sensor as SensorListModel), isTiebarSingleSensor);
 
             clampingModel.MeasurementVM = isTiebarSingleSensor ? QEMeasurementViewModel.DU4X(clampingModel) : QEMeasurementViewModel.QE1008W(clampingModel);
             clampingModel.ChartVM = clampingModel.GetDefaultChartVM(qeSetModel, false);

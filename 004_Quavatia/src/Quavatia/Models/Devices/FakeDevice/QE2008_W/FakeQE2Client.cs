@@ -11,6 +11,7 @@ using Quavatia.ViewModels;
 using Quavatia.ViewModels.SystemSpecific.QE.QE2008;
 using DalroVex;
 using Xamarin.Forms;
+using Quavatia.Models.Devices.QEClients;
 
 namespace Quavatia.Models.Devices.FakeDevice.QE2008_W {
 

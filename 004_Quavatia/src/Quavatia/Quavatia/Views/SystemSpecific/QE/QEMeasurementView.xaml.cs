@@ -235,8 +235,8 @@ namespace Quavatia.Views
         {
             switch (e.Action)
             {
-                case TouchAction.Pressed:
-                case TouchAction.Shown:
+                case TouchAction.Down:
+                case TouchAction.HoverEnter:
                     MountingCheckButton.Text = "\uF8F5";
                     break;
                 default:

@@ -1,9 +1,7 @@
-using DalroVex.Devices.Interfaces;
 using Newtonsoft.Json.Linq;
 using Quavatia.Models;
 using Quavatia.Models.Sensors;
 using Quavatia.Models.Sensors.Interfaces;
-using Quavatia.States;
 using Quavatia.Styles;
 using Quavatia.ViewModels.Sensor;
 using Quavatia.ViewModels.Sensor.Interfaces;

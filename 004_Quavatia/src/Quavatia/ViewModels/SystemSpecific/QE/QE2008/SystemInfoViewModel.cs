@@ -1,6 +1,4 @@
 using Quavatia.Models.Devices;
-using Quavatia.Models.LowLevel;
-using Quavatia.Models.Stems;
 using Quavatia.Resx;
 using System.Collections.ObjectModel;
 using Xamarin.CommunityToolkit.ObjectModel;

@@ -1,5 +1,4 @@
 using Quavatia.CustomControls;
-using Quavatia.Platforms.iOS.NativeController;
 using Quavatia.Styles;
 using System.Collections.Generic;
 using Xamarin.Essentials;

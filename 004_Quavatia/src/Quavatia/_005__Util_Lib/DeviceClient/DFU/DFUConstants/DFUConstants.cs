@@ -1,11 +1,15 @@
 using System.Collections.Generic;
-using Quavatia.Resources.Strings;
 
 namespace Quavatia.Util
 {
     public static class DFUConstants
     {
-        public static readonly byte EnterBootloader;
+        public static readonly byte EnterBootloader = 0x01;   // buttonless DFU: enter the bootloader
+        public const byte SelectObject = (byte)Operations.ObjectSelect;
+        public const byte CreateObject = (byte)Operations.ObjectCreate;
+        public const byte GetChecksum = (byte)Operations.CRCGet;
+        public const byte Execute = (byte)Operations.ObjectExecute;
+        public const byte ACKSuccess = (byte)Results.Success;
 
         public enum DeviceSelector : int
         {
@@ -112,7 +116,19 @@ namespace Quavatia.Util
             DeviceNotFound
         }
 
-        public static Dictionary<DFUStatus, string> DFUMessages { get; set; }
+        public static Dictionary<DFUStatus, string> DFUMessages { get; set; } = new Dictionary<DFUStatus, string>
+        {
+            { DFUStatus.NoWifi, "No internet connection: the firmware can't be checked" },
+            { DFUStatus.NewFWAvailable, "New firmware available" },
+            { DFUStatus.FWUptoDate, "The firmware is up to date" },
+            { DFUStatus.UpdateCompleted, "Firmware update completed" },
+            { DFUStatus.FailedInProcess, "The firmware update failed" },
+            { DFUStatus.EnteringDFU, "Entering update mode" },
+            { DFUStatus.ConnectingDFU, "Connecting in update mode" },
+            { DFUStatus.TransferingFiles, "Transferring files" },
+            { DFUStatus.ConnectingToSensor, "Connecting to the sensor" },
+            { DFUStatus.DeviceNotFound, "Device not found" }
+        };
 
 
     }

@@ -1,8 +1,7 @@
-using Quavatia.CustomControls.BendingBeamAnimation;
+using static Quavatia.CustomControls.BendingBeamAnimation;
 using Quavatia.Models;
 using Quavatia.Models.Devices;
 using Quavatia.Models.Devices.BLEClients;
-using Quavatia.Models.Devices.FakeClients;
 using Quavatia.Models.Sensors;
 using Quavatia.Styles;
 using Quavatia.ViewModels.Sensor;
@@ -415,7 +414,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
                     this.CanProceed = false;
 
                     App.AppModel.SetPagePopupContentAction(
-                        content: new CalibrationProcedureConfigurationPopupContent()
+                        view: new CalibrationProcedureConfigurationPopupContent()
                         {
                             BindingContext = new CalibrationProcedureConfigViewModel(
                                 this.QE1008CTargetSensor, this.QE1008WTargetSensor, this.QE2008WTargetSensor)
@@ -628,7 +627,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
                     }
 
                     App.AppModel.SetPagePopupContentAction(
-                        content: new ReportCreationPopup
+                        view: new ReportCreationPopup
                         {
                             BindingContext = reportCreationViewModel
                         });
@@ -814,7 +813,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 
         public void Update(MeasurementType type)
         {
-            var measurementFormatter = new MeasurementFormatter(new NoUnitsConversion(), new Storages.StorageModelSync<bool>(true, null) { IsEnabled = true });
+            var measurementFormatter = new MeasurementFormatter(new NoUnitsConversion(), new StorageModelSync<bool>(true, null) { IsEnabled = true });
             this.ReferenceSensor.MeasurementsUpdated(type, measurementFormatter);
             this.TargetSensor.MeasurementsUpdated(type, measurementFormatter);
             foreach (var task in this.PostUpdateTasks.ToList())

@@ -1,5 +1,3 @@
-using DalroVex.Data;
-using DalroVex.Extended;
 using Xamarin.Forms;
 
 namespace Quavatia.Models

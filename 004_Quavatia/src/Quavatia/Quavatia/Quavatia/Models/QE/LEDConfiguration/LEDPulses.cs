@@ -1,4 +1,3 @@
-using DalroVex.Data;
 using Xamarin.Forms;
 
 namespace Quavatia.Models

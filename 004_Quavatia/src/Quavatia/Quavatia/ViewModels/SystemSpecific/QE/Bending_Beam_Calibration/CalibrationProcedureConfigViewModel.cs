@@ -3,7 +3,6 @@ using Quavatia.Models.Devices;
 using Quavatia.Resx;
 using Quavatia.Styles;
 using Quavatia.Util;
-using Quavatia.ViewModels.Devices;
 using Quavatia.ViewModels.Sensor;
 using Syncfusion.SfListView.XForms;
 using Syncfusion.SfNumericTextBox.XForms;
@@ -11,8 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static Quavatia.GlobalVariables;
-using IDevice = Quavatia.ViewModels.Devices.IDeviceViewModel;
+using IDevice = Quavatia.ViewModels.IDeviceViewModel;
 
 namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 {
@@ -188,11 +186,11 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 					foreach (var listItem in multiDeviceScanList.DisplayItems)
 					{
 						
-						foreach (var deviceStandAlone in ((listItem.DeviceModel as Devices.IMultiDeviceViewModel)
+						foreach (var deviceStandAlone in ((listItem.DeviceModel as IMultiDeviceViewModel)
 							.StandaloneDevicesList))
 						{
 							foundDevices
-								.Add(new Tuple<string, IDevice>((listItem.DeviceModel as Devices.IMultiDeviceViewModel).GroupKey, deviceStandAlone));
+								.Add(new Tuple<string, IDevice>((listItem.DeviceModel as IMultiDeviceViewModel).GroupKey, deviceStandAlone));
 						}
 							
 						

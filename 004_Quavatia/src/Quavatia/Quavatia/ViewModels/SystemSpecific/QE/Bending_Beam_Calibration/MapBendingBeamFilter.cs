@@ -1,4 +1,3 @@
-using Quavatia.Models.Filter;
 using Quavatia.Resx;
 using Quavatia.Styles;
 using Xamarin.Forms.Xaml;

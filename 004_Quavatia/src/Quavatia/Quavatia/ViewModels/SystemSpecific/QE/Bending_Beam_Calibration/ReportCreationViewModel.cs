@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Quavatia.CustomControls;
 using Quavatia.Resx;
-using Quavatia.Settings;
 using Quavatia.Styles;
 using Quavatia.Util;
 using Quavatia.Util.FileExporter;
@@ -12,7 +11,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static Quavatia.GlobalVariables;
 
 namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 {
@@ -27,8 +25,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting SubsidiaryName { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(SubsidiaryName)
+			persistentStorageKey: null,
+			settingName: nameof(SubsidiaryName)
 		)
 		{
 			Hint = "Subsidiary name",
@@ -39,8 +37,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting AddressLine1 { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(AddressLine1)
+			persistentStorageKey: null,
+			settingName: nameof(AddressLine1)
 		)
 		{
 			Hint = "Address line 1",
@@ -52,8 +50,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting AddressLine2 { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(AddressLine2)
+			persistentStorageKey: null,
+			settingName: nameof(AddressLine2)
 		)
 		{
 			Hint = "Address line 2",
@@ -65,8 +63,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting AddressLine3 { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(AddressLine3)
+			persistentStorageKey: null,
+			settingName: nameof(AddressLine3)
 		)
 		{
 			Hint = "Address line 3",
@@ -78,8 +76,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting AddressLine4 { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(AddressLine4)
+			persistentStorageKey: null,
+			settingName: nameof(AddressLine4)
 		)
 		{
 			Hint = "Address line 4",
@@ -90,8 +88,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting Telephone { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(Telephone)
+			persistentStorageKey: null,
+			settingName: nameof(Telephone)
 		)
 		{
 			Hint = "Telephone",
@@ -102,8 +100,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting Email { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(Email)
+			persistentStorageKey: null,
+			settingName: nameof(Email)
 		)
 		{
 			Hint = "Email",
@@ -114,8 +112,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting Logo { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "QuavatiaAlraniaLogo.png",
-			label: null,
-			parameterName: nameof(Logo)
+			persistentStorageKey: null,
+			settingName: nameof(Logo)
 		)
 		{
 			Hint = "Logo",
@@ -125,8 +123,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting Model { get; set; } = new TextEntrySetting
 		(
 			defaultValue: null,
-			label: "Sensor",
-			parameterName: nameof(Model)
+			persistentStorageKey: "Sensor",
+			settingName: nameof(Model)
 		)
 		{
 			Hint = AppResources.Operator,
@@ -136,8 +134,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting ServiceCheckOperatorName { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: "CalibrationCheckOperatorName",
-			parameterName: nameof(ServiceCheckOperatorName)
+			persistentStorageKey: "CalibrationCheckOperatorName",
+			settingName: nameof(ServiceCheckOperatorName)
 		)
 		{
 			Hint = AppResources.Operator,
@@ -146,8 +144,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public TextEntrySetting SerialNumber { get; set; } = new TextEntrySetting
 		(
 			defaultValue: "",
-			label: null,
-			parameterName: nameof(SerialNumber)
+			persistentStorageKey: null,
+			settingName: nameof(SerialNumber)
 		)
 		{
 			Hint = "Serial Number",
@@ -156,8 +154,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public PickerSetting<string> SubsidiaryPicker { get; set; } = new PickerSetting<string>
 		(
 			defaultValue: null,
-			label: "ServiceSubsidiary",
-			parameterName: nameof(SubsidiaryPicker)
+			persistentStorageKey: "ServiceSubsidiary",
+			settingName: nameof(SubsidiaryPicker)
 		)
 		{
 			Hint = "Subsidiary",
@@ -169,8 +167,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		public SwitchSetting UseDefaultSubsidiaryValues { get; set; } = new SwitchSetting
 		(
 			defaultValue: true,
-			label: null,
-			parameterName: nameof(UseDefaultSubsidiaryValues)
+			persistentStorageKey: null,
+			settingName: nameof(UseDefaultSubsidiaryValues)
 		)
 		{
 			Hint = "Use predefined values",
@@ -431,7 +429,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 
 					var pdfExp = new PDFFileExporter
 					(
-						getParameters: (pdf) => Task.Run
+						getReplaceInTemplateDic: (pdf) => Task.Run
 						(
 							() =>
 							{
@@ -459,8 +457,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 								};
 							}
 						),
-						templateResource: "ServiceCertificate.docx",
-						fontReq: new FontRequest
+						defaultTemplatePath: "ServiceCertificate.docx",
+						fontRequest: new FontRequest
 						{
 							FontName = "Go Noto CJKCore",
 							BoldResourceName = "GoNotoCJKCore.ttf",

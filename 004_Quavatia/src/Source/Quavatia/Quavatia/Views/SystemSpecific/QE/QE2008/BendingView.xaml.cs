@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Quavatia.Activity;
 using Quavatia.Behaviors;
 using Quavatia.CustomControls;
 using Quavatia.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Quavatia.Util.BendingSensor;
 
 namespace Quavatia.Views.SystemSpecific.QE.QE2008
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class BendingView : PopupCapableContentView, IElasticView
     {
         public BendingView ()
@@ -166,8 +163,8 @@ namespace Quavatia.Views.SystemSpecific.QE.QE2008
         {
             switch (e.Action)
             {
-                case TouchAction.RELEASED:
-                case TouchAction.DRAGGED_OUT:
+                case TouchAction.Up:
+                case TouchAction.Cancelled:
                     MountingCheckButton.Text = "\uf8f6";
                     break;
                 default:

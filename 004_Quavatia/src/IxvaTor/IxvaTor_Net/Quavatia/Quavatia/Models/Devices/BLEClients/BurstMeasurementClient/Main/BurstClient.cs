@@ -113,7 +113,7 @@ namespace Quavatia.Models
                             return false;
 
                         // Finds the sensors with an enabled status.
-                        var sensors = Sensors.Where(s => s.Status != global::Quavatia.Models.Sensors.SensorBase.SensorStatus.Disconnected).ToList();
+                        var sensors = Sensors.Where(s => s.Status != global::Quavatia.Models.SensorStatus.Disconnected).ToList();
                         BurstLengths = new UInt32[Sensors.Count()];
                         int counter = 0;
 

@@ -1,0 +1,10 @@
+namespace Quavatia.ViewModels
+{
+    public enum ActivityState
+    {
+        Inactive,
+        Activating,
+        Active,
+        Deactivating
+    }
+}

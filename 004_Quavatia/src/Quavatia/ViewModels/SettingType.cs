@@ -1,0 +1,10 @@
+namespace Quavatia.ViewModels
+{
+    public enum SettingType
+    {
+        TextEntry,
+        NumericEntry,
+        Picker,
+        Switch
+    }
+}

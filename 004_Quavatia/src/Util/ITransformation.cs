@@ -1,0 +1,9 @@
+namespace Quavatia.Util
+{
+    public interface ITransformation
+    {
+        bool IsWellDefined { get; }
+
+        double Transform(double num);
+    }
+}

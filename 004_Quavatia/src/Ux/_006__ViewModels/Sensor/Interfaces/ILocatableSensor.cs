@@ -1,0 +1,7 @@
+namespace Quavatia.ViewModels.Sensor.Interfaces
+{
+    public interface ILocatableSensor
+    {
+        bool IsLocating { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Quavatia.ViewModels.Sensor.Interfaces
+{
+    public interface ISensorListViewModel : ISensorViewModel
+    {
+        IReadOnlyList<ISensorViewModel> Children { get; }
+    }
+}
