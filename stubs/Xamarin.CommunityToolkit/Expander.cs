@@ -5,6 +5,8 @@
 using System;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.XmlnsDefinition("http://xamarin.com/schemas/2020/toolkit", "Xamarin.CommunityToolkit.UI.Views")]
+
 namespace Xamarin.CommunityToolkit.UI.Views
 {
     [ContentProperty(nameof(Content))]
