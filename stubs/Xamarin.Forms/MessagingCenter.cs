@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms: MessagingCenter (subscriptions keyed by subscriber, message, sender type and
-// argument type; a sender matches when it is an instance of the subscribed sender type; an optional source
-// limits a subscription to one sender).
+// argument type; a message reaches the subscriptions made with the same sender and argument types as it is sent
+// with; an optional source limits a subscription to one sender).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,14 +24,14 @@ namespace Xamarin.Forms
         {
             if (sender == null)
                 throw new ArgumentNullException(nameof(sender));
-            InnerSend(message, sender, typeof(TArgs), args);
+            InnerSend(message, typeof(TSender), sender, typeof(TArgs), args);
         }
 
         public static void Send<TSender>(TSender sender, string message) where TSender : class
         {
             if (sender == null)
                 throw new ArgumentNullException(nameof(sender));
-            InnerSend(message, sender, null, null);
+            InnerSend(message, typeof(TSender), sender, null, null);
         }
 
         public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback, TSender source = null)
@@ -104,7 +104,7 @@ namespace Xamarin.Forms
             }
         }
 
-        static void InnerSend(string message, object sender, Type argsType, object args)
+        static void InnerSend(string message, Type senderType, object sender, Type argsType, object args)
         {
             if (message == null)
                 throw new ArgumentNullException(nameof(message));
@@ -113,7 +113,7 @@ namespace Xamarin.Forms
             {
                 if (!subscriptions.TryGetValue(message, out var list))
                     return;
-                targets = list.Where(s => s.ArgsType == argsType && s.SenderType.IsInstanceOfType(sender)).ToList();
+                targets = list.Where(s => s.ArgsType == argsType && s.SenderType == senderType).ToList();
             }
             foreach (var subscription in targets)
             {

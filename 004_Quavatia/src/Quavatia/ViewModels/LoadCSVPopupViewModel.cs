@@ -199,7 +199,7 @@ namespace Quavatia.ViewModels
                 {
                     return null;
                 }
-                CSVInfo.TryGetValue("DetectedLineFeedSeparator", out object id);
+                CSVInfo.TryGetValue("DetectedLineFeed", out object id);
                 string s = id as string;
                 return s;
             }

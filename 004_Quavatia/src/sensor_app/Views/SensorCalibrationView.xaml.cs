@@ -4,7 +4,6 @@ using Quavatia.Styles;
 using Xamarin.Essentials;
 using Syncfusion.SfPullToRefresh.XForms;
 using Quavatia.Models;
-using Quavatia.ReportModels;
 using Syncfusion.SfChart.XForms;
 using Quavatia.CustomControls;
 using Quavatia.Views.Components.Settings;

@@ -183,7 +183,7 @@ namespace Quavatia.Models.Devices
             MessagingCenter.Send(this as DeviceClientBase, "OnStrainValuesUpdated", args);
 
         private void OnMotionMeasurementsHandled(object sender, MeasurementArgs args) =>
-            MessagingCenter.Send(this, "OnMotionValuesUpdated", args);
+            MessagingCenter.Send(this as DeviceClientBase, "OnMotionValuesUpdated", args);
 
         private void OnBatteriesStatusHandled(object sender, EventArgs args) =>
             MessagingCenter.Send(this as DeviceClientBase, "OnBatteryStatusesUpdated");

@@ -9,7 +9,11 @@ namespace Quavatia.ViewModels
 
         public string Username { get; set; }
 
-        public Dictionary<string, Permission<bool>> QESettings { get; set; }
+        public Dictionary<string, Permission<bool>> QESettings { get; set; } = new Dictionary<string, Permission<bool>>
+        {
+            { "SignificantFigures", new Permission<bool>(true) },
+            { "AddBorehole", new Permission<bool>(true) }
+        };
 
         public void Connect() 
         {

@@ -8,6 +8,7 @@ using Quavatia.Util;
 using Quavatia.Behaviors;
 using System.Runtime.CompilerServices;
 using Quavatia.ViewModels;
+using Rectangle = Xamarin.Forms.Rectangle;
 
 namespace Quavatia.Views
 {

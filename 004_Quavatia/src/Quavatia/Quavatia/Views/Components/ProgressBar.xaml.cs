@@ -9,7 +9,7 @@ using Xamarin.Forms.Xaml;
 using Quavatia.Behaviors;
 using Quavatia.Styles;
 using Quavatia.Util;
-using Quavatia.ViewModels.ProgressTracker;
+using static Quavatia.ViewModels.ProgressTracker;
 
 namespace Quavatia.Views
 {

@@ -63,11 +63,11 @@ namespace Quavatia.Views.SystemSpecific.QE.QE2008
         {
             switch (App.ViewPort.Shape)
             {
-                case Util.Rectangle.Orientation.PORTRAIT:
+                case Util.Rectangle.Orientation.Portrait:
                     Portrait();
                     break;
-                case Util.Rectangle.Orientation.LANDSCAPE:
-                case Util.Rectangle.Orientation.SQUARE:
+                case Util.Rectangle.Orientation.Landscape:
+                case Util.Rectangle.Orientation.Wide:
                     Landscape();
                     break;
             }
