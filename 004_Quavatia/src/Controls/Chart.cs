@@ -12,6 +12,13 @@ namespace Quavatia.CustomControls
     {
         public ChartTrackballBehavior TrackBall { get; set; }
 
+        public Chart()
+        {
+            SuspendAction = SuspendSeriesNotification;
+            ResumeAction = ResumeSeriesNotification;
+            GetChartScreenshotFunc = GetStreamFunction;
+        }
+
         protected override void OnParentSet()
         {
             base.OnParentSet();

@@ -164,6 +164,8 @@ namespace Quavatia.ViewModels
       };
 
       ImportFileViewModel = new LoadCSVPopupViewModel { LoadDataAction = LoadSeriesAction };
+      ShowLoadFilePopupCommand = new Command(() =>
+        App.AppModel.SetAppPopupContentAction(new LoadFilePopupContent { BindingContext = ImportFileViewModel }, null, false));
 
       SeriesSelectCommand = new Command<SeriesViewModel>(
         (serie) =>

@@ -11,6 +11,19 @@ namespace Quavatia.ViewModels
 {
     class BurstPopupViewModel : PopupViewModelBase
     {
+        public BurstPopupViewModel()
+        {
+            ShowBurstExplanation = new Command(OnBurstAcquisitionInfoCommand);
+            FireAcquisitionCommand = new Command(OnStartBurstAcquisitionCommand, CanFireExecute);
+            // The burst length in seconds.
+            BurstLengthSetting = new PickerSetting<int>(1)
+            {
+                Options = new System.Collections.ObjectModel.ObservableCollection<int> { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 },
+                IsEnabled = true,
+                OnValueUpdated = OnBurstLengthUpdated
+            };
+        }
+
         public Command ShowBurstExplanation { get; }
         public Command FireAcquisitionCommand { get; }
         public System.Func<int, Task<bool>> FireAcquisitionAction { get; set; } 

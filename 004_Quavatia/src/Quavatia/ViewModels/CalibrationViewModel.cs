@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Quavatia.Models;
 using Quavatia.Models.Devices;
@@ -29,6 +30,22 @@ namespace Quavatia.ViewModels
         public NummericEntrySetting<float> CalibrationValue { get; set; }
 
 
+
+        public CalibrationViewModel()
+        {
+            Measurement = new PickerSetting<MeasurementViewModel>(null)
+            {
+                Options = new ObservableCollection<MeasurementViewModel>(),
+                IsEnabled = true,
+                OnValueUpdated = OnMeasurementUpdated
+            };
+            // Five calibration points for each measurement (the motion client's axes are five indices apart).
+            CalibrationIndex = new PickerSetting<int>(0) { Options = new ObservableCollection<int> { 0, 1, 2, 3, 4 }, IsEnabled = true };
+            CalibrationValue = new NummericEntrySetting<float>(0) { IsEnabled = true };
+            SendCalibrationRequest = new Command(OnCalibrationRequestAction);
+            SendReset = new Command(OnResetCommand);
+            SubscribeToNotifications();
+        }
 
         public void SubscribeToNotifications()
         {

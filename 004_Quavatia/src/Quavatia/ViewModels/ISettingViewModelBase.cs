@@ -7,6 +7,7 @@ namespace Quavatia.ViewModels
         SettingType Type { get; }
         bool IsEnabled { get; set; }
         string Hint { get; set; }
+        bool IsFatherEnabled { get; set; }
 
         string GetStringValue();
     }

@@ -15,6 +15,7 @@ namespace Quavatia.ViewModels
 		public StandaloneViewModel(StandAloneDeviceInfoViewModel configViewModel, CalibrationViewModel calibVM)
         {
 			ConfigViewModel = configViewModel;
+			CalibrationViewModel = calibVM;
 			MenuView.AddItem(new MenuItemViewModel
 			{
 				 View = new InfoView { BindingContext = ConfigViewModel },
