@@ -12,7 +12,7 @@ namespace Quavatia.CustomControls
         #region Fields
 
         public static readonly BindableProperty AutoFitProperty =
-            BindableProperty.Create(nameof(AutoFitLabel), typeof(bool), typeof(AFLabel), null,
+            BindableProperty.Create(nameof(AutoFit), typeof(bool), typeof(AFLabel), null,
                 BindingMode.OneWay);
 
         public static readonly BindableProperty MaxLinesCacheProperty =

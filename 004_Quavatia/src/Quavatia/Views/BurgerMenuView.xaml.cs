@@ -34,7 +34,7 @@ namespace Quavatia.Views
                     MenuGrid.WidthRequest = App.ViewPort.Rect.Width * 0.5f;
                     break;
                 case Util.Rectangle.Orientation.Landscape:
-                case Util.Rectangle.Orientation.SquareLandscape:
+                case Util.Rectangle.Orientation.Wide:
                     MenuGrid.WidthRequest = App.ViewPort.Rect.Width * 0.3f;
                     break;
             }
@@ -64,7 +64,7 @@ namespace Quavatia.Views
             switch (App.ViewPort.Shape)
             {
                 case Util.Rectangle.Orientation.Landscape:
-                case Util.Rectangle.Orientation.SquareLandscape:
+                case Util.Rectangle.Orientation.Wide:
                 default:
                     iOSIgnoreSafeAreaBehavior.SetExceptions(MenuGrid, new List<SideExceptions>()
                     {

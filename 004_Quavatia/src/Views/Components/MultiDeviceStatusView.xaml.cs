@@ -35,7 +35,7 @@ namespace Quavatia.Views
                 var rendererResolver = DependencyService.Get<Util.IRendererResolver>();
                 if (rendererResolver.HasRenderer(this))
                 {
-                    AbortAnimation("SyncIconAnimation");
+                    this.AbortAnimation("SyncIconAnimation");
                     SyncIconAnimation();
                     var behaviors = Behaviors.Where(bh => bh is Behaviors.ElasticViewBehavior).ToList();
                     foreach (var bh in behaviors) Behaviors.Remove(bh);
@@ -43,7 +43,7 @@ namespace Quavatia.Views
                 }
                 else
                 {
-                    AbortAnimation("SyncIconAnimation");
+                    this.AbortAnimation("SyncIconAnimation");
                 }
             }
         }
@@ -52,8 +52,8 @@ namespace Quavatia.Views
         {
             switch (App.ViewPort.Shape)
             {
-                case Util.Rectangle.Orientation.Narrow:
-                case Util.Rectangle.Orientation.Square:
+                case Util.Rectangle.Orientation.Portrait:
+                case Util.Rectangle.Orientation.Landscape:
                     Portrait();
                     break;
                 case Util.Rectangle.Orientation.Wide:

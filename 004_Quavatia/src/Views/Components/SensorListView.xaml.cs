@@ -69,7 +69,7 @@ namespace Quavatia.Views
         protected override void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
-            if (propertyName.Equals(nameof(Renderer), StringComparison.OrdinalIgnoreCase))
+            if (propertyName.Equals("Renderer", StringComparison.OrdinalIgnoreCase))
             {
                 IRendererResolver rendererResolver = DependencyService.Get<IRendererResolver>();
                 if (rendererResolver.HasRenderer(this))

@@ -53,7 +53,7 @@ namespace Quavatia.Views.SystemSpecific.QE.Bending_Beam_Calibration
                     QE2008WSensorOption.VerticalOptions = LayoutOptions.End;
                     break;
                 case Rectangle.Orientation.Landscape:
-                case Rectangle.Orientation.Square:
+                case Rectangle.Orientation.Wide:
                     SelectSensorStack.Orientation = StackOrientation.Horizontal;
                     QE1008CSensorOption.HorizontalOptions = LayoutOptions.Start;
                     QE1008WSensorOption.HorizontalOptions = LayoutOptions.End;

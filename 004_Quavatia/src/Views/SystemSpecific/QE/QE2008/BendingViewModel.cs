@@ -147,8 +147,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
                     };
                     popupView.CustomContent.BindingContext = this;
                     App.AppModel.SetPagePopupContentAction(popupView);
-                },
-                canExecute: null
+                }
             );
             Exporters.Add(new CSVFileExporter(() => Task.Run(() => CsvUtil.SaveStringToStream(FileUtil.QEBendingFileString(this))))
             {
@@ -238,8 +237,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
                         if (child is BendingChildSensorViewModel child0 && child0.PinValue)
                             OnPinValue(child0);
                     });
-                },
-                canExecute: null
+                }
             );
 
             OpenSensorOptionsCommand = new Command<View>
@@ -263,8 +261,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
                             sensor.IsSelected = false;
                         (sensor as ILocatableSensor).IsLocating = false;
                     });
-                },
-                canExecute: null
+                }
             );
 
             ReplaceSensorCommand = new Command<ISensorViewModel>

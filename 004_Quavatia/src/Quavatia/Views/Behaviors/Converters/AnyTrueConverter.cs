@@ -1,0 +1,24 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace Quavatia.Converters
+{
+    public class AnyTrueConverter : IMultiValueConverter
+    {
+        #region Public methods
+
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            return values.Any(value => value is bool input && input);
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+    }
+}
