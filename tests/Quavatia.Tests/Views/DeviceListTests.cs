@@ -1,0 +1,30 @@
+using System.Linq;
+using Quavatia.ViewModels;
+using Quavatia.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Quavatia.Tests.Views
+{
+    [Collection("App")]
+    public class DeviceListTests
+    {
+        readonly AppFixture fixture;
+
+        public DeviceListTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public void OfflineModeListsTheFakeDevices()
+        {
+            var widget = AppFixture.Find<DeviceListWidget>(fixture.App.MainPage);
+            var list = (ScanListViewModel)widget.BindingContext;
+            var title = widget.FindByName<Label>("Title");
+            Assert.Equal("Devices", title.Text);
+
+            list.OfflineModeToggleCommand.Execute(null);
+
+            Assert.Equal("Simulated devices", title.Text);
+            Assert.Equal(new[] { "QE1008-W Set", "QE2008-W Set" }, list.DisplayItems.Select(item => item.Name.Value).ToArray());
+        }
+    }
+}
