@@ -53,6 +53,7 @@ namespace Quavatia
             InitializeColors();
             InitializeSupportedDevices();
             InitializeAnalyticsService();
+            InitializeIPCBaseStatus();
 
             AppSettings = new AppSettings();
 
