@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using DalroVex;
 using Newtonsoft.Json;
+using Quavatia.Models;
 using Quavatia.Models.Devices;
 using Quavatia.ViewModels.SystemSpecific.QE;
 
@@ -19,18 +20,22 @@ namespace Quavatia.IPC
                                 "tie bar, the average or total, the deviation and, when it is out of tolerance, the worst tie bar.",
                 ReturnFormat = "ClampingMeasurementsStatus (JSON)",
                 IntroductionVersion = "1.0",
-                Execute = (input) =>
+                Execute = async (input) =>
                 {
                     if (client.Connection.Status != ConnectionStatus.Connected)
                     {
                         var errorResult = new IPCMessage(IPCStatus.Conflict);
                         errorResult.Message.Add("Error Description", "The QE2008-W set is not connected.");
-                        return Task.FromResult(errorResult);
+                        return errorResult;
                     }
+
+                    // The clamping screen may not be shown: bring its values up to the latest measurements.
+                    clampingModel.RefreshStatus();
+                    await clampingModel.Update(MeasurementType.Strain);
 
                     var resultMessage = new IPCMessage(IPCStatus.OK);
                     resultMessage.Message.Add("ClampingMeasurementsStatus", JsonConvert.SerializeObject(new ClampingMeasurementsStatus(clampingModel)));
-                    return Task.FromResult(resultMessage);
+                    return resultMessage;
                 }
             });
         }
