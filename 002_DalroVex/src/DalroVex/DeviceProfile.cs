@@ -15,7 +15,10 @@ namespace DalroVex
         };
         public enum Manufacturer
         {
-            Nordic, Quavatia, Alrania, BelvoVo, Daytum, QE, Intrummit
+            Nordic, Quavatia,
+            // The names the app's device filters use: its sensors advertise under the maker's company id, the DFU
+            // bootloader under Nordic's.
+            Alrania = Quavatia, BelvoVo = Quavatia, Daytum = Quavatia, QE = Quavatia, Intrummit = Nordic
         }
         public Manufacturer? ManufacturerID { get; set; } = null;
         byte[] _DeviceModelID {get;set;}
