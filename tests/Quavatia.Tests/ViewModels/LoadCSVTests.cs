@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Quavatia.ViewModels;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace Quavatia.Tests.ViewModels
+{
+    [Collection("App")]
+    public class LoadCSVTests
+    {
+        public LoadCSVTests(AppFixture fixture)
+        {
+        }
+
+        [Fact]
+        public async Task PickedFileShowsTheLineFeedAndDelimiterDetectedInIt()
+        {
+            var path = Path.Combine(Path.GetTempPath(), $"quavatia-{Guid.NewGuid()}.csv");
+            File.WriteAllText(path, "Time;1.1;1.2\n0;10;11\n1;12;13\n");
+            var csv = new LoadCSVPopupViewModel();
+            try
+            {
+                FilePicker.NextPick = path;
+                csv.LoadFile.Execute(null);
+                for (int i = 0; i < 100 && csv.CSVInfo == null; i++) await Task.Delay(20);
+
+                Assert.Equal("\n", csv.DetectedLineFeedSeparator);
+                Assert.Equal(";", csv.DetectedDelimiter);
+                Assert.Equal("\\n", csv.LineFeedSeparator.SettingValue);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
