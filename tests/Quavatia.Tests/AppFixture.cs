@@ -1,16 +1,28 @@
+using System.Linq;
+using Android.App;
+using Android.Content.PM;
+using Quavatia.Droid;
 using Xamarin.Forms;
 using Xunit;
 
 namespace Quavatia.Tests
 {
-    /// <summary>The app as its Android head starts it: the platform culture hook set, then App created.</summary>
+    /// <summary>The app as its Android head starts it: MainActivity created and started as the host does, with the
+    /// permissions it asks for granted.</summary>
     public class AppFixture
     {
         public AppFixture()
         {
-            Localizer.GetCurrentPlatformCulture = () => new PlatformCulture("en_US");
-            App = new App();
+            var instrumentation = new Instrumentation();
+            instrumentation.PermissionsRequested += (activity, permissions, requestCode) =>
+                activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray());
+            MainActivity = new MainActivity();
+            instrumentation.CallActivityOnCreate(MainActivity, null);
+            instrumentation.CallActivityOnStart(MainActivity);
+            App = (App)Xamarin.Forms.Application.Current;
         }
+
+        public MainActivity MainActivity { get; }
 
         public App App { get; }
 

@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Android.Bluetooth;
 using DalroVex;
-using DalroVex.Droid;
 using Quavatia.Devices;
 using Xunit;
 
@@ -20,7 +19,6 @@ namespace Quavatia.Tests.DalroVex
         [Fact]
         public async Task QE2008WFilterMatchesASensorAdvertisingUnderTheMakersCompanyId()
         {
-            App.DeviceScanner.BLEManager = new BLEManager { IsAllowed = true };
             var sensor = new Peripheral("QE2008-W", "C0:FF:EE:00:00:21");
             sensor.SetManufacturerData(0x0BE8, Encoding.ASCII.GetBytes(QE2008WBuilder.DeviceModelID));
             BluetoothRadio.Add(sensor);

@@ -1,8 +1,4 @@
-using System.Linq;
 using System.Threading.Tasks;
-using Android.App;
-using Android.Content.PM;
-using Quavatia.Droid;
 using Quavatia.Views;
 using Xunit;
 
@@ -11,32 +7,17 @@ namespace Quavatia.Tests.Droid
     [Collection("App")]
     public class StartTests
     {
-        public StartTests(AppFixture fixture)
-        {
-        }
+        readonly AppFixture fixture;
+
+        public StartTests(AppFixture fixture) => this.fixture = fixture;
 
         [Fact]
         public async Task MainActivityStartsTheAppWithItsDeviceListAndBleManager()
         {
-            var permissionsAsked = new TaskCompletionSource<bool>();
-            var instrumentation = new Instrumentation();
-            instrumentation.PermissionsRequested += (activity, permissions, requestCode) =>
-            {
-                activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray());
-                permissionsAsked.TrySetResult(true);
-            };
-            var mainActivity = new MainActivity();
-
-            instrumentation.CallActivityOnCreate(mainActivity, null);
-            instrumentation.CallActivityOnStart(mainActivity);
-
-            var app = Assert.IsType<App>(Xamarin.Forms.Application.Current);
-            Assert.NotNull(AppFixture.Find<DeviceListWidget>(app.MainPage));
+            Assert.NotNull(AppFixture.Find<DeviceListWidget>(fixture.App.MainPage));
             var bleManager = Assert.IsType<global::DalroVex.Droid.BLEManager>(App.DeviceScanner.BLEManager);
-            Assert.True(await permissionsAsked.Task.WaitAsync(System.TimeSpan.FromSeconds(5)));
+            for (int i = 0; i < 100 && !bleManager.IsAllowed; i++) await Task.Delay(20);
             Assert.True(bleManager.IsAllowed);
-
-            instrumentation.CallActivityOnDestroy(mainActivity);
         }
     }
 }

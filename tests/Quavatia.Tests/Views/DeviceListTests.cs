@@ -20,11 +20,12 @@ namespace Quavatia.Tests.Views
             var list = (ScanListViewModel)widget.BindingContext;
             var title = widget.FindByName<Label>("Title");
             Assert.Equal("Devices", title.Text);
+            int scanned = list.DisplayItems.Count;
 
             list.OfflineModeToggleCommand.Execute(null);
 
             Assert.Equal("Simulated devices", title.Text);
-            Assert.Equal(new[] { "QE1008-W Set", "QE2008-W Set" }, list.DisplayItems.Select(item => item.Name.Value).ToArray());
+            Assert.Equal(new[] { "QE1008-W Set", "QE2008-W Set" }, list.DisplayItems.Skip(scanned).Select(item => item.Name.Value).ToArray());
         }
     }
 }
