@@ -197,50 +197,22 @@ namespace Xamarin.Forms
                 File.Move(temp, path, true);
             }
 
+            // The app keeps strings, booleans and numbers: each is written with its type code.
             static bool TryWrite(object value, out string type, out string text)
             {
                 type = null;
                 text = null;
-                switch (value)
+                if (value == null)
                 {
-                    case null:
-                        type = "null";
-                        return true;
-                    case Enum e:
-                        type = "enum:" + e.GetType().AssemblyQualifiedName;
-                        text = Convert.ToInt64(e, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
-                        return true;
-                    case DateTime dateTime:
-                        type = "DateTime";
-                        text = dateTime.ToString("o", CultureInfo.InvariantCulture);
-                        return true;
-                    case DateTimeOffset dateTimeOffset:
-                        type = "DateTimeOffset";
-                        text = dateTimeOffset.ToString("o", CultureInfo.InvariantCulture);
-                        return true;
-                    case TimeSpan timeSpan:
-                        type = "TimeSpan";
-                        text = timeSpan.ToString("c", CultureInfo.InvariantCulture);
-                        return true;
-                    case Guid guid:
-                        type = "Guid";
-                        text = guid.ToString();
-                        return true;
-                    case double d:
-                        type = "Double";
-                        text = d.ToString("R", CultureInfo.InvariantCulture);
-                        return true;
-                    case float f:
-                        type = "Single";
-                        text = f.ToString("R", CultureInfo.InvariantCulture);
-                        return true;
-                    case IConvertible convertible when Type.GetTypeCode(value.GetType()) != TypeCode.Object:
-                        type = Type.GetTypeCode(value.GetType()).ToString();
-                        text = convertible.ToString(CultureInfo.InvariantCulture);
-                        return true;
-                    default:
-                        return false;
+                    type = "null";
+                    return true;
                 }
+                var code = Type.GetTypeCode(value.GetType());
+                if (!(value is IConvertible convertible) || code == TypeCode.Object)
+                    return false;
+                type = code.ToString();
+                text = convertible.ToString(CultureInfo.InvariantCulture);
+                return true;
             }
 
             static bool TryRead(string type, string text, out object value)
@@ -248,28 +220,6 @@ namespace Xamarin.Forms
                 value = null;
                 if (type == "null")
                     return true;
-                if (type.StartsWith("enum:", StringComparison.Ordinal))
-                {
-                    long number = long.Parse(text, CultureInfo.InvariantCulture);
-                    var enumType = Type.GetType(type.Substring(5), false);
-                    value = enumType != null && enumType.IsEnum ? Enum.ToObject(enumType, number) : number;
-                    return true;
-                }
-                switch (type)
-                {
-                    case "DateTime":
-                        value = DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-                        return true;
-                    case "DateTimeOffset":
-                        value = DateTimeOffset.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-                        return true;
-                    case "TimeSpan":
-                        value = TimeSpan.ParseExact(text, "c", CultureInfo.InvariantCulture);
-                        return true;
-                    case "Guid":
-                        value = Guid.Parse(text);
-                        return true;
-                }
                 if (!Enum.TryParse(type, out TypeCode code) || code == TypeCode.Object || code == TypeCode.Empty || code == TypeCode.DBNull)
                     return false;
                 value = Convert.ChangeType(text, code, CultureInfo.InvariantCulture);
