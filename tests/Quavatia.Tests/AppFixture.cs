@@ -2,6 +2,7 @@ using System.Linq;
 using Android.App;
 using Android.Content.PM;
 using Quavatia.Droid;
+using Quavatia.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -20,11 +21,15 @@ namespace Quavatia.Tests
             instrumentation.CallActivityOnCreate(MainActivity, null);
             instrumentation.CallActivityOnStart(MainActivity);
             App = (App)Xamarin.Forms.Application.Current;
+            DeviceList = Find<DeviceListWidget>(App.MainPage);
         }
 
         public MainActivity MainActivity { get; }
 
         public App App { get; }
+
+        /// <summary>The device list the app starts with (a device's screens take its place in the main page).</summary>
+        public DeviceListWidget DeviceList { get; }
 
         /// <summary>The first element of type T in the element tree under the root.</summary>
         public static T Find<T>(Element root) where T : Element

@@ -14,7 +14,7 @@ namespace Quavatia.Tests.Droid
         [Fact]
         public async Task MainActivityStartsTheAppWithItsDeviceListAndBleManager()
         {
-            Assert.NotNull(AppFixture.Find<DeviceListWidget>(fixture.App.MainPage));
+            Assert.NotNull(fixture.DeviceList);
             var bleManager = Assert.IsType<global::DalroVex.Droid.BLEManager>(App.DeviceScanner.BLEManager);
             for (int i = 0; i < 100 && !bleManager.IsAllowed; i++) await Task.Delay(20);
             Assert.True(bleManager.IsAllowed);

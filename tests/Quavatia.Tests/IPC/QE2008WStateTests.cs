@@ -16,7 +16,7 @@ namespace Quavatia.Tests.IPC
 
         public QE2008WStateTests(AppFixture fixture)
         {
-            list = (ScanListViewModel)AppFixture.Find<DeviceListWidget>(fixture.App.MainPage).BindingContext;
+            list = (ScanListViewModel)fixture.DeviceList.BindingContext;
         }
 
         static Task<IPCMessage> GetClampingMeasurements() =>

@@ -16,7 +16,7 @@ namespace Quavatia.Tests.Views
         public ChartWidgetTests(AppFixture fixture)
         {
             this.fixture = fixture;
-            list = (ScanListViewModel)AppFixture.Find<DeviceListWidget>(fixture.App.MainPage).BindingContext;
+            list = (ScanListViewModel)fixture.DeviceList.BindingContext;
         }
 
         [Fact]

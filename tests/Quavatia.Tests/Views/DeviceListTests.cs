@@ -16,7 +16,7 @@ namespace Quavatia.Tests.Views
         [Fact]
         public void OfflineModeListsTheFakeDevices()
         {
-            var widget = AppFixture.Find<DeviceListWidget>(fixture.App.MainPage);
+            var widget = fixture.DeviceList;
             var list = (ScanListViewModel)widget.BindingContext;
             var title = widget.FindByName<Label>("Title");
             Assert.Equal("Devices", title.Text);

@@ -13,7 +13,7 @@ namespace Quavatia.Tests.Views
 
         public FakeDeviceConnectionTests(AppFixture fixture)
         {
-            list = (ScanListViewModel)AppFixture.Find<DeviceListWidget>(fixture.App.MainPage).BindingContext;
+            list = (ScanListViewModel)fixture.DeviceList.BindingContext;
         }
 
         [Fact]

@@ -51,8 +51,8 @@ namespace Quavatia.Models.Devices.FakeDevice.QE2008_W
                             InitialAngles[2 * i] += pre_random;
                             InitialAngles[(2 * i) + 1] += pre_random;
                         }
-                        int random2 = (int)Math.Sign(random.Next(-1, 1)) * random.Next(5, 10);
-                        InitialAngles[random.Next(0, this.Sensors.Count() - 1)] += random2;
+                        int random2 = (random.Next(0, 2) * 2 - 1) * random.Next(5, 10);
+                        InitialAngles[random.Next(0, this.Sensors.Count())] += random2;
                     }
                     break;
                 case 4:
@@ -69,8 +69,8 @@ namespace Quavatia.Models.Devices.FakeDevice.QE2008_W
                             InitialAngles[(4 * i) + 2] += pre_random;
                             InitialAngles[(4 * i) + 3] += pre_random;
                         }
-                        int random2 = (int)Math.Sign(random.Next(-1, 1)) * random.Next(7, 15);
-                        InitialAngles[random.Next(0, this.Sensors.Count() - 1)] += random2;
+                        int random2 = (random.Next(0, 2) * 2 - 1) * random.Next(7, 15);
+                        InitialAngles[random.Next(0, this.Sensors.Count())] += random2;
                     }
                     break;
             }
@@ -97,7 +97,7 @@ namespace Quavatia.Models.Devices.FakeDevice.QE2008_W
             {
                 var sensor = GetSensors?.Invoke().ElementAt(i);
                 var initialAngle = InitialAngles[i];
-                var currentAngle = initialAngle + random.Next(-1, 1) * .1f;
+                var currentAngle = initialAngle + random.Next(-1, 2) * .1f;
                 (var x, var y, var z) = GetXYZ(currentAngle);
                 sensor.Measurements.FirstOrDefault(meas => meas.Type == MeasurementType.XAcceleration).Ticks = x;
                 sensor.Measurements.FirstOrDefault(meas => meas.Type == MeasurementType.YAcceleration).Ticks = y;

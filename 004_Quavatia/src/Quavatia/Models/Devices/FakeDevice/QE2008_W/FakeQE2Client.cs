@@ -141,7 +141,7 @@ namespace Quavatia.Models.Devices.FakeDevice.QE2008_W {
     private void OnBurstMeasurementsHandled(object sender, MeasurementArgs args) => MessagingCenter.Send<DeviceClientBase, MeasurementArgs>(this, "OnBurstMeasurementsUpdated", args);
       
     public int ConnectedSensors => 8;
-    public NetworkConnection NetworkConnection { get { return new NetworkConnection() { Status = NetworkConnectionStatus.Online }; } }
+    public NetworkConnection NetworkConnection { get; } = new NetworkConnection() { Status = NetworkConnectionStatus.Online };
       
     #endregion Device client interface
 

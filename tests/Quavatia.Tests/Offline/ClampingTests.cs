@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Quavatia.Models;
+using Quavatia.Resx;
+using Quavatia.ViewModels;
+using Quavatia.ViewModels.Sensor.Interfaces;
+using Quavatia.ViewModels.SystemSpecific.QE;
+using Xunit;
+using static Quavatia.Tests.Offline.FakeQE2008W;
+
+namespace Quavatia.Tests.Offline
+{
+    [Collection("App")]
+    public class ClampingTests
+    {
+        readonly AppFixture fixture;
+
+        public ClampingTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task LiveStrainGivesTieBarsTotalsAndTheWorstTieBarUntilReset()
+        {
+            await using var set = await OpenAsync(fixture, 0);
+            var measurement = set.Page<QEMeasurementViewModel>(0);
+            var clamping = measurement.ClampingModel;
+
+            await Until(() => clamping.WorstTieBar != null);   // the fake loads one tie bar ~15 % more than the others
+
+            clamping.UnsubscribeFromNotifications();   // as an export does: the values shown stay put
+            var tieBars = clamping.TieBars.Cast<ISensorListViewModel>().ToList();
+            foreach (var tieBar in tieBars)
+                Assert.Equal(tieBar.Children.Average(Value), Value(tieBar), tolerance: 0.5);
+            Assert.Equal(tieBars.Average(Value), Value(clamping.Average), tolerance: 0.5);
+            Assert.Equal(tieBars.Sum(Value), Value(clamping.Sum), tolerance: 2);
+            Assert.True(Value(clamping.Deviation) >= QEParametersModel.Tolerance.SettingValue);
+            Assert.Same(tieBars.OrderByDescending(tb => Math.Abs(Value(tb) - Value(clamping.Average))).First(), clamping.WorstTieBar);
+            clamping.SubscribeToNotifications();
+
+            measurement.ResetCommand.Execute(null);   // the replay starts again from the unloaded machine
+
+            await Until(() => Value(clamping.Average) == 0 && clamping.WorstTieBar == null);
+        }
+
+        [Fact]
+        public async Task TieBarContextMenuDisablesItAndTheTotalsLeaveItOut()
+        {
+            await using var set = await OpenAsync(fixture, 0);
+            var measurement = set.Page<QEMeasurementViewModel>(0);
+            var clamping = measurement.ClampingModel;
+            var tieBar = (ISensorListViewModel)clamping.TieBars[3];
+            var page = ((Quavatia.Views.ApplicationView)set.Application.View).Pages[0].View;
+            await Until(() => clamping.Average.GetMeasurement[MeasurementType.Strain].ValueString != null);
+
+            measurement.OnSensorTouchedCommand.Execute(Find(page, tieBar));
+            var options = measurement.SensorContextMenuVM.MenuOptions;
+            Assert.Equal(new[] { AppResources.Rename, AppResources.Move, AppResources.Disable, AppResources.MountingViewer }, options.Select(o => o.Text));
+            options[2].Command.Execute(null);
+
+            Assert.False(tieBar.IsEnabled);
+            Assert.All(tieBar.Children, sensor => Assert.False(sensor.IsEnabled));
+            await Until(() =>
+            {
+                var enabled = clamping.TieBars.Take(3).Select(Value).ToList();
+                return Math.Abs(enabled.Average() - Value(clamping.Average)) < 0.5 && Math.Abs(enabled.Sum() - Value(clamping.Sum)) < 2;
+            });
+        }
+
+        [Fact]
+        public async Task MountingCheckMeasuresEachTieBarsAngles()
+        {
+            await using var set = await OpenAsync(fixture, 0);
+            var measurement = set.Page<QEMeasurementViewModel>(0);
+            var tieBars = measurement.TieBars.Cast<IAlignableSensorList>().ToList();
+            await Until(() => measurement.Deviation.GetMeasurement[MeasurementType.Strain].ValueString != null);   // strain is shown first
+
+            measurement.FireMountingCheckCommand.Execute(null);
+
+            await Until(() => !measurement.FireMountingCheckCommand.CanExecute(null));   // the motion client runs
+            await Until(() => measurement.FireMountingCheckCommand.CanExecute(null), 10);   // and is stopped once every tie bar is checked
+            Assert.All(tieBars, tieBar =>
+            {
+                double deviation = tieBar.GetMeasurement[MeasurementType.Angle].Measurement.Ticks;
+                Assert.False(double.IsNaN(deviation));
+                Assert.Equal(deviation < tieBar.MinimumAlignmentAccuracy, tieBar.AreSensorsAligned);
+            });
+        }
+
+        static Xamarin.Forms.View Find(Xamarin.Forms.Element root, object bindingContext) =>
+            root is Xamarin.Forms.View view && view.BindingContext == bindingContext ? view
+                : root.LogicalChildren.Select(child => Find(child, bindingContext)).FirstOrDefault(found => found != null);
+    }
+}
