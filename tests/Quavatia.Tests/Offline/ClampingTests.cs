@@ -86,7 +86,7 @@ namespace Quavatia.Tests.Offline
             });
         }
 
-        static Xamarin.Forms.View Find(Xamarin.Forms.Element root, object bindingContext) =>
+        internal static Xamarin.Forms.View Find(Xamarin.Forms.Element root, object bindingContext) =>
             root is Xamarin.Forms.View view && view.BindingContext == bindingContext ? view
                 : root.LogicalChildren.Select(child => Find(child, bindingContext)).FirstOrDefault(found => found != null);
     }
