@@ -1,0 +1,34 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Quavatia.ViewModels;
+using Xunit;
+using static Quavatia.Tests.Offline.FakeQE2008W;
+
+namespace Quavatia.Tests.Offline
+{
+    [Collection("App")]
+    public class ChartTests
+    {
+        readonly AppFixture fixture;
+
+        public ChartTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task LiveChartPlotsWhileStartedAndClears()
+        {
+            await using var set = await OpenAsync(fixture, 0);
+            var chart = set.Page<ChartViewModel>(1);
+            Assert.False(chart.ClearCommand.CanExecute(null));
+
+            chart.StartStopCommand.Execute(null);
+            await Until(() => chart.Series.Count == 13 && chart.Series.All(series => series.History.Count > 3));   // 8 sensors, 4 tie bars, the average
+            chart.StartStopCommand.Execute(null);
+            var plotted = chart.Series.Select(series => series.History.Count).ToList();
+            await Task.Delay(300);
+            Assert.Equal(plotted, chart.Series.Select(series => series.History.Count));   // stopped: nothing more is plotted
+
+            chart.ClearCommand.Execute(null);
+            await Until(() => chart.Series.All(series => series.History.Count == 0));
+        }
+    }
+}
