@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Quavatia.CustomControls;
+using Quavatia.IPC;
+using Quavatia.Models;
+using Quavatia.Util.FileExporter;
+using Quavatia.ViewModels;
+using Quavatia.ViewModels.SystemSpecific.QE;
+using Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration;
+using Quavatia.Views;
+using Quavatia.Views.Components.Settings;
+using Quavatia.Views.SystemSpecific.QE.QE2008;
+using UglyToad.PdfPig;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Quavatia.Tests.Export
+{
+    [Collection("App")]
+    public class ExportTests
+    {
+        // Where the user finds a shared file: "shared/" in the app's data folder.
+        static readonly string SharedFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            Assembly.GetEntryAssembly().GetName().Name, "shared");
+
+        static readonly string Separator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+
+        readonly AppFixture fixture;
+        readonly ScanListViewModel list;
+
+        public ExportTests(AppFixture fixture)
+        {
+            this.fixture = fixture;
+            list = (ScanListViewModel)AppFixture.Find<DeviceListWidget>(fixture.App.MainPage).BindingContext;
+        }
+
+        // Connects the fake QE2008-W from the device list and opens its clamping analysis (measure and chart pages);
+        // then disconnects it and goes back to the device list.
+        async Task WithFakeQE2008W(Func<ApplicationView, Task> use)
+        {
+            var qe2 = list.OfflineQE2008W;
+            var deviceList = App.AppModel.SelectedMenuItem;
+            await qe2.ActivateAsync();
+            try
+            {
+                var clamping = qe2.DeviceModel.MenuView.First().Children.First();
+                clamping.OnClickCommand.Execute(null);
+                await use((ApplicationView)clamping.View);
+            }
+            finally
+            {
+                await qe2.DeactivateAsync();
+                Controller.Pop();
+                deviceList.OnClickCommand.Execute(null);
+            }
+        }
+
+        // In the export dialog: ticks one extension, writes the comment, names the file and saves; returns the file the
+        // user finds once the app has shared it, and what `seen` read on the screen as it was shared.
+        async Task<(string, T)> Save<T>(Command openDialog, string extension, Func<T> seen, string comment = null)
+        {
+            openDialog.Execute(null);
+            var popup = AppFixture.Find<ExportSettingPopup>(fixture.App.MainPage);
+            foreach (var box in All<CheckBox>(popup))
+                box.IsChecked = ((IFileExporter)box.BindingContext).ExtensionShortLabel == extension;
+            if (comment != null)
+                All<Editor>(popup).Single(editor => editor.BindingContext is PDFFileExporter).Text = comment;
+            ((TextEntrySetting)AppFixture.Find<TextEntrySettingView>(popup).BindingContext).SettingValue = $"export-{Guid.NewGuid():N}";
+
+            var shared = new TaskCompletionSource<(string, T)>();
+            var share = FileUtil.ShareFileAsync;
+            FileUtil.ShareFileAsync = async (path, bounds) =>
+            {
+                T onScreen = seen();
+                await share(path, bounds);
+                shared.SetResult((Path.Combine(SharedFolder, Path.GetFileName(path)), onScreen));
+            };
+            try
+            {
+                var save = AppFixture.Find<CircularButton>(popup);
+                save.Command.Execute(save.CommandParameter);
+                return await shared.Task.WaitAsync(TimeSpan.FromSeconds(60));
+            }
+            finally
+            {
+                FileUtil.ShareFileAsync = share;
+            }
+        }
+
+        static IEnumerable<T> All<T>(Element root) where T : Element
+            => (root is T found ? new[] { found } : Enumerable.Empty<T>()).Concat(root.LogicalChildren.SelectMany(All<T>));
+
+        // The text of a PDF the user found (which is then deleted).
+        static string PdfText(string path)
+        {
+            string text;
+            using (var pdf = PdfDocument.Open(path))
+            {
+                text = string.Join(" ", pdf.GetPages().Select(page => page.Text));
+            }
+            File.Delete(path);
+            return text;
+        }
+
+        static async Task Until(Func<bool> done)
+        {
+            for (int i = 0; i < 250 && !done(); i++) await Task.Delay(20);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public async Task ClampingCsvHoldsTheValuesOfTheFakeSensors()
+        {
+            await WithFakeQE2008W(async clamping =>
+            {
+                var measurement = (QEMeasurementViewModel)clamping.Pages[0].View.BindingContext;
+                await Task.Delay(500);   // the fake replays a value every 100 ms
+
+                var (path, shown) = await Save(measurement.OpenExportDialog, "csv", () => measurement.ClampingModel.Sensors
+                    .Select(sensor => (sensor.Label, float.Parse(sensor.GetMeasurement[MeasurementType.Strain].ValueString))).ToList());
+
+                var rows = File.ReadAllLines(path).Select(line => line.Split(Separator)).ToList();
+                File.Delete(path);
+                Assert.Equal(8, shown.Count);
+                Assert.All(shown, sensor => Assert.Contains(rows, cells => cells[0] == sensor.Label && float.Parse(cells[1]) == sensor.Item2));
+            });
+        }
+
+        [Fact]
+        public async Task ClampingPdfReportHoldsTheOperatorMachineAndCommentGiven()
+        {
+            string operatorName = QEParametersModel.OperatorName.SettingValue, machine = QEParametersModel.MachineName.SettingValue;
+            try
+            {
+                await WithFakeQE2008W(async clamping =>
+                {
+                    QEParametersModel.OperatorName.SettingValue = "Lovelace";
+                    QEParametersModel.MachineName.SettingValue = "Press-7";
+                    var measurement = (QEMeasurementViewModel)clamping.Pages[0].View.BindingContext;
+
+                    var (path, _) = await Save(measurement.OpenExportDialog, "pdf", () => 0, "Tie bars checked");
+
+                    string text = PdfText(path);
+                    Assert.Contains("Lovelace", text);
+                    Assert.Contains("Press-7", text);
+                    Assert.Contains("Tie bars checked", text);
+                });
+            }
+            finally
+            {
+                QEParametersModel.OperatorName.SettingValue = operatorName;
+                QEParametersModel.MachineName.SettingValue = machine;
+            }
+        }
+
+        // Each series' points by time (the last one plotted at a time), as the CSV keeps them: in single precision.
+        static List<string> Points(DataLoggerBase chart) => chart.Series
+            .Select(series => series.Label + ": " + string.Join(" ", series.History.GroupBy(p => (float)p.X).OrderBy(at => at.Key)
+                .Select(at => $"{at.Key}/{(float)at.Last().Y}")))
+            .ToList();
+
+        [Fact]
+        public async Task ChartCsvExportedAndImportedAgainGivesTheSameSeries()
+        {
+            await WithFakeQE2008W(async clamping =>
+            {
+                var chart = (QEChartViewModel)clamping.Pages[1].View.BindingContext;
+                await Task.Delay(500);
+                chart.StartStopCommand.Execute(null);
+                await Task.Delay(1000);
+                chart.StartStopCommand.Execute(null);
+                var plotted = Points(chart);
+
+                var (path, _) = await Save(chart.OpenExportDialog, "csv", () => 0);
+                FilePicker.NextPick = path;
+                var import = chart.ImportFileViewModel;
+                import.LoadFile.Execute(null);
+                await Until(() => import.ParseFileCommand.CanExecute(null));
+                import.ParseFileCommand.Execute(null);
+                await Until(() => import.LoadDataCommand.CanExecute(null));
+                import.LoadDataCommand.Execute(null);
+                File.Delete(path);
+
+                Assert.True(chart.HasOfflineData);
+                Assert.Equal(Path.GetFileName(path), chart.FileName);
+                Assert.Equal(13, plotted.Count);
+                Assert.Equal(plotted, Points(chart));
+                chart.ClearCommand.Execute(null);
+            });
+        }
+
+        [Fact]
+        public async Task FileThatCannotBeParsedLoadsNothingAndLeavesTheFileNameEmpty()
+        {
+            var path = Path.Combine(Path.GetTempPath(), $"quavatia-{Guid.NewGuid()}.csv");
+            File.WriteAllText(path, "no measurement here");
+            try
+            {
+                await WithFakeQE2008W(async clamping =>
+                {
+                    var chart = (QEChartViewModel)clamping.Pages[1].View.BindingContext;
+                    var series = chart.Series;
+                    var import = chart.ImportFileViewModel;
+
+                    FilePicker.NextPick = path;
+                    import.LoadFile.Execute(null);
+                    await Until(() => import.CSVInfo != null);
+
+                    Assert.Equal("", import.FileName.SettingValue);
+                    Assert.False(import.ParseFileCommand.CanExecute(null));
+                    Assert.False(import.LoadDataCommand.CanExecute(null));
+                    Assert.False(chart.HasOfflineData);
+                    Assert.Same(series, chart.Series);
+                });
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public async Task ServiceCertificateHoldsTheSubsidiarySerialNumberAndOperator()
+        {
+            var report = new ReportCreationViewModel("QE1008-W");
+            report.SubsidiaryPicker.SettingValue = "ALRANIA UK Ltd";
+            report.SerialNumber.SettingValue = $"SN{Guid.NewGuid():N}";
+            report.ServiceCheckOperatorName.SettingValue = "Hopper";
+
+            var launched = new TaskCompletionSource<string>();
+            var launch = FileUtil.LaunchFileAsync;
+            FileUtil.LaunchFileAsync = async path =>
+            {
+                await launch(path);
+                launched.SetResult(Path.Combine(SharedFolder, Path.GetFileName(path)));
+            };
+            string text;
+            try
+            {
+                report.CreateCertificateCommand.Execute(null);
+                text = PdfText(await launched.Task.WaitAsync(TimeSpan.FromSeconds(60)));
+            }
+            finally
+            {
+                FileUtil.LaunchFileAsync = launch;
+            }
+
+            Assert.Contains("ALRANIA UK Ltd", text);
+            Assert.Contains(report.SerialNumber.SettingValue, text);
+            Assert.Contains("Hopper", text);
+            Assert.Contains("QE1008-W", text);
+        }
+    }
+}
