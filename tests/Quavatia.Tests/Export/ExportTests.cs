@@ -37,7 +37,7 @@ namespace Quavatia.Tests.Export
         public ExportTests(AppFixture fixture)
         {
             this.fixture = fixture;
-            list = (ScanListViewModel)AppFixture.Find<DeviceListWidget>(fixture.App.MainPage).BindingContext;
+            list = (ScanListViewModel)fixture.DeviceList.BindingContext;
         }
 
         // Connects the fake QE2008-W from the device list and opens its clamping analysis (measure and chart pages);
