@@ -101,13 +101,17 @@ namespace Syncfusion.SfChart.XForms
                 seriesNotificationSuspensions--;
         }
 
-        /// <summary>A PNG snapshot of the chart at its laid-out size.</summary>
+        /// <summary>A PNG snapshot of the chart at its laid-out size; only pages are laid out here, so a chart that
+        /// has no size of its own is drawn at the size of the nearest laid-out element it stands in.</summary>
         public Task<Stream> GetStreamAsync()
         {
-            int width = (int)Math.Ceiling(Width);
-            int height = (int)Math.Ceiling(Height);
-            if (width <= 0 || height <= 0)
+            VisualElement sized = this;
+            while (sized != null && (sized.Width <= 0 || sized.Height <= 0))
+                sized = sized.Parent as VisualElement;
+            if (sized == null)
                 throw new InvalidOperationException("The chart has not been laid out yet, so it has no size to draw.");
+            int width = (int)Math.Ceiling(sized.Width);
+            int height = (int)Math.Ceiling(sized.Height);
 
             var stream = new MemoryStream();
             using (var surface = SKSurface.Create(new SKImageInfo(width, height, SKColorType.Rgba8888, SKAlphaType.Premul)))

@@ -13,6 +13,7 @@ using Quavatia.ViewModels;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration;
 using Quavatia.Views;
+using Quavatia.Views.Components;
 using Quavatia.Views.Components.Settings;
 using Quavatia.Views.SystemSpecific.QE.QE2008;
 using UglyToad.PdfPig;
@@ -191,6 +192,29 @@ namespace Quavatia.Tests.Export
                 Assert.Equal(Path.GetFileName(path), chart.FileName);
                 Assert.Equal(13, plotted.Count);
                 Assert.Equal(plotted, Points(chart));
+                chart.ClearCommand.Execute(null);
+            });
+        }
+
+        [Fact]
+        public async Task ChartPdfReportHoldsTheChartAndTheCommentGiven()
+        {
+            await WithFakeQE2008W(async clamping =>
+            {
+                var chart = (QEChartViewModel)clamping.Pages[1].View.BindingContext;
+                clamping.ChangePageCommand.Execute(new List<object> { clamping.Pages[1].View, All<ApplicationViewIcon>(clamping).ElementAt(1) });
+                chart.StartStopCommand.Execute(null);
+                await Task.Delay(500);
+                chart.StartStopCommand.Execute(null);
+
+                var (path, _) = await Save(chart.OpenExportDialog, "pdf", () => 0, "Chart checked");
+
+                using (var pdf = PdfDocument.Open(path))
+                {
+                    Assert.Contains("Chart checked", string.Join(" ", pdf.GetPages().Select(page => page.Text)));
+                    Assert.NotEmpty(pdf.GetPages().SelectMany(page => page.GetImages()));
+                }
+                File.Delete(path);
                 chart.ClearCommand.Execute(null);
             });
         }
