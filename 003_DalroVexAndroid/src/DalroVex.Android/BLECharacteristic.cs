@@ -43,7 +43,7 @@ namespace DalroVex.Droid
             {
                 var subBytes = new byte[Math.Min(DROID_MAX, bytes.Length - iterator * DROID_MAX)];
                 Buffer.BlockCopy(bytes, iterator * DROID_MAX, subBytes, 0, subBytes.Length);
-                await GattWrapper.WriteValueAsync(NativeCharacteristic, subBytes);
+                if (!await GattWrapper.WriteValueAsync(NativeCharacteristic, subBytes)) return false;
             }
             return true;
         }
@@ -56,7 +56,7 @@ namespace DalroVex.Droid
             {
                 var subBytes = new byte[Math.Min(DROID_MAX, bytes.Length - iterator * DROID_MAX)];
                 Buffer.BlockCopy(bytes, iterator * DROID_MAX, subBytes, 0, subBytes.Length);
-                await GattWrapper.WriteValueNoResponseAsync(NativeCharacteristic, subBytes);
+                if (!await GattWrapper.WriteValueNoResponseAsync(NativeCharacteristic, subBytes)) return false;
             }
             return true;
         }

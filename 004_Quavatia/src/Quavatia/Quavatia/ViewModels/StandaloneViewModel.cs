@@ -26,6 +26,11 @@ namespace Quavatia.ViewModels
                 View = new StandAloneConfigView { BindingContext = ConfigViewModel },
                 Label = AppResources.SettingsMenuItem,
             });
+            MenuView.AddItem(new MenuItemViewModel
+            {
+                View = new SensorCalibrationView { BindingContext = CalibrationViewModel },
+                Label = AppResources.SensorCalibration,
+            });
 		}
 
 		public CalibrationViewModel CalibrationViewModel { get; }

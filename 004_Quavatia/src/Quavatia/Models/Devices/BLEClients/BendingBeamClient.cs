@@ -34,7 +34,7 @@ namespace Quavatia.Models.Devices.BLEClients
                 GetSensors = () => this.GetSensorsModels?.Invoke()
             };
 
-            FirmwareClient = new BLEFirmwareClient();
+            FirmwareClient = new BLEFirmwareClient { Device = device };
         }
 
         private void OnSensorsMeasurements(object sender, MeasurementArgs args) =>

@@ -39,7 +39,7 @@ namespace Quavatia.Models.Devices.BLEClients
         public Guid PCBCharacteristicUuid { get; set; }
         public Guid PCArevCharacteristicUuid => GetGuidFromServiceByIndex(10);
         public Guid BootCountCharacteristicUuid { get; set; }
-        public Guid FactoryResetCharacteristicUuid { get; set; }
+        public Guid FactoryResetCharacteristicUuid => GetGuidFromServiceByIndex(12);
         public Guid CandyCharacteristicUuid => GetGuidFromServiceByIndex(13);
         public Guid RebootDeviceCharacteristicUuid => GetGuidFromServiceByIndex(14);
         public Guid ReadAllCharacteristicUuid => GetGuidFromServiceByIndex(15);

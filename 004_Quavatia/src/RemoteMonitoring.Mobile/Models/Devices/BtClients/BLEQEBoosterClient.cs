@@ -48,7 +48,7 @@ namespace Quavatia
             SensorsClient = new BLESensorsClient { Device = device, GetSensors = () => GetSensorsModels?.Invoke() };
         }
 
-        public override string FirmwareURL => "https://docs.example/download?type=product&id=17618&lang=en";
+        public override string FirmwareURL => System.Environment.GetEnvironmentVariable("QUAVATIA_BOOSTER_FIRMWARE_URL");
 
         public async Task FetchDeviceConfig()
         {

@@ -84,7 +84,7 @@ namespace Quavatia.Models.Devices.BLEClients
         public override async Task StopNotifications()
         {
             await base.StopNotifications();
-            await StatusCharacteristic.StopNotification();
+            if (StatusCharacteristic != null) await StatusCharacteristic.StopNotification();
         }
 
         public event EventHandler HandledStatus;

@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Android.Bluetooth;
+using Quavatia.Devices;
+
+namespace Quavatia.Tests.Radio
+{
+    /// <summary>Peripherals of the in-memory radio laid out as the app's clients read them: the profile in the
+    /// manufacturer data (the maker's company id, the 4-byte model id, then the advertised info) and the services and
+    /// characteristics the clients ask for, with values in the format their parsers read.</summary>
+    static class Sensors
+    {
+        public const int CompanyId = 0x0BE8;
+
+        public static readonly Guid Config = Guid.Parse("21041400-63f9-4bf6-afa9-95eb6f5210a1");
+        public static readonly Guid Battery = Guid.Parse("214d1400-5681-4d6e-8f0a-3cf936fa14de");
+        public static readonly Guid Strain = Guid.Parse("889d1400-1f62-49a9-8ea2-84906cb278d5");
+        public static readonly Guid Motion = Guid.Parse("a3ef1400-8744-11eb-8dcd-0242ac130003");
+        public static readonly Guid UI = Guid.Parse("de371400-498f-429d-aabe-49027b53ecdb");
+        public static readonly Guid Aggregator = Guid.Parse("58ba1400-3bb4-4755-9109-c972d4712624");
+
+        /// <summary>The characteristic of a service at an index (the service id with its 4th byte replaced).</summary>
+        public static Guid At(Guid service, int index) =>
+            Guid.Parse(service.ToString().Substring(0, 6) + index.ToString("X2") + service.ToString().Substring(8));
+
+        /// <summary>A peripheral advertising a model id and info under the maker's company id.</summary>
+        public static Peripheral Advertising(string name, string address, string model, byte[] info)
+        {
+            var peripheral = new Peripheral(name, address);
+            peripheral.SetManufacturerData(CompanyId, Encoding.ASCII.GetBytes(model).Concat(info).ToArray());
+            return peripheral;
+        }
+
+        /// <summary>A QE2008-W sensor: its network key, firmware 1.2.3 and battery 80 % advertised; configuration,
+        /// battery, strain, motion, LED and aggregator services.</summary>
+        public static Peripheral QE2008W(string name, string address, string model = "QE2W", string network = "NETWORK001")
+        {
+            var sensor = Advertising(name, address, model, Encoding.ASCII.GetBytes(network).Concat(new byte[] { 1, 2, 3, 80 }).ToArray());
+            for (int i = 1; i <= 15; i++)
+                sensor.AddCharacteristic(Config, At(Config, i), new byte[0], false);
+            sensor.AddCharacteristic(Config, At(Config, 2), Encoding.ASCII.GetBytes(name), false);
+            sensor.AddCharacteristic(Config, At(Config, 3), Encoding.ASCII.GetBytes(model), false);
+            sensor.AddCharacteristic(Config, At(Config, 4), Encoding.ASCII.GetBytes(network), false);
+            sensor.AddCharacteristic(Config, At(Config, 5), Encoding.ASCII.GetBytes("SN-0000000001"), false);
+            sensor.AddCharacteristic(Config, At(Config, 7), new byte[] { 1, 2, 3 }, false);
+            sensor.AddCharacteristic(Battery, At(Battery, 1), new byte[0], false);
+            sensor.AddCharacteristic(Battery, At(Battery, 2), new byte[] { 80 });
+            sensor.AddCharacteristic(Battery, At(Battery, 3), new byte[] { 0 });
+            for (int i = 1; i <= 7; i++)
+                sensor.AddCharacteristic(Strain, At(Strain, i), new byte[0], i == 2);
+            for (int i = 1; i <= 9; i++)
+                sensor.AddCharacteristic(Motion, At(Motion, i), new byte[0], i >= 2 && i <= 4);
+            sensor.AddCharacteristic(UI, At(UI, 2), new byte[0], false);
+            for (int i = 1; i <= 5; i++)
+                sensor.AddCharacteristic(Aggregator, At(Aggregator, i), new byte[0], i == 5);
+            return sensor;
+        }
+
+        /// <summary>Values as the measurement clients read them: little-endian floats.</summary>
+        public static byte[] Floats(params float[] values) => values.SelectMany(BitConverter.GetBytes).ToArray();
+
+        /// <summary>Waits until the condition holds, or fails after the timeout.</summary>
+        public static async Task Until(Func<bool> condition, int timeoutMs = 10000)
+        {
+            var start = DateTime.UtcNow;
+            while (!condition())
+            {
+                if ((DateTime.UtcNow - start).TotalMilliseconds > timeoutMs)
+                    throw new TimeoutException("The condition did not come true in time.");
+                await Task.Delay(50);
+            }
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Bluetooth;
+using Quavatia.Devices;
+using Quavatia.Models;
+using Quavatia.Models.Devices;
+using Quavatia.Models.Devices.BLEClients;
+using Quavatia.ViewModels;
+using Xamarin.Forms;
+using Xunit;
+using static Quavatia.Tests.Radio.Sensors;
+
+namespace Quavatia.Tests.Radio
+{
+    /// <summary>A stand-alone QE2008-W over the radio: found by its factory, connected from its list item as its
+    /// network's popup does.</summary>
+    [Collection("App")]
+    public class StandAloneTests : IDisposable
+    {
+        readonly Peripheral sensor = QE2008W("1.1", "C0:FF:EE:00:10:01");
+
+        public StandAloneTests(AppFixture fixture) => BluetoothRadio.Add(sensor);
+
+        public void Dispose() => BluetoothRadio.Remove(sensor.Address);
+
+        async Task<DeviceListItemViewModelBase> Connect()
+        {
+            var factory = QE2008WBuilder.Factory;
+            var found = new TaskCompletionSource<IDeviceViewModel>();
+            factory.DiscoveredDevice += (sender, device) => found.TrySetResult(device);
+            await App.DeviceScanner.BLEManager.ScanAsyncFor(factory.Filter, 5000);
+            var network = (MultiDeviceViewModelBase)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            var item = new DeviceListItemViewModelBase(network.StandaloneDevice);
+            await item.ActivateAsync();
+            return item;
+        }
+
+        [Fact]
+        public async Task ConnectedSensorReadsItsConfigurationAndSendsItsMeasurementsToTheViewModels()
+        {
+            var item = await Connect();
+            var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
+            Assert.Equal(ActivityState.Active, item.State);
+            Assert.Equal("1.2.3", client.ConfigViewModel.FirmwareVersion);
+            Assert.Equal("NETWORK001", client.ConfigViewModel.NetworkID);
+
+            var motion = new TaskCompletionSource<MeasurementType>();
+            var strain = new TaskCompletionSource<MeasurementType>();
+            MessagingCenter.Subscribe<DeviceClientBase, MeasurementArgs>(this, "OnMotionValuesUpdated", (s, args) => motion.TrySetResult(args.Type));
+            MessagingCenter.Subscribe<DeviceClientBase, MeasurementArgs>(this, "OnStrainValuesUpdated", (s, args) => strain.TrySetResult(args.Type));
+            try
+            {
+                sensor.SetValue(Motion, At(Motion, 4), Floats(0.5f));
+                sensor.SetValue(Strain, At(Strain, 2), Floats(123.4f));
+
+                Assert.Equal(MeasurementType.ZAcceleration, await motion.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+                Assert.Equal(MeasurementType.Strain, await strain.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+                Assert.Equal(0.5, client.Sensor.Measurements.First(m => m.Type == MeasurementType.ZAcceleration).Ticks, 3);
+                Assert.Equal(123.4, client.Sensor.Measurements.First(m => m.Type == MeasurementType.Strain).Ticks, 3);
+            }
+            finally
+            {
+                MessagingCenter.Unsubscribe<DeviceClientBase, MeasurementArgs>(this, "OnMotionValuesUpdated");
+                MessagingCenter.Unsubscribe<DeviceClientBase, MeasurementArgs>(this, "OnStrainValuesUpdated");
+                await item.DeactivateAsync();
+            }
+        }
+
+        [Fact]
+        public async Task CalibrationScreenSendsTheChosenPointToTheSensor()
+        {
+            var item = await Connect();
+            var calibration = (CalibrationViewModel)item.DeviceModel.MenuView.Single(menu => menu.Label == Resx.AppResources.SensorCalibration).View.BindingContext;
+
+            calibration.Measurement.SettingValue = calibration.Measurement.Options.First(m => m.Type == MeasurementType.Strain);
+            calibration.CalibrationIndex.SettingValue = 2;
+            calibration.CalibrationValue.SettingValue = 150.5f;
+            calibration.SendCalibrationRequest.Execute(null);
+
+            await Until(() => sensor.GetValue(Strain, At(Strain, 5)).Length > 0);
+            Assert.Equal(new byte[] { 0, 2 }.Concat(BitConverter.GetBytes(150.5f)), sensor.GetValue(Strain, At(Strain, 5)));
+            await item.DeactivateAsync();
+        }
+
+        [Fact]
+        public async Task FactoryResetFromTheSettingsWritesTheResetCommand()
+        {
+            var item = await Connect();
+            var settings = ((QEStandAloneClient)item.DeviceModel.DeviceClient).ConfigViewModel;
+
+            settings.FactoryResetDialogPopup.YesCommand.Execute(null);
+
+            await Until(() => sensor.GetValue(Config, At(Config, 12)).Length > 0);
+            Assert.Equal(new byte[] { 1 }, sensor.GetValue(Config, At(Config, 12)));
+            await item.DeactivateAsync();
+        }
+    
+        [Fact]
+        public async Task LeavingTheNetworkFailsOnceTheSensorIsOutOfRange()
+        {
+            var item = await Connect();
+            var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
+
+            BluetoothRadio.Remove(sensor.Address);
+            await Until(() => client.Connection.Status == global::DalroVex.ConnectionStatus.Offline);
+
+            Assert.False(await client.ExitNetwork());
+            await item.DeactivateAsync();
+        }
+    }
+}
