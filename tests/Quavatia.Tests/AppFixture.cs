@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Android.App;
 using Android.Content.PM;
@@ -14,6 +15,9 @@ namespace Quavatia.Tests
     {
         public AppFixture()
         {
+            // No test downloads firmware from the vendor: the firmware addresses point at this machine.
+            Environment.SetEnvironmentVariable("QUAVATIA_FIRMWARE_URL", "http://localhost:9/");
+            Environment.SetEnvironmentVariable("QUAVATIA_BOOSTER_FIRMWARE_URL", "http://localhost:9/");
             var instrumentation = new Instrumentation();
             instrumentation.PermissionsRequested += (activity, permissions, requestCode) =>
                 activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray());

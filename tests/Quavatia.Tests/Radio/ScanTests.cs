@@ -17,7 +17,7 @@ namespace Quavatia.Tests.Radio
 
         public ScanTests(AppFixture fixture)
         {
-            list = (ScanListViewModel)AppFixture.Find<DeviceListWidget>(fixture.App.MainPage).BindingContext;
+            list = (ScanListViewModel)fixture.DeviceList.BindingContext;
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace Quavatia.Devices
             { VirginDeviceIdentifier, 255 }
         };
 
-        public static string FirmwareURL = System.Environment.GetEnvironmentVariable("QUAVATIA_FIRMWARE_URL");
+        public static string FirmwareURL = System.Environment.GetEnvironmentVariable("QUAVATIA_FIRMWARE_URL") ?? "https://docs.vendor.example/download?type=product&id=20666&lang=en";
 
         #region NETWORK
         public static DeviceFactory Factory => new MultiDeviceFactory

@@ -48,7 +48,7 @@ namespace Quavatia
             SensorsClient = new BLESensorsClient { Device = device, GetSensors = () => GetSensorsModels?.Invoke() };
         }
 
-        public override string FirmwareURL => System.Environment.GetEnvironmentVariable("QUAVATIA_BOOSTER_FIRMWARE_URL");
+        public override string FirmwareURL => System.Environment.GetEnvironmentVariable("QUAVATIA_BOOSTER_FIRMWARE_URL") ?? "https://docs.example/download?type=product&id=17618&lang=en";
 
         public async Task FetchDeviceConfig()
         {
