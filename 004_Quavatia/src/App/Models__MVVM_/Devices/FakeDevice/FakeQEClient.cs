@@ -105,6 +105,7 @@ namespace Quavatia.Models.Devices.FakeDevice
             BatteryClient.StopClient();
             SensorsClient.Stop();
             SensorsClient.HandledMeasurements -= OnMeasurementsHandled;
+            ConfigViewModel.IsConnected = false;
             await base.StopAsync();
             UpdateFirmwareNotification();
         }
@@ -114,6 +115,7 @@ namespace Quavatia.Models.Devices.FakeDevice
             ConfigViewModel.IsCheckingFirmwareVersion = true;
             string versionName = await base.CheckFirmwareUpdate();
             ConfigViewModel.IsFirmwareUptoDate = versionName == null || versionName.Contains(ConfigViewModel.FirmwareVersion);
+            await ((FakeFirmwareClient)FirmwareClient).FetchFirmwareAndCheckVersionAsync(FirmwareURL);
             ConfigViewModel.IsCheckingFirmwareVersion = false;
             ConfigViewModel.IsConnectedToInternet = Connectivity.NetworkAccess == NetworkAccess.Internet;
             UpdateFirmwareNotification();

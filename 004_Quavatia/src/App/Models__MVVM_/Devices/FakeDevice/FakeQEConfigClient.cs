@@ -19,6 +19,7 @@ namespace Quavatia.Models.Devices.FakeDevice
             ConfigViewModel.SerialNumber = "TEST";
             ConfigViewModel.HardwareVersion = "1.0.1";
             ConfigViewModel.FirmwareVersion = ConfigViewModel.IsFirmwareUptoDate ? "2.2.0" : "2.1.0";
+            ConfigViewModel.IsConnected = true;
             return Task.CompletedTask;
         }
 

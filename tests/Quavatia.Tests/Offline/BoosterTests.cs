@@ -1,0 +1,46 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Quavatia.Models.Devices;
+using Quavatia.ViewModels;
+using Xunit;
+using static Quavatia.Tests.Offline.FakeQE2008W;
+
+namespace Quavatia.Tests.Offline
+{
+    [Collection("App")]
+    public class BoosterTests
+    {
+        readonly AppFixture fixture;
+
+        public BoosterTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task BoosterIsRenamedShowsItsBatteryAndUpdatesItsFirmware()
+        {
+            var booster = ((ScanListViewModel)fixture.DeviceList.BindingContext).OfflineQEBooster;
+            booster.ConnectionToggleCommand.Execute(null);
+            await Until(() => booster.State == ActivityState.Active);
+            var about = booster.DeviceModel.MenuView.Last();
+            about.OnClickCommand.Execute(null);
+            var config = (QEBoosterConfigViewModel)about.View.BindingContext;
+
+            Assert.Equal(100, ((DeviceClientBase)((DeviceViewModel)booster.DeviceModel).DeviceClient).BatteryViewModel.BatteryLevel);
+            config.ChangeNameCommand.Execute("Press 7");
+            config.ChangeNamePopup.YesCommand.Execute(null);
+            await Until(() => booster.Name.Value == "Press 7");
+
+            Assert.Equal("2.1.0", config.FirmwareVersion);   // the fake firmware client offers 2.2.0
+            Assert.True(about.Notification);
+            Assert.True(config.FlashFirmwareCommand.CanExecute(null));
+            config.FlashFirmwareCommand.Execute(null);
+            await Until(() => booster.State == ActivityState.Inactive, 20);   // the booster restarts after its update
+            Assert.Equal("2.2.0", config.FirmwareVersion);
+
+            booster.ConnectionToggleCommand.Execute(null);
+            await Until(() => booster.State == ActivityState.Active);
+            Assert.True(config.IsFirmwareUptoDate);
+            Assert.False(config.FlashFirmwareCommand.CanExecute(null));
+            await booster.DeactivateAsync();
+        }
+    }
+}
