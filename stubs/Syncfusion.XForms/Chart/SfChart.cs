@@ -101,17 +101,12 @@ namespace Syncfusion.SfChart.XForms
                 seriesNotificationSuspensions--;
         }
 
-        /// <summary>A PNG snapshot of the chart at its laid-out size; only pages are laid out here, so a chart that
-        /// has no size of its own is drawn at the size of the nearest laid-out element it stands in.</summary>
+        /// <summary>A PNG snapshot of the chart at its laid-out size; nothing lays pages out here, so a chart without
+        /// a size is drawn at the size a phone's chart page gives it.</summary>
         public Task<Stream> GetStreamAsync()
         {
-            VisualElement sized = this;
-            while (sized != null && (sized.Width <= 0 || sized.Height <= 0))
-                sized = sized.Parent as VisualElement;
-            if (sized == null)
-                throw new InvalidOperationException("The chart has not been laid out yet, so it has no size to draw.");
-            int width = (int)Math.Ceiling(sized.Width);
-            int height = (int)Math.Ceiling(sized.Height);
+            int width = Width > 0 ? (int)Math.Ceiling(Width) : 800;
+            int height = Height > 0 ? (int)Math.Ceiling(Height) : 480;
 
             var stream = new MemoryStream();
             using (var surface = SKSurface.Create(new SKImageInfo(width, height, SKColorType.Rgba8888, SKAlphaType.Premul)))

@@ -43,7 +43,7 @@ namespace Quavatia.Tests.Offline
         }
 
         [Fact]
-        public async Task TieBarContextMenuDisablesItAndTheTotalsLeaveItOut()
+        public async Task SensorContextMenusRenameDisableAndLocate()
         {
             await using var set = await OpenAsync(fixture, 0);
             var measurement = set.Page<QEMeasurementViewModel>(0);
@@ -55,10 +55,23 @@ namespace Quavatia.Tests.Offline
             measurement.OnSensorTouchedCommand.Execute(Find(page, tieBar));
             var options = measurement.SensorContextMenuVM.MenuOptions;
             Assert.Equal(new[] { AppResources.Rename, AppResources.Move, AppResources.Disable, AppResources.MountingViewer }, options.Select(o => o.Text));
+            options[0].Command.Execute(null);
+            var name = (TextEntrySetting)AppFixture.Find<Quavatia.Views.Components.Settings.TextEntrySettingView>(fixture.App.MainPage).BindingContext;
+            name.SettingValue = "Operator side";
+            Assert.Equal("Operator side", tieBar.Label);
+            Assert.Equal("Operator side", Xamarin.Forms.Application.Current.Properties["TieBar4Label"]);   // kept for the next start, under the tie bar's own key
+            name.SettingValue = $"{AppResources.TieBar} 4";
+
+            measurement.OnSensorTouchedCommand.Execute(Find(page, tieBar));
             options[2].Command.Execute(null);
 
             Assert.False(tieBar.IsEnabled);
             Assert.All(tieBar.Children, sensor => Assert.False(sensor.IsEnabled));
+            var located = (ILocatableSensor)((ISensorListViewModel)clamping.TieBars[0]).Children[0];
+            measurement.OnSensorTouchedCommand.Execute(Find(page, located));
+            Assert.Equal(AppResources.Locate, measurement.SensorContextMenuVM.MenuOptions.Single().Text);
+            measurement.SensorContextMenuVM.MenuOptions.Single().Command.Execute(null);
+            Assert.True(located.IsLocating);   // its LED blinks
             await Until(() =>
             {
                 var enabled = clamping.TieBars.Take(3).Select(Value).ToList();

@@ -34,5 +34,31 @@ namespace Quavatia.Tests.Views
             Assert.Equal(ActivityState.Inactive, booster.State);
             Assert.Null(App.AppModel.LastActiveDevice);
         }
+
+        [Fact]
+        public async Task ConnectingTheFakeQE2008WSetShowsItsApplicationsAndItsSensorsInAbout()
+        {
+            var set = list.OfflineQE2008W;
+            set.ConnectionToggleCommand.Execute(null);
+            for (int i = 0; i < 100 && set.State != ActivityState.Active; i++) await Task.Delay(20);
+            try
+            {
+                var menu = set.DeviceModel.MenuView.ToList();
+                Assert.Equal(new[] { Resx.AppResources.ClampingAnalysis, Resx.AppResources.Bending, Resx.AppResources.CPP },
+                    menu[0].Children.Select(item => item.Label).ToArray());
+                var about = (Quavatia.ViewModels.SystemSpecific.QE.QE2008.SystemInfoViewModel)menu[1].View.BindingContext;
+                Assert.Equal("FakeQE2Net", about.NetworkID);
+                Assert.Equal(8, about.DevicesInfo.Count);
+                Assert.All(about.DevicesInfo, sensor => Assert.True(sensor.IsConnected));
+                Assert.Equal(8, about.DevicesInfo.Select(sensor => sensor.SerialNumber).Distinct().Count());
+            }
+            finally
+            {
+                set.ConnectionToggleCommand.Execute(null);
+                for (int i = 0; i < 100 && set.State != ActivityState.Inactive; i++) await Task.Delay(20);
+                Quavatia.IPC.Controller.Pop();
+            }
+            Assert.Null(App.AppModel.LastActiveDevice);
+        }
     }
 }
