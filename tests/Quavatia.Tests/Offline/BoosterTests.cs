@@ -42,5 +42,35 @@ namespace Quavatia.Tests.Offline
             Assert.False(config.FlashFirmwareCommand.CanExecute(null));
             await booster.DeactivateAsync();
         }
+
+        [Fact]
+        public async Task BoosterSensorIsMappedFromItsContextMenu()
+        {
+            var booster = ((ScanListViewModel)fixture.DeviceList.BindingContext).OfflineQEBooster;
+            booster.ConnectionToggleCommand.Execute(null);
+            await Until(() => booster.State == ActivityState.Active);
+            try
+            {
+                var clamping = booster.DeviceModel.MenuView.First().Children[0];
+                clamping.OnClickCommand.Execute(null);
+                var page = ((Quavatia.Views.ApplicationView)clamping.View).Pages[0].View;
+                var measurement = (Quavatia.ViewModels.SystemSpecific.QE.QEMeasurementViewModel)page.BindingContext;
+                var sensor = measurement.ClampingModel.Sensors[2];
+
+                measurement.OnSensorTouchedCommand.Execute(ClampingTests.Find(page, sensor));
+                var map = measurement.SensorContextMenuVM.MenuOptions.Single(option => option.Text == Resx.AppResources.MapSensor);
+                map.Command.Execute(null);
+                var mapping = (SensorMappingViewModel)AppFixture.Find<Quavatia.Views.DialogPopupContent>(fixture.App.MainPage).BindingContext;
+                Assert.Same(sensor, mapping.SelectedModel);
+                Assert.True(mapping.YesCommand.CanExecute(null));
+                mapping.YesCommand.Execute(null);
+                await Until(() => !mapping.IsVisible);
+                Assert.False(mapping.Error);
+            }
+            finally
+            {
+                await booster.DeactivateAsync();
+            }
+        }
     }
 }

@@ -36,6 +36,7 @@ namespace Quavatia.ViewModels
             CancelText = AppResources.Cancel;
             MessageTextAlignment = TextAlignment.Start;
             IsBusy = false;
+            IsMessageVisible = false;
         }
         public Func<SensorModelBase, Task<bool>> MapSensor { get; set; }
         public Action CancelMapping { get; set; }
