@@ -35,6 +35,15 @@ namespace Quavatia.Tests
         /// <summary>The device list the app starts with (a device's screens take its place in the main page).</summary>
         public DeviceListWidget DeviceList { get; }
 
+        /// <summary>The last element of type T in the element tree under the root: of the popups shown, the newest.</summary>
+        public static T Newest<T>(Element root) where T : Element
+        {
+            T newest = root as T;
+            foreach (var child in root.LogicalChildren)
+                newest = Newest<T>(child) ?? newest;
+            return newest;
+        }
+
         /// <summary>The first element of type T in the element tree under the root.</summary>
         public static T Find<T>(Element root) where T : Element
         {

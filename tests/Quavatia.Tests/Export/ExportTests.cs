@@ -67,7 +67,7 @@ namespace Quavatia.Tests.Export
         async Task<(string, T)> Save<T>(Command openDialog, string extension, Func<T> seen, string comment = null)
         {
             openDialog.Execute(null);
-            var popup = AppFixture.Find<ExportSettingPopup>(fixture.App.MainPage);
+            var popup = AppFixture.Newest<ExportSettingPopup>(fixture.App.MainPage);
             foreach (var box in All<CheckBox>(popup))
                 box.IsChecked = ((IFileExporter)box.BindingContext).ExtensionShortLabel == extension;
             if (comment != null)

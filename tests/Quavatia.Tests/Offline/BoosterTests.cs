@@ -60,7 +60,7 @@ namespace Quavatia.Tests.Offline
                 measurement.OnSensorTouchedCommand.Execute(ClampingTests.Find(page, sensor));
                 var map = measurement.SensorContextMenuVM.MenuOptions.Single(option => option.Text == Resx.AppResources.MapSensor);
                 map.Command.Execute(null);
-                var mapping = (SensorMappingViewModel)AppFixture.Find<Quavatia.Views.DialogPopupContent>(fixture.App.MainPage).BindingContext;
+                var mapping = (SensorMappingViewModel)AppFixture.Newest<Quavatia.Views.DialogPopupContent>(fixture.App.MainPage).BindingContext;
                 Assert.Same(sensor, mapping.SelectedModel);
                 Assert.True(mapping.YesCommand.CanExecute(null));
                 mapping.YesCommand.Execute(null);

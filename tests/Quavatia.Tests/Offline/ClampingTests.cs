@@ -56,7 +56,7 @@ namespace Quavatia.Tests.Offline
             var options = measurement.SensorContextMenuVM.MenuOptions;
             Assert.Equal(new[] { AppResources.Rename, AppResources.Move, AppResources.Disable, AppResources.MountingViewer }, options.Select(o => o.Text));
             options[0].Command.Execute(null);
-            var name = (TextEntrySetting)AppFixture.Find<Quavatia.Views.Components.Settings.TextEntrySettingView>(fixture.App.MainPage).BindingContext;
+            var name = (TextEntrySetting)AppFixture.Newest<Quavatia.Views.Components.Settings.TextEntrySettingView>(fixture.App.MainPage).BindingContext;
             name.SettingValue = "Operator side";
             Assert.Equal("Operator side", tieBar.Label);
             Assert.Equal("Operator side", Xamarin.Forms.Application.Current.Properties["TieBar4Label"]);   // kept for the next start, under the tie bar's own key

@@ -29,7 +29,7 @@ namespace Quavatia.Tests.Offline
                 Assert.Equal(QEParametersModel.BarDiameter.Value / 25.4, QEParametersModel.BarDiameter.SettingValue, 6);   // kept in mm
 
                 measurement.OpenUnitPickerCommand.Execute(null);
-                var unitPicker = (UnitPickerViewModel)AppFixture.Find<Quavatia.Views.SystemSpecific.QE.UnitPickerPopup>(fixture.App.MainPage).BindingContext;
+                var unitPicker = (UnitPickerViewModel)AppFixture.Newest<Quavatia.Views.SystemSpecific.QE.UnitPickerPopup>(fixture.App.MainPage).BindingContext;
                 unitPicker.UnitPicker.SettingValue = measurement.UnitsModel.Units.Kilonewtons;
                 Assert.True(measurement.UnitsModel.ForceIsVisible);
                 await Until(() => tieBar.GetMeasurement[MeasurementType.Strain].ValueString != null && Value(tieBar) > 0);

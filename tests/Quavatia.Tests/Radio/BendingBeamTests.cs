@@ -56,7 +56,7 @@ namespace Quavatia.Tests.Radio
         }
 
         CalibrationProcedureConfigViewModel SensorSelection() =>
-            (CalibrationProcedureConfigViewModel)AppFixture.Find<CalibrationProcedureConfigurationPopupContent>(fixture.App.MainPage).BindingContext;
+            (CalibrationProcedureConfigViewModel)AppFixture.Newest<CalibrationProcedureConfigurationPopupContent>(fixture.App.MainPage).BindingContext;
 
         [Theory]
         [InlineData(202, "Service check succeeded")]

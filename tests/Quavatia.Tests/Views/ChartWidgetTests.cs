@@ -36,7 +36,7 @@ namespace Quavatia.Tests.Views
 
                 chartModel.ShowLoadFilePopupCommand.Execute(null);
 
-                var popup = AppFixture.Find<LoadFilePopupContent>(fixture.App.MainPage);
+                var popup = AppFixture.Newest<LoadFilePopupContent>(fixture.App.MainPage);
                 Assert.Same(chartModel.ImportFileViewModel, popup.BindingContext);
             }
             finally
