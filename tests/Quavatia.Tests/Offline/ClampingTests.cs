@@ -43,7 +43,7 @@ namespace Quavatia.Tests.Offline
         }
 
         [Fact]
-        public async Task SensorContextMenusRenameDisableAndLocate()
+        public async Task SensorContextMenusRenameMoveDisableAndLocate()
         {
             await using var set = await OpenAsync(fixture, 0);
             var measurement = set.Page<QEMeasurementViewModel>(0);
@@ -61,6 +61,14 @@ namespace Quavatia.Tests.Offline
             Assert.Equal("Operator side", tieBar.Label);
             Assert.Equal("Operator side", Xamarin.Forms.Application.Current.Properties["TieBar4Label"]);   // kept for the next start, under the tie bar's own key
             name.SettingValue = $"{AppResources.TieBar} 4";
+
+            var container = (Quavatia.CustomControls.DragAndSwapContainer)Find(page, tieBar);
+            measurement.OnSensorTouchedCommand.Execute(Find(page, tieBar));
+            options[1].Command.Execute(null);
+            Assert.Same(tieBar, measurement.DraggableSensor);
+            Assert.True(container.IsDragEnabled);   // the tie bar can be dragged onto another's place
+            ((Quavatia.ViewModels.Sensor.SensorViewModelBase)tieBar).IsSelected = false;
+            Assert.Null(measurement.DraggableSensor);
 
             measurement.OnSensorTouchedCommand.Execute(Find(page, tieBar));
             options[2].Command.Execute(null);
