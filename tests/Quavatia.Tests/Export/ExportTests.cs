@@ -43,14 +43,14 @@ namespace Quavatia.Tests.Export
 
         // Connects the fake QE2008-W from the device list and opens its clamping analysis (measure and chart pages);
         // then disconnects it and goes back to the device list.
-        async Task WithFakeQE2008W(Func<ApplicationView, Task> use)
+        async Task WithFakeQE2008W(Func<ApplicationView, Task> use, int application = 0)
         {
             var qe2 = list.OfflineQE2008W;
             var deviceList = App.AppModel.SelectedMenuItem;
             await qe2.ActivateAsync();
             try
             {
-                var clamping = qe2.DeviceModel.MenuView.First().Children.First();
+                var clamping = qe2.DeviceModel.MenuView.First().Children[application];
                 clamping.OnClickCommand.Execute(null);
                 await use((ApplicationView)clamping.View);
             }
@@ -156,6 +156,31 @@ namespace Quavatia.Tests.Export
             finally
             {
                 QEParametersModel.OperatorName.SettingValue = operatorName;
+                QEParametersModel.MachineName.SettingValue = machine;
+            }
+        }
+
+        [Fact]
+        public async Task BendingPdfReportHoldsTheMachineAndCommentGiven()
+        {
+            string machine = QEParametersModel.MachineName.SettingValue;
+            try
+            {
+                await WithFakeQE2008W(async bendingView =>
+                {
+                    QEParametersModel.MachineName.SettingValue = "Press-9";
+                    var bending = (Quavatia.ViewModels.SystemSpecific.QE.QE2008.BendingViewModel)bendingView.Pages[0].View.BindingContext;
+                    await Task.Delay(500);
+
+                    var (path, _) = await Save(bending.OpenExportDialog, "pdf", () => 0, "Bars bent");
+
+                    string text = PdfText(path);
+                    Assert.Contains("Press-9", text);
+                    Assert.Contains("Bars bent", text);
+                }, application: 1);
+            }
+            finally
+            {
                 QEParametersModel.MachineName.SettingValue = machine;
             }
         }
