@@ -18,17 +18,22 @@ namespace Quavatia.Tests.Offline
         {
             await using var set = await OpenAsync(fixture, 0);
             var chart = set.Page<ChartViewModel>(1);
-            Assert.False(chart.ClearCommand.CanExecute(null));
+            var controls = AppFixture.Find<Quavatia.Views.ChartControls>(((Quavatia.Views.ApplicationView)set.Application.View).Pages[1].View);
+            var (startStop, clear) = (Button(controls, 1), Button(controls, 2));   // the chart's own controls, as tapped
+            Assert.False(clear.Command.CanExecute(null));
 
-            chart.StartStopCommand.Execute(null);
+            startStop.Command.Execute(null);
             await Until(() => chart.Series.Count == 13 && chart.Series.All(series => series.History.Count > 3));   // 8 sensors, 4 tie bars, the average
-            chart.StartStopCommand.Execute(null);
+            startStop.Command.Execute(null);
             var plotted = chart.Series.Select(series => series.History.Count).ToList();
             await Task.Delay(300);
             Assert.Equal(plotted, chart.Series.Select(series => series.History.Count));   // stopped: nothing more is plotted
 
-            chart.ClearCommand.Execute(null);
+            clear.Command.Execute(null);
             await Until(() => chart.Series.All(series => series.History.Count == 0));
         }
+
+        static Quavatia.CustomControls.CircularButton Button(Quavatia.Views.ChartControls controls, int index) =>
+            controls.Children.OfType<Quavatia.CustomControls.CircularButton>().ElementAt(index);
     }
 }
