@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Android.Bluetooth;
+using Force.Crc32;
 using Quavatia.Devices;
 using Quavatia.Models.Devices;
 using Quavatia.Util;
@@ -16,7 +18,8 @@ using static Quavatia.Tests.Radio.Sensors;
 
 namespace Quavatia.Tests.Radio
 {
-    /// <summary>The QE2008-W firmware, downloaded from a server on this machine when a sensor connects.</summary>
+    /// <summary>The QE2008-W firmware, downloaded from a server on this machine when a sensor connects, and flashed to
+    /// the sensor's bootloader over Secure DFU (the test answers for the sensor and its bootloader).</summary>
     [Collection("App")]
     public class FirmwareTests : IDisposable
     {
@@ -24,6 +27,10 @@ namespace Quavatia.Tests.Radio
         static readonly byte[] InitPacket = Encoding.ASCII.GetBytes("init packet");
 
         readonly Peripheral sensor = QE2008W("1.1", "C0:FF:EE:00:50:01");
+        readonly Peripheral bootloader = Bootloader("C0:FF:EE:00:50:02");
+        /// <summary>What the bootloader's packet characteristic received, by object type (1 init packet, 2 image).</summary>
+        readonly Dictionary<byte, List<byte>> received = new Dictionary<byte, List<byte>> { [1] = new List<byte>(), [2] = new List<byte>() };
+        byte objectType;
         readonly HttpListener server = new HttpListener();
         readonly string setting = QE2008WBuilder.FirmwareURL;
 
@@ -38,11 +45,14 @@ namespace Quavatia.Tests.Radio
             _ = Serve();
             QE2008WBuilder.FirmwareURL = address + "download?product=QE2008W";
             BluetoothRadio.Add(sensor);
+            sensor.CharacteristicWritten += EnterBootloader;
+            bootloader.CharacteristicWritten += AnswerControlPoint;
         }
 
         public void Dispose()
         {
             BluetoothRadio.Remove(sensor.Address);
+            BluetoothRadio.Remove(bootloader.Address);
             QE2008WBuilder.FirmwareURL = setting;
             server.Stop();
         }
@@ -74,8 +84,42 @@ namespace Quavatia.Tests.Radio
             }
         }
 
-        [Fact]
-        public async Task ConnectingFetchesTheNewerFirmwareAndItsManifestNamesTheFilesToFlash()
+        /// <summary>The buttonless DFU command: the sensor acknowledges it and restarts as its bootloader.</summary>
+        void EnterBootloader(Guid service, Guid characteristic, byte[] value)
+        {
+            if (characteristic != DfuButtonless || value[0] != 0x01)
+                return;
+            sensor.SetValue(Dfu, DfuButtonless, new byte[] { 0x20, 0x01, 0x01 });
+            BluetoothRadio.Remove(sensor.Address);
+            BluetoothRadio.Add(bootloader);
+        }
+
+        /// <summary>The bootloader's Secure DFU: packets are kept by object type; each control point command is
+        /// answered with success (select: the maximum object size, then the offset and CRC32 of what the type received,
+        /// as the checksum command); executing the application restarts it as the sensor.</summary>
+        void AnswerControlPoint(Guid service, Guid characteristic, byte[] value)
+        {
+            if (characteristic == DfuPacket)
+            {
+                received[objectType].AddRange(value);
+                return;
+            }
+            var answer = new List<byte> { 0x60, value[0], 0x01 };
+            if (value[0] == 0x01 || value[0] == 0x06)
+                objectType = value[1];
+            if (value[0] == 0x06)
+                answer.AddRange(BitConverter.GetBytes(4096));
+            if (value[0] == 0x03 || value[0] == 0x06)
+                answer.AddRange(BitConverter.GetBytes(received[objectType].Count).Concat(BitConverter.GetBytes(Crc32Algorithm.Compute(received[objectType].ToArray()))));
+            bootloader.SetValue(Dfu, DfuControlPoint, answer.ToArray());
+            if (value[0] == 0x04 && objectType == 2)
+            {
+                BluetoothRadio.Remove(bootloader.Address);
+                BluetoothRadio.Add(sensor);
+            }
+        }
+
+        async Task<DeviceListItemViewModelBase> Connect()
         {
             var factory = QE2008WBuilder.Factory;
             var found = new TaskCompletionSource<IDeviceViewModel>();
@@ -83,6 +127,13 @@ namespace Quavatia.Tests.Radio
             await App.DeviceScanner.BLEManager.ScanAsyncFor(factory.Filter, 5000);
             var item = new DeviceListItemViewModelBase(((MultiDeviceViewModelBase)await found.Task.WaitAsync(TimeSpan.FromSeconds(5))).StandaloneDevice);
             await item.ActivateAsync();
+            return item;
+        }
+
+        [Fact]
+        public async Task ConnectingFetchesTheNewerFirmwareAndItsManifestNamesTheFilesToFlash()
+        {
+            var item = await Connect();
             var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
             try
             {
@@ -94,6 +145,33 @@ namespace Quavatia.Tests.Radio
                 Assert.Equal(2, firmware.AmountOfFilesToUpdate);
                 Assert.Equal(Application, firmware.AppFile);
                 Assert.Equal(InitPacket, firmware.DataFile);
+            }
+            finally
+            {
+                await item.DeactivateAsync();
+            }
+        }
+
+        [Fact]
+        public async Task FlashingTheFirmwareSendsTheInitPacketAndTheApplicationToTheBootloader()
+        {
+            var item = await Connect();
+            var settings = ((QEStandAloneClient)item.DeviceModel.DeviceClient).ConfigViewModel;
+            var statuses = new List<ProgressTracker.ProgressStatus>();
+            settings.FirmwareUpdateResult.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(ProgressTracker.Status))
+                    statuses.Add(settings.FirmwareUpdateResult.Status);
+            };
+            try
+            {
+                settings.FlashFirmwareCommand.Execute(null);
+
+                await Until(() => !settings.IsBusy, 70000);
+                Assert.Equal(InitPacket, received[1]);
+                Assert.Equal(Application, received[2]);
+                Assert.Equal(new[] { ProgressTracker.ProgressStatus.Running, ProgressTracker.ProgressStatus.Completed, ProgressTracker.ProgressStatus.Standby }, statuses);
+                Assert.Equal(DFUConstants.DFUMessages[DFUConstants.DFUStatus.FWUptoDate], settings.FirmwareUpdateResult.ProgressMessage);
             }
             finally
             {

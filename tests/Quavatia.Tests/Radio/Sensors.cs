@@ -20,6 +20,10 @@ namespace Quavatia.Tests.Radio
         public static readonly Guid Motion = Guid.Parse("a3ef1400-8744-11eb-8dcd-0242ac130003");
         public static readonly Guid UI = Guid.Parse("de371400-498f-429d-aabe-49027b53ecdb");
         public static readonly Guid Aggregator = Guid.Parse("58ba1400-3bb4-4755-9109-c972d4712624");
+        public static readonly Guid Dfu = Guid.Parse("0000fe59-0000-1000-8000-00805f9b34fb");
+        public static readonly Guid DfuControlPoint = Guid.Parse("8ec90001-f315-4f60-9fb8-838830daea50");
+        public static readonly Guid DfuPacket = Guid.Parse("8ec90002-f315-4f60-9fb8-838830daea50");
+        public static readonly Guid DfuButtonless = Guid.Parse("8ec90003-f315-4f60-9fb8-838830daea50");
 
         /// <summary>The characteristic of a service at an index (the service id with its 4th byte replaced).</summary>
         public static Guid At(Guid service, int index) =>
@@ -34,7 +38,7 @@ namespace Quavatia.Tests.Radio
         }
 
         /// <summary>A QE2008-W sensor: its network key, firmware 1.2.3 and battery 80 % advertised; configuration,
-        /// battery, strain, motion, LED and aggregator services.</summary>
+        /// battery, strain, motion, LED, aggregator and buttonless DFU services.</summary>
         public static Peripheral QE2008W(string name, string address, string model = "QE2W", string network = "NETWORK001")
         {
             var sensor = Advertising(name, address, model, Encoding.ASCII.GetBytes(network).Concat(new byte[] { 1, 2, 3, 80 }).ToArray());
@@ -55,7 +59,18 @@ namespace Quavatia.Tests.Radio
             sensor.AddCharacteristic(UI, At(UI, 2), new byte[0], false);
             for (int i = 1; i <= 5; i++)
                 sensor.AddCharacteristic(Aggregator, At(Aggregator, i), new byte[0], i == 5);
+            sensor.AddCharacteristic(Dfu, DfuButtonless, new byte[0]);
             return sensor;
+        }
+
+        /// <summary>A sensor restarted in its bootloader: it advertises as "DfuTarg" with the Secure DFU control point
+        /// and packet characteristics.</summary>
+        public static Peripheral Bootloader(string address)
+        {
+            var bootloader = new Peripheral("DfuTarg", address);
+            bootloader.AddCharacteristic(Dfu, DfuControlPoint, new byte[0]);
+            bootloader.AddCharacteristic(Dfu, DfuPacket, new byte[0]);
+            return bootloader;
         }
 
         /// <summary>Values as the measurement clients read them: little-endian floats.</summary>

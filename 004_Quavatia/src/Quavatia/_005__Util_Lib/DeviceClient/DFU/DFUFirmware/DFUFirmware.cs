@@ -36,7 +36,7 @@ namespace Quavatia.Util
         void DeleteExistingFiles(string zipPath, string directory)
         {
             string[] existingFiles = Directory.GetFiles(ParentDirectory);
-            var zip = ZipFile.OpenRead(zipPath);
+            using var zip = ZipFile.OpenRead(zipPath);
 
             foreach (var entry in zip.Entries)
             {
