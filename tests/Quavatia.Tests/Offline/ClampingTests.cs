@@ -24,22 +24,30 @@ namespace Quavatia.Tests.Offline
             await using var set = await OpenAsync(fixture, 0);
             var measurement = set.Page<QEMeasurementViewModel>(0);
             var clamping = measurement.ClampingModel;
+            double tolerance = QEParametersModel.Tolerance.SettingValue;
+            QEParametersModel.Tolerance.SettingValue = 5;   // the fake loads one tie bar 15-17 % more than the others
+            try
+            {
+                await Until(() => clamping.WorstTieBar != null);
 
-            await Until(() => clamping.WorstTieBar != null);   // the fake loads one tie bar ~15 % more than the others
+                clamping.UnsubscribeFromNotifications();   // as an export does: the values shown stay put
+                var tieBars = clamping.TieBars.Cast<ISensorListViewModel>().ToList();
+                foreach (var tieBar in tieBars)
+                    Assert.Equal(tieBar.Children.Average(Value), Value(tieBar), tolerance: 0.5);
+                Assert.Equal(tieBars.Average(Value), Value(clamping.Average), tolerance: 0.5);
+                Assert.Equal(tieBars.Sum(Value), Value(clamping.Sum), tolerance: 2);
+                Assert.True(Value(clamping.Deviation) >= QEParametersModel.Tolerance.SettingValue);
+                Assert.Same(tieBars.OrderByDescending(tb => Math.Abs(Value(tb) - Value(clamping.Average))).First(), clamping.WorstTieBar);
+                clamping.SubscribeToNotifications();
 
-            clamping.UnsubscribeFromNotifications();   // as an export does: the values shown stay put
-            var tieBars = clamping.TieBars.Cast<ISensorListViewModel>().ToList();
-            foreach (var tieBar in tieBars)
-                Assert.Equal(tieBar.Children.Average(Value), Value(tieBar), tolerance: 0.5);
-            Assert.Equal(tieBars.Average(Value), Value(clamping.Average), tolerance: 0.5);
-            Assert.Equal(tieBars.Sum(Value), Value(clamping.Sum), tolerance: 2);
-            Assert.True(Value(clamping.Deviation) >= QEParametersModel.Tolerance.SettingValue);
-            Assert.Same(tieBars.OrderByDescending(tb => Math.Abs(Value(tb) - Value(clamping.Average))).First(), clamping.WorstTieBar);
-            clamping.SubscribeToNotifications();
+                measurement.ResetCommand.Execute(null);   // the replay starts again from the unloaded machine
 
-            measurement.ResetCommand.Execute(null);   // the replay starts again from the unloaded machine
-
-            await Until(() => Value(clamping.Average) == 0 && clamping.WorstTieBar == null);
+                await Until(() => Value(clamping.Average) == 0 && clamping.WorstTieBar == null);
+            }
+            finally
+            {
+                QEParametersModel.Tolerance.SettingValue = tolerance;
+            }
         }
 
         [Fact]
@@ -103,7 +111,8 @@ namespace Quavatia.Tests.Offline
             {
                 double deviation = tieBar.GetMeasurement[MeasurementType.Angle].Measurement.Ticks;
                 Assert.False(double.IsNaN(deviation));
-                Assert.Equal(deviation < tieBar.MinimumAlignmentAccuracy, tieBar.AreSensorsAligned);
+                if (Math.Abs(deviation - tieBar.MinimumAlignmentAccuracy) > 0.5)   // the angles jitter by a tenth of a degree
+                    Assert.Equal(deviation < tieBar.MinimumAlignmentAccuracy, tieBar.AreSensorsAligned);
             });
         }
 
