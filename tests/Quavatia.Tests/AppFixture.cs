@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content.PM;
 using Quavatia.Droid;
@@ -34,6 +35,13 @@ namespace Quavatia.Tests
 
         /// <summary>The device list the app starts with (a device's screens take its place in the main page).</summary>
         public DeviceListWidget DeviceList { get; }
+
+        /// <summary>Waits until the condition holds; fails once the given seconds have passed.</summary>
+        public static async Task Until(Func<bool> condition, int seconds = 5)
+        {
+            for (int i = 0; i < seconds * 50 && !condition(); i++) await Task.Delay(20);
+            Assert.True(condition());
+        }
 
         /// <summary>The last element of type T in the element tree under the root: of the popups shown, the newest.</summary>
         public static T Newest<T>(Element root) where T : Element

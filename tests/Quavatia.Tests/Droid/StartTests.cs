@@ -16,8 +16,7 @@ namespace Quavatia.Tests.Droid
         {
             Assert.NotNull(fixture.DeviceList);
             var bleManager = Assert.IsType<global::DalroVex.Droid.BLEManager>(App.DeviceScanner.BLEManager);
-            for (int i = 0; i < 100 && !bleManager.IsAllowed; i++) await Task.Delay(20);
-            Assert.True(bleManager.IsAllowed);
+            await AppFixture.Until(() => bleManager.IsAllowed, 2);
         }
     }
 }

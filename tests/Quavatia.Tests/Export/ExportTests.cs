@@ -109,12 +109,6 @@ namespace Quavatia.Tests.Export
             return text;
         }
 
-        static async Task Until(Func<bool> done)
-        {
-            for (int i = 0; i < 250 && !done(); i++) await Task.Delay(20);
-            Assert.True(done());
-        }
-
         [Fact]
         public async Task ClampingCsvHoldsTheValuesOfTheFakeSensors()
         {
@@ -207,9 +201,9 @@ namespace Quavatia.Tests.Export
                 FilePicker.NextPick = path;
                 var import = chart.ImportFileViewModel;
                 import.LoadFile.Execute(null);
-                await Until(() => import.ParseFileCommand.CanExecute(null));
+                await AppFixture.Until(() => import.ParseFileCommand.CanExecute(null));
                 import.ParseFileCommand.Execute(null);
-                await Until(() => import.LoadDataCommand.CanExecute(null));
+                await AppFixture.Until(() => import.LoadDataCommand.CanExecute(null));
                 import.LoadDataCommand.Execute(null);
                 File.Delete(path);
 
@@ -259,7 +253,7 @@ namespace Quavatia.Tests.Export
 
                     FilePicker.NextPick = path;
                     import.LoadFile.Execute(null);
-                    await Until(() => import.CSVInfo != null);
+                    await AppFixture.Until(() => import.CSVInfo != null);
 
                     Assert.Equal("", import.FileName.SettingValue);
                     Assert.False(import.ParseFileCommand.CanExecute(null));

@@ -4,6 +4,7 @@ using Quavatia.Models;
 using Quavatia.Resx;
 using Quavatia.ViewModels.SystemSpecific.QE.QE2008;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Offline.FakeQE2008W;
 
 namespace Quavatia.Tests.Offline

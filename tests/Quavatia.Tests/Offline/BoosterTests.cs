@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Quavatia.Models.Devices;
 using Quavatia.ViewModels;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Offline.FakeQE2008W;
 
 namespace Quavatia.Tests.Offline

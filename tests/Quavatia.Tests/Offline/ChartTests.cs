@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Quavatia.ViewModels;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Offline.FakeQE2008W;
 
 namespace Quavatia.Tests.Offline

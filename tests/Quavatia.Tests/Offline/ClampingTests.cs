@@ -7,6 +7,7 @@ using Quavatia.ViewModels;
 using Quavatia.ViewModels.Sensor.Interfaces;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Offline.FakeQE2008W;
 
 namespace Quavatia.Tests.Offline

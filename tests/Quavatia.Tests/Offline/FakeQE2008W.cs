@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Quavatia.Models;
 using Quavatia.ViewModels;
 using Quavatia.ViewModels.Sensor.Interfaces;
-using Xunit;
+using static Quavatia.Tests.AppFixture;
 
 namespace Quavatia.Tests.Offline
 {
@@ -39,12 +39,5 @@ namespace Quavatia.Tests.Offline
 
         public static double Value(ISensorViewModel sensor) =>
             double.Parse(sensor.GetMeasurement[MeasurementType.Strain].ValueString, CultureInfo.CurrentCulture);
-
-        /// <summary>Waits until the condition holds, for at most the given seconds.</summary>
-        public static async Task Until(Func<bool> condition, int seconds = 5)
-        {
-            for (int i = 0; i < seconds * 50 && !condition(); i++) await Task.Delay(20);
-            Assert.True(condition());
-        }
     }
 }

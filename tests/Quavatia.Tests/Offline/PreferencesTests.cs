@@ -3,6 +3,7 @@ using Quavatia.Models;
 using Quavatia.Resx;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Offline.FakeQE2008W;
 
 namespace Quavatia.Tests.Offline

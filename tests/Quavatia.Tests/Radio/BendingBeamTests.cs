@@ -8,6 +8,7 @@ using Quavatia.ViewModels;
 using Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration;
 using Quavatia.Views.SystemSpecific.QE.Bending_Beam_Calibration;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Radio.Sensors;
 
 namespace Quavatia.Tests.Radio
@@ -66,7 +67,7 @@ namespace Quavatia.Tests.Radio
             var (item, menu, procedure) = await Activate();
             try
             {
-                await Until(() => procedure.CanProceed);
+                await Until(() => procedure.CanProceed, 10);
                 procedure.ProcessStepForward.Execute(null);
                 var config = SensorSelection();
                 config.SelectSensorCommand.Execute(QESensor.QE1008C);
@@ -117,13 +118,13 @@ namespace Quavatia.Tests.Radio
             var (item, menu, procedure) = await Activate();
             try
             {
-                await Until(() => procedure.CanProceed);
+                await Until(() => procedure.CanProceed, 10);
                 procedure.ProcessStepForward.Execute(null);
                 var config = SensorSelection();
 
                 config.SelectSensorCommand.Execute(QESensor.QE1008W);
 
-                await Until(() => !config.IsVisible);
+                await Until(() => !config.IsVisible, 10);
                 Assert.Equal((byte)2, slot);
                 Assert.Same(config.SelectedSensor, procedure.TargetSensor);
             }

@@ -14,6 +14,7 @@ using Quavatia.Models.Devices;
 using Quavatia.Util;
 using Quavatia.ViewModels;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Radio.Sensors;
 
 namespace Quavatia.Tests.Radio
@@ -119,21 +120,10 @@ namespace Quavatia.Tests.Radio
             }
         }
 
-        async Task<DeviceListItemViewModelBase> Connect()
-        {
-            var factory = QE2008WBuilder.Factory;
-            var found = new TaskCompletionSource<IDeviceViewModel>();
-            factory.DiscoveredDevice += (sender, device) => found.TrySetResult(device);
-            await App.DeviceScanner.BLEManager.ScanAsyncFor(factory.Filter, 5000);
-            var item = new DeviceListItemViewModelBase(((MultiDeviceViewModelBase)await found.Task.WaitAsync(TimeSpan.FromSeconds(5))).StandaloneDevice);
-            await item.ActivateAsync();
-            return item;
-        }
-
         [Fact]
         public async Task ConnectingFetchesTheNewerFirmwareAndItsManifestNamesTheFilesToFlash()
         {
-            var item = await Connect();
+            var item = await ConnectStandAlone();
             var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
             try
             {
@@ -155,7 +145,7 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task FlashingTheFirmwareSendsTheInitPacketAndTheApplicationToTheBootloader()
         {
-            var item = await Connect();
+            var item = await ConnectStandAlone();
             var settings = ((QEStandAloneClient)item.DeviceModel.DeviceClient).ConfigViewModel;
             var statuses = new List<ProgressTracker.ProgressStatus>();
             settings.FirmwareUpdateResult.PropertyChanged += (sender, e) =>
@@ -167,7 +157,7 @@ namespace Quavatia.Tests.Radio
             {
                 settings.FlashFirmwareCommand.Execute(null);
 
-                await Until(() => !settings.IsBusy, 70000);
+                await Until(() => !settings.IsBusy, 70);
                 Assert.Equal(InitPacket, received[1]);
                 Assert.Equal(Application, received[2]);
                 Assert.Equal(new[] { ProgressTracker.ProgressStatus.Running, ProgressTracker.ProgressStatus.Completed, ProgressTracker.ProgressStatus.Standby }, statuses);

@@ -7,6 +7,7 @@ using Quavatia.Devices;
 using Quavatia.Models.Devices;
 using Quavatia.ViewModels;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Radio.Sensors;
 
 namespace Quavatia.Tests.Radio
@@ -40,10 +41,10 @@ namespace Quavatia.Tests.Radio
 
             var popup = new AddSensorToMultiDevicePopupViewModel("NETWORK009", new[] { virgin }, new[] { "1.1", "2.1" });
             popup.LoopThroughUnassignedDevicesCommand.Execute(null);
-            await Until(() => !popup.IsBusy && popup.UnassignedDeviceCandidate != null);
+            await Until(() => !popup.IsBusy && popup.UnassignedDeviceCandidate != null, 10);
             popup.SelectedNewPosition.Value = "2.1";
             popup.AddToNetworkCommand.Execute(null);
-            await Until(() => popup.AssignedDevices.Contains(virgin));
+            await Until(() => popup.AssignedDevices.Contains(virgin), 10);
 
             Assert.Equal("NETWORK009", Value(Config, 4));
             Assert.Equal("NETWORK009", Value(Aggregator, 4));
@@ -52,7 +53,7 @@ namespace Quavatia.Tests.Radio
             await virgin.StandaloneDevice.StartUpAsync();
             var settings = ((QEStandAloneClient)virgin.StandaloneDevice.DeviceClient).ConfigViewModel;
             settings.NetResetDialogPopup.YesCommand.Execute(null);
-            await Until(() => Value(Config, 2) == QE2008WBuilder.VirginDeviceIdentifier);
+            await Until(() => Value(Config, 2) == QE2008WBuilder.VirginDeviceIdentifier, 10);
             await virgin.StandaloneDevice.ShutDownAsync();
         }
     
@@ -62,13 +63,13 @@ namespace Quavatia.Tests.Radio
             var virgin = await DiscoverVirgin();
             var popup = new AddSensorToMultiDevicePopupViewModel("NETWORK009", new[] { virgin }, new[] { "1.1", "2.1" });
             popup.LoopThroughUnassignedDevicesCommand.Execute(null);
-            await Until(() => !popup.IsBusy && popup.UnassignedDeviceCandidate != null);
+            await Until(() => !popup.IsBusy && popup.UnassignedDeviceCandidate != null, 10);
 
             BluetoothRadio.Remove(sensor.Address);
-            await Until(() => virgin.StandaloneDevice.DeviceClient.Connection.Status == global::DalroVex.ConnectionStatus.Offline);
+            await Until(() => virgin.StandaloneDevice.DeviceClient.Connection.Status == global::DalroVex.ConnectionStatus.Offline, 10);
             popup.SelectedNewPosition.Value = "2.1";
             popup.AddToNetworkCommand.Execute(null);
-            await Until(() => !popup.IsBusy, 30000);
+            await Until(() => !popup.IsBusy, 30);
 
             Assert.Empty(popup.AssignedDevices);
             Assert.Equal(Resx.AppResources.SomethingWentWrongAlarm + ". " + Resx.AppResources.TryAgainQuestion, popup.DialogViewModel.MessageText);

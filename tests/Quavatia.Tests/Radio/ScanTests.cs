@@ -6,6 +6,7 @@ using Quavatia.ViewModels;
 using Quavatia.Views;
 using Xamarin.Essentials;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Radio.Sensors;
 
 namespace Quavatia.Tests.Radio
@@ -43,7 +44,7 @@ namespace Quavatia.Tests.Radio
                 BluetoothRadio.Add(peripheral);
             try
             {
-                await Until(() => !list.IsScanning, 20000);
+                await Until(() => !list.IsScanning, 20);
                 list.ScanCommand.Execute(null);
                 // The GPS-locked sensors advertise again while the phone gets its fix and checks the region.
                 while (list.IsScanning)

@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Android.Bluetooth;
 using Quavatia.Devices;
+using Quavatia.ViewModels;
 
 namespace Quavatia.Tests.Radio
 {
@@ -76,16 +77,17 @@ namespace Quavatia.Tests.Radio
         /// <summary>Values as the measurement clients read them: little-endian floats.</summary>
         public static byte[] Floats(params float[] values) => values.SelectMany(BitConverter.GetBytes).ToArray();
 
-        /// <summary>Waits until the condition holds, or fails after the timeout.</summary>
-        public static async Task Until(Func<bool> condition, int timeoutMs = 10000)
+        /// <summary>Finds the stand-alone QE2008-W on the radio with its factory and connects it, as its list item does.</summary>
+        public static async Task<DeviceListItemViewModelBase> ConnectStandAlone()
         {
-            var start = DateTime.UtcNow;
-            while (!condition())
-            {
-                if ((DateTime.UtcNow - start).TotalMilliseconds > timeoutMs)
-                    throw new TimeoutException("The condition did not come true in time.");
-                await Task.Delay(50);
-            }
+            var factory = QE2008WBuilder.Factory;
+            var found = new TaskCompletionSource<IDeviceViewModel>();
+            factory.DiscoveredDevice += (sender, device) => found.TrySetResult(device);
+            await App.DeviceScanner.BLEManager.ScanAsyncFor(factory.Filter, 5000);
+            var network = (MultiDeviceViewModelBase)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            var item = new DeviceListItemViewModelBase(network.StandaloneDevice);
+            await item.ActivateAsync();
+            return item;
         }
     }
 }

@@ -9,6 +9,7 @@ using Quavatia.Models.Devices.BLEClients;
 using Quavatia.ViewModels;
 using Xamarin.Forms;
 using Xunit;
+using static Quavatia.Tests.AppFixture;
 using static Quavatia.Tests.Radio.Sensors;
 
 namespace Quavatia.Tests.Radio
@@ -24,22 +25,10 @@ namespace Quavatia.Tests.Radio
 
         public void Dispose() => BluetoothRadio.Remove(sensor.Address);
 
-        async Task<DeviceListItemViewModelBase> Connect()
-        {
-            var factory = QE2008WBuilder.Factory;
-            var found = new TaskCompletionSource<IDeviceViewModel>();
-            factory.DiscoveredDevice += (sender, device) => found.TrySetResult(device);
-            await App.DeviceScanner.BLEManager.ScanAsyncFor(factory.Filter, 5000);
-            var network = (MultiDeviceViewModelBase)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-            var item = new DeviceListItemViewModelBase(network.StandaloneDevice);
-            await item.ActivateAsync();
-            return item;
-        }
-
         [Fact]
         public async Task ConnectedSensorReadsItsConfigurationAndSendsItsMeasurementsToTheViewModels()
         {
-            var item = await Connect();
+            var item = await ConnectStandAlone();
             var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
             Assert.Equal(ActivityState.Active, item.State);
             Assert.Equal("1.2.3", client.ConfigViewModel.FirmwareVersion);
@@ -70,7 +59,7 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task CalibrationScreenSendsTheChosenPointToTheSensor()
         {
-            var item = await Connect();
+            var item = await ConnectStandAlone();
             var calibration = (CalibrationViewModel)item.DeviceModel.MenuView.Single(menu => menu.Label == Resx.AppResources.SensorCalibration).View.BindingContext;
 
             calibration.Measurement.SettingValue = calibration.Measurement.Options.First(m => m.Type == MeasurementType.Strain);
@@ -78,7 +67,7 @@ namespace Quavatia.Tests.Radio
             calibration.CalibrationValue.SettingValue = 150.5f;
             calibration.SendCalibrationRequest.Execute(null);
 
-            await Until(() => sensor.GetValue(Strain, At(Strain, 5)).Length > 0);
+            await Until(() => sensor.GetValue(Strain, At(Strain, 5)).Length > 0, 10);
             Assert.Equal(new byte[] { 0, 2 }.Concat(BitConverter.GetBytes(150.5f)), sensor.GetValue(Strain, At(Strain, 5)));
             await item.DeactivateAsync();
         }
@@ -86,12 +75,12 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task FactoryResetFromTheSettingsWritesTheResetCommand()
         {
-            var item = await Connect();
+            var item = await ConnectStandAlone();
             var settings = ((QEStandAloneClient)item.DeviceModel.DeviceClient).ConfigViewModel;
 
             settings.FactoryResetDialogPopup.YesCommand.Execute(null);
 
-            await Until(() => sensor.GetValue(Config, At(Config, 12)).Length > 0);
+            await Until(() => sensor.GetValue(Config, At(Config, 12)).Length > 0, 10);
             Assert.Equal(new byte[] { 1 }, sensor.GetValue(Config, At(Config, 12)));
             await item.DeactivateAsync();
         }
@@ -99,11 +88,11 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task LeavingTheNetworkFailsOnceTheSensorIsOutOfRange()
         {
-            var item = await Connect();
+            var item = await ConnectStandAlone();
             var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
 
             BluetoothRadio.Remove(sensor.Address);
-            await Until(() => client.Connection.Status == global::DalroVex.ConnectionStatus.Offline);
+            await Until(() => client.Connection.Status == global::DalroVex.ConnectionStatus.Offline, 10);
 
             Assert.False(await client.ExitNetwork());
             await item.DeactivateAsync();

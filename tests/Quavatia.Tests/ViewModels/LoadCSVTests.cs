@@ -24,7 +24,7 @@ namespace Quavatia.Tests.ViewModels
             {
                 FilePicker.NextPick = path;
                 csv.LoadFile.Execute(null);
-                for (int i = 0; i < 100 && csv.CSVInfo == null; i++) await Task.Delay(20);
+                await AppFixture.Until(() => csv.CSVInfo != null, 2);
 
                 Assert.Equal("\n", csv.DetectedLineFeedSeparator);
                 Assert.Equal(";", csv.DetectedDelimiter);

@@ -40,7 +40,7 @@ namespace Quavatia.Tests.Views
         {
             var set = list.OfflineQE2008W;
             set.ConnectionToggleCommand.Execute(null);
-            for (int i = 0; i < 100 && set.State != ActivityState.Active; i++) await Task.Delay(20);
+            await AppFixture.Until(() => set.State == ActivityState.Active, 2);
             try
             {
                 var menu = set.DeviceModel.MenuView.ToList();
@@ -55,7 +55,7 @@ namespace Quavatia.Tests.Views
             finally
             {
                 set.ConnectionToggleCommand.Execute(null);
-                for (int i = 0; i < 100 && set.State != ActivityState.Inactive; i++) await Task.Delay(20);
+                await AppFixture.Until(() => set.State == ActivityState.Inactive, 2);
                 Quavatia.IPC.Controller.Pop();
             }
             Assert.Null(App.AppModel.LastActiveDevice);
