@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Quavatia.CustomControls;
-using Quavatia.IPC;
 using Quavatia.Models;
 using Quavatia.Util.FileExporter;
 using Quavatia.ViewModels;
@@ -33,33 +32,15 @@ namespace Quavatia.Tests.Export
         static readonly string Separator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
         readonly AppFixture fixture;
-        readonly ScanListViewModel list;
 
-        public ExportTests(AppFixture fixture)
-        {
-            this.fixture = fixture;
-            list = (ScanListViewModel)fixture.DeviceList.BindingContext;
-        }
+        public ExportTests(AppFixture fixture) => this.fixture = fixture;
 
-        // Connects the fake QE2008-W from the device list and opens its clamping analysis (measure and chart pages);
-        // then disconnects it and goes back to the device list.
+        // Connects the fake QE2008-W from the device list and opens one of its applications (clamping analysis unless
+        // told otherwise); then disconnects it.
         async Task WithFakeQE2008W(Func<ApplicationView, Task> use, int application = 0)
         {
-            var qe2 = list.OfflineQE2008W;
-            var deviceList = App.AppModel.SelectedMenuItem;
-            await qe2.ActivateAsync();
-            try
-            {
-                var clamping = qe2.DeviceModel.MenuView.First().Children[application];
-                clamping.OnClickCommand.Execute(null);
-                await use((ApplicationView)clamping.View);
-            }
-            finally
-            {
-                await qe2.DeactivateAsync();
-                Controller.Pop();
-                deviceList.OnClickCommand.Execute(null);
-            }
+            await using var set = await Offline.FakeQE2008W.OpenAsync(fixture, application);
+            await use((ApplicationView)set.Application.View);
         }
 
         // In the export dialog: ticks one extension, writes the comment, names the file and saves; returns the file the
