@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
@@ -43,23 +44,18 @@ namespace Quavatia.Tests
             Assert.True(condition());
         }
 
-        /// <summary>The last element of type T in the element tree under the root: of the popups shown, the newest.</summary>
-        public static T Newest<T>(Element root) where T : Element
-        {
-            T newest = root as T;
-            foreach (var child in root.LogicalChildren)
-                newest = Newest<T>(child) ?? newest;
-            return newest;
-        }
+        /// <summary>Every element of type T in the element tree under the root, the root first.</summary>
+        public static IEnumerable<T> All<T>(Element root) where T : Element
+            => (root is T found ? new[] { found } : Enumerable.Empty<T>()).Concat(root.LogicalChildren.SelectMany(All<T>));
 
         /// <summary>The first element of type T in the element tree under the root.</summary>
-        public static T Find<T>(Element root) where T : Element
-        {
-            if (root is T found) return found;
-            foreach (var child in root.LogicalChildren)
-                if (Find<T>(child) is T inChild) return inChild;
-            return null;
-        }
+        public static T Find<T>(Element root) where T : Element => All<T>(root).FirstOrDefault();
+
+        /// <summary>The first view under the root that shows the given view model.</summary>
+        public static View Find(Element root, object bindingContext) => All<View>(root).FirstOrDefault(view => view.BindingContext == bindingContext);
+
+        /// <summary>The last element of type T in the element tree under the root: of the popups shown, the newest.</summary>
+        public static T Newest<T>(Element root) where T : Element => All<T>(root).LastOrDefault();
     }
 
     [CollectionDefinition("App")]

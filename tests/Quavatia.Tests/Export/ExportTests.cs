@@ -49,10 +49,10 @@ namespace Quavatia.Tests.Export
         {
             openDialog.Execute(null);
             var popup = AppFixture.Newest<ExportSettingPopup>(fixture.App.MainPage);
-            foreach (var box in All<CheckBox>(popup))
+            foreach (var box in AppFixture.All<CheckBox>(popup))
                 box.IsChecked = ((IFileExporter)box.BindingContext).ExtensionShortLabel == extension;
             if (comment != null)
-                All<Editor>(popup).Single(editor => editor.BindingContext is PDFFileExporter).Text = comment;
+                AppFixture.All<Editor>(popup).Single(editor => editor.BindingContext is PDFFileExporter).Text = comment;
             ((TextEntrySetting)AppFixture.Find<TextEntrySettingView>(popup).BindingContext).SettingValue = $"export-{Guid.NewGuid():N}";
 
             var shared = new TaskCompletionSource<(string, T)>();
@@ -74,9 +74,6 @@ namespace Quavatia.Tests.Export
                 FileUtil.ShareFileAsync = share;
             }
         }
-
-        static IEnumerable<T> All<T>(Element root) where T : Element
-            => (root is T found ? new[] { found } : Enumerable.Empty<T>()).Concat(root.LogicalChildren.SelectMany(All<T>));
 
         // The text of a PDF the user found (which is then deleted).
         static string PdfText(string path)
@@ -202,7 +199,7 @@ namespace Quavatia.Tests.Export
             await WithFakeQE2008W(async clamping =>
             {
                 var chart = (QEChartViewModel)clamping.Pages[1].View.BindingContext;
-                clamping.ChangePageCommand.Execute(new List<object> { clamping.Pages[1].View, All<ApplicationViewIcon>(clamping).ElementAt(1) });
+                clamping.ChangePageCommand.Execute(new List<object> { clamping.Pages[1].View, AppFixture.All<ApplicationViewIcon>(clamping).ElementAt(1) });
                 chart.StartStopCommand.Execute(null);
                 await Task.Delay(500);
                 chart.StartStopCommand.Execute(null);

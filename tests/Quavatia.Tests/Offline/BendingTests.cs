@@ -34,7 +34,7 @@ namespace Quavatia.Tests.Offline
             bending.StopMountingCheckCommand.Execute(null);
             await Until(() => !bending.IsMotionClientOn);
 
-            bending.OpenSensorOptionsCommand.Execute(ClampingTests.Find(page, first));
+            bending.OpenSensorOptionsCommand.Execute(AppFixture.Find(page, first));
             var options = bending.SensorContextMenuVM.MenuOptions;
             Assert.Equal(new[] { AppResources.ChangeSensor, AppResources.PinValue, AppResources.Locate }, options.Select(o => o.Text));
             options[1].Command.Execute(null);

@@ -58,7 +58,7 @@ namespace Quavatia.Tests.Offline
                 var measurement = (Quavatia.ViewModels.SystemSpecific.QE.QEMeasurementViewModel)page.BindingContext;
                 var sensor = measurement.ClampingModel.Sensors[2];
 
-                measurement.OnSensorTouchedCommand.Execute(ClampingTests.Find(page, sensor));
+                measurement.OnSensorTouchedCommand.Execute(AppFixture.Find(page, sensor));
                 var map = measurement.SensorContextMenuVM.MenuOptions.Single(option => option.Text == Resx.AppResources.MapSensor);
                 map.Command.Execute(null);
                 var mapping = (SensorMappingViewModel)AppFixture.Newest<Quavatia.Views.DialogPopupContent>(fixture.App.MainPage).BindingContext;

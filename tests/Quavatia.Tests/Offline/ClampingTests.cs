@@ -116,9 +116,5 @@ namespace Quavatia.Tests.Offline
                     Assert.Equal(deviation < tieBar.MinimumAlignmentAccuracy, tieBar.AreSensorsAligned);
             });
         }
-
-        internal static Xamarin.Forms.View Find(Xamarin.Forms.Element root, object bindingContext) =>
-            root is Xamarin.Forms.View view && view.BindingContext == bindingContext ? view
-                : root.LogicalChildren.Select(child => Find(child, bindingContext)).FirstOrDefault(found => found != null);
     }
 }
