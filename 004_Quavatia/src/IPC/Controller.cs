@@ -16,9 +16,9 @@ namespace Quavatia.IPC
 
         public static void Push(IAppState state) => StatesQueue.Push(state);
 
-        public static void Pop()
+        public static void Pop(IAppState state)
         {
-            if (StatesQueue.Count >= 1)
+            if (CurrentState == state)
                 StatesQueue.Pop();
         }
 

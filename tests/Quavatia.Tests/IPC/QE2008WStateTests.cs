@@ -19,37 +19,44 @@ namespace Quavatia.Tests.IPC
             list = (ScanListViewModel)fixture.DeviceList.BindingContext;
         }
 
-        static Task<IPCMessage> GetClampingMeasurements() =>
-            Controller.ProcessIncomeRequests(new Dictionary<string, object> { { "ACTION", "GetClampingMeasurements" }, { "IPC Version", "1.0" } });
+        static Task<IPCMessage> Request(string action) =>
+            Controller.ProcessIncomeRequests(new Dictionary<string, object> { { "ACTION", action }, { "IPC Version", "1.0" } });
+
+        static async Task Toggle(DeviceListItemViewModelBase item, ActivityState state)
+        {
+            item.ConnectionToggleCommand.Execute(null);
+            await AppFixture.Until(() => item.State == state);
+        }
 
         [Fact]
-        public async Task ConnectedFakeQE2008WAnswersWithItsLiveClampingValues()
+        public async Task ConnectedFakeQE2008WAnswersWithItsLiveClampingValuesUntilDisconnected()
         {
             var qe2 = list.OfflineQE2008W;
-            await qe2.ActivateAsync();
-            try
+            await Toggle(qe2, ActivityState.Active);
+            await Task.Delay(500);   // the fake replays a value every 100 ms
+
+            var reply = await Request("GetClampingMeasurements");
+
+            Assert.Equal(IPCStatus.OK, reply.Status);
+            var status = JObject.Parse((string)reply.Message["ClampingMeasurementsStatus"]);
+            Assert.Equal(8, status["Sensors"].Count());
+            Assert.All(status["Sensors"], sensor =>
             {
-                await Task.Delay(500);   // the fake replays a value every 100 ms
+                Assert.Equal("Connected", (string)sensor["Status"]);
+                Assert.True(double.TryParse((string)sensor["Value"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out _));
+            });
+            Assert.Equal(4, status["TieBars"].Count());
 
-                var reply = await GetClampingMeasurements();
+            await Toggle(qe2, ActivityState.Inactive);
+            var actions = (string)(await Controller.ProcessIncomeRequests(new Dictionary<string, object> { { "ACTION", "GetActions" } })).Message["Actions"];
+            Assert.Contains("Action: ScanForDevices", actions);
+            Assert.DoesNotContain("GetClampingMeasurements", actions);
+            Assert.Equal(IPCStatus.OK, (await Request("ScanForDevices")).Status);
 
-                Assert.Equal(IPCStatus.OK, reply.Status);
-                var status = JObject.Parse((string)reply.Message["ClampingMeasurementsStatus"]);
-                Assert.Equal(8, status["Sensors"].Count());
-                Assert.All(status["Sensors"], sensor =>
-                {
-                    Assert.Equal("Connected", (string)sensor["Status"]);
-                    Assert.True(double.TryParse((string)sensor["Value"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out _));
-                });
-                Assert.Equal(4, status["TieBars"].Count());
-
-                await qe2.DeactivateAsync();
-                Assert.Equal(IPCStatus.Conflict, (await GetClampingMeasurements()).Status);
-            }
-            finally
-            {
-                Controller.Pop();   // the app leaves the set's state pushed after a disconnect
-            }
+            await Toggle(qe2, ActivityState.Active);   // the same list item: its menu is not built again
+            Assert.Equal(IPCStatus.OK, (await Request("GetClampingMeasurements")).Status);
+            await Toggle(qe2, ActivityState.Inactive);
+            await AppFixture.Until(() => !list.IsScanning, 20);   // the scan asked for lasts 15 s
         }
     }
 }

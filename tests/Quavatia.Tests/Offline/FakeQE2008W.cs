@@ -34,7 +34,6 @@ namespace Quavatia.Tests.Offline
         public async ValueTask DisposeAsync()
         {
             await item.DeactivateAsync();
-            Quavatia.IPC.Controller.Pop();   // the set's IPC state stays pushed after a disconnect
         }
 
         public static double Value(ISensorViewModel sensor) =>

@@ -56,7 +56,6 @@ namespace Quavatia.Tests.Views
             {
                 set.ConnectionToggleCommand.Execute(null);
                 await AppFixture.Until(() => set.State == ActivityState.Inactive, 2);
-                Quavatia.IPC.Controller.Pop();
             }
             Assert.Null(App.AppModel.LastActiveDevice);
         }

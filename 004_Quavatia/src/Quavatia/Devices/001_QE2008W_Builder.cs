@@ -148,13 +148,14 @@ namespace Quavatia.Devices
             var bendingModel = new BendingViewModel(qeSetModel);
             var cppModel = new CPPViewModel(qeSetModel);
 
-            Controller.Push(new QE2008WAppState(client, clampingModel));
+            var appState = new QE2008WAppState(client, clampingModel);
 
             aggregateClient.OnDeviceIsReady = (isDeviceReady) =>
             {
                 clampingModel.IsEnabled = isDeviceReady;
                 bendingModel.IsEnabled = isDeviceReady;
                 cppModel.IsEnabled = isDeviceReady;
+                if (isDeviceReady) Controller.Push(appState); else Controller.Pop(appState);
             };
             return new MenuItemStack
             {

@@ -45,15 +45,15 @@ namespace Quavatia.Models.Devices.FakeDevice
                     ClampingViewModel clampingModel = ClampingViewModel.QE2008W(qeSetModel, QEStrainUnitsViewModel.Default(), true);
                     BendingViewModel bendingModel = new BendingViewModel(qeSetModel);
                     CPPViewModel cppModel = new CPPViewModel(qeSetModel);
+                    IPC.QE2008WAppState appState = new IPC.QE2008WAppState(client, clampingModel);
 
                     qe2Client.OnDeviceIsReady = isDeviceReady =>
                     {
                         clampingModel.IsEnabled = isDeviceReady;
                         bendingModel.IsEnabled = isDeviceReady;
                         cppModel.IsEnabled = isDeviceReady;
+                        if (isDeviceReady) IPC.Controller.Push(appState); else IPC.Controller.Pop(appState);
                     };
-
-                    IPC.Controller.Push(new IPC.QE2008WAppState(client, clampingModel));
 
                     // Menu items
                     List<MenuItemViewModel> menuItems = new List<MenuItemViewModel>()
