@@ -157,6 +157,9 @@ namespace Quavatia.Tests.Export
             }
         }
 
+        // The chart's save icon, which opens the export dialog.
+        static CircularButton SaveIcon(ApplicationView clamping) => Offline.ChartTests.Button(AppFixture.Find<ChartControls>(clamping.Pages[1].View), 3);
+
         // Each series' points by time (the last one plotted at a time), as the CSV keeps them: in single precision.
         static List<string> Points(DataLoggerBase chart) => chart.Series
             .Select(series => series.Label + ": " + string.Join(" ", series.History.GroupBy(p => (float)p.X).OrderBy(at => at.Key)
@@ -175,7 +178,7 @@ namespace Quavatia.Tests.Export
                 chart.StartStopCommand.Execute(null);
                 var plotted = Points(chart);
 
-                var (path, _) = await Save(chart.OpenExportDialog, "csv", () => 0);
+                var (path, _) = await Save(SaveIcon(clamping).Command, "csv", () => 0);
                 FilePicker.NextPick = path;
                 var import = chart.ImportFileViewModel;
                 import.LoadFile.Execute(null);
@@ -204,7 +207,7 @@ namespace Quavatia.Tests.Export
                 await Task.Delay(500);
                 chart.StartStopCommand.Execute(null);
 
-                var (path, _) = await Save(chart.OpenExportDialog, "pdf", () => 0, "Chart checked");
+                var (path, _) = await Save(SaveIcon(clamping).Command, "pdf", () => 0, "Chart checked");
 
                 using (var pdf = PdfDocument.Open(path))
                 {

@@ -34,7 +34,7 @@ namespace Quavatia.Tests.Offline
             await Until(() => chart.Series.All(series => series.History.Count == 0));
         }
 
-        static Quavatia.CustomControls.CircularButton Button(Quavatia.Views.ChartControls controls, int index) =>
+        internal static Quavatia.CustomControls.CircularButton Button(Quavatia.Views.ChartControls controls, int index) =>
             controls.Children.OfType<Quavatia.CustomControls.CircularButton>().ElementAt(index);
     }
 }

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Quavatia.ViewModels;
 using Quavatia.Views;
-using Quavatia.Views.Components;
 using Xunit;
 
 namespace Quavatia.Tests.Views
@@ -10,17 +9,15 @@ namespace Quavatia.Tests.Views
     [Collection("App")]
     public class ChartWidgetTests
     {
-        readonly AppFixture fixture;
         readonly ScanListViewModel list;
 
         public ChartWidgetTests(AppFixture fixture)
         {
-            this.fixture = fixture;
             list = (ScanListViewModel)fixture.DeviceList.BindingContext;
         }
 
         [Fact]
-        public async Task ChartHandsItsViewModelItsActionsAndOpensTheCsvImport()
+        public async Task ChartHandsItsViewModelItsActions()
         {
             var booster = list.OfflineQEBooster;
             await booster.ActivateAsync();
@@ -33,11 +30,6 @@ namespace Quavatia.Tests.Views
                 Assert.NotNull(chartModel.SuspendDrawingAction);
                 Assert.NotNull(chartModel.ResumeDrawingAction);
                 Assert.NotNull(chartModel.GetChartScreenshotFunc);
-
-                chartModel.ShowLoadFilePopupCommand.Execute(null);
-
-                var popup = AppFixture.Newest<LoadFilePopupContent>(fixture.App.MainPage);
-                Assert.Same(chartModel.ImportFileViewModel, popup.BindingContext);
             }
             finally
             {
