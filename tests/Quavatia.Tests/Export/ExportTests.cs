@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Quavatia.CustomControls;
 using Quavatia.Models;
+using Quavatia.Resx;
 using Quavatia.Util.FileExporter;
 using Quavatia.ViewModels;
 using Quavatia.ViewModels.SystemSpecific.QE;
@@ -157,8 +158,17 @@ namespace Quavatia.Tests.Export
             }
         }
 
-        // The chart's save icon, which opens the export dialog.
+        // The chart's save icon, which opens the export dialog, and its load icon, which opens the load-file popup.
         static CircularButton SaveIcon(ApplicationView clamping) => Offline.ChartTests.Button(AppFixture.Find<ChartControls>(clamping.Pages[1].View), 3);
+        static CircularButton LoadIcon(ApplicationView clamping) => Offline.ChartTests.Button(AppFixture.Find<ChartControls>(clamping.Pages[1].View), 4);
+
+        // Taps the icon, if any, then the button with the given text in the newest load-file popup.
+        void Tap(CircularButton icon, string text)
+        {
+            icon?.Command.Execute(null);
+            AppFixture.All<Quavatia.CustomControls.Button>(AppFixture.Newest<LoadFilePopupContent>(fixture.App.MainPage))
+                .First(button => button.Text == text).Command.Execute(null);
+        }
 
         // Each series' points by time (the last one plotted at a time), as the CSV keeps them: in single precision.
         static List<string> Points(DataLoggerBase chart) => chart.Series
@@ -181,11 +191,11 @@ namespace Quavatia.Tests.Export
                 var (path, _) = await Save(SaveIcon(clamping).Command, "csv", () => 0);
                 FilePicker.NextPick = path;
                 var import = chart.ImportFileViewModel;
-                import.LoadFile.Execute(null);
+                Tap(LoadIcon(clamping), AppResources.SelectFile);
                 await AppFixture.Until(() => import.ParseFileCommand.CanExecute(null));
-                import.ParseFileCommand.Execute(null);
+                Tap(null, AppResources.Next);
                 await AppFixture.Until(() => import.LoadDataCommand.CanExecute(null));
-                import.LoadDataCommand.Execute(null);
+                Tap(null, AppResources.LoadFile);
                 File.Delete(path);
 
                 Assert.True(chart.HasOfflineData);
