@@ -36,7 +36,7 @@ namespace Quavatia.Tests.Views
         }
 
         [Fact]
-        public async Task ConnectingTheFakeQE2008WSetShowsItsApplicationsAndItsSensorsInAbout()
+        public async Task ConnectingTheFakeQE2008WSetShowsItsApplicationsAndItsSensorsInAboutOnEachConnect()
         {
             var set = list.OfflineQE2008W;
             set.ConnectionToggleCommand.Execute(null);
@@ -51,6 +51,12 @@ namespace Quavatia.Tests.Views
                 Assert.Equal(8, about.DevicesInfo.Count);
                 Assert.All(about.DevicesInfo, sensor => Assert.True(sensor.IsConnected));
                 Assert.Equal(8, about.DevicesInfo.Select(sensor => sensor.SerialNumber).Distinct().Count());
+
+                set.ConnectionToggleCommand.Execute(null);
+                await AppFixture.Until(() => set.State == ActivityState.Inactive, 2);
+                set.ConnectionToggleCommand.Execute(null);
+                await AppFixture.Until(() => set.State == ActivityState.Active, 2);
+                Assert.Equal(8, about.DevicesInfo.Count);   // not listed again on a reconnect
             }
             finally
             {

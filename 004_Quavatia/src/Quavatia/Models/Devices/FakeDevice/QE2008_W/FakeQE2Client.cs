@@ -96,6 +96,7 @@ namespace Quavatia.Models.Devices.FakeDevice.QE2008_W {
     public override async Task<bool> StartAsync() {
       await base.StartAsync();
       var sensors = this.GetSensorsModels?.Invoke().ToList();
+      this.SystemInfo.DevicesInfo.Clear();
       foreach (var sensor in sensors) {
         this.SystemInfo.DevicesInfo.Add(new StandAloneDeviceInfoViewModel(null) {
           IsConnected = true,
