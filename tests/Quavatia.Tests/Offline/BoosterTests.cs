@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Quavatia.Models.Devices;
 using Quavatia.ViewModels;
 using Xunit;
 using static Quavatia.Tests.AppFixture;
@@ -25,7 +24,9 @@ namespace Quavatia.Tests.Offline
             about.OnClickCommand.Execute(null);
             var config = (QEBoosterConfigViewModel)about.View.BindingContext;
 
-            Assert.Equal(100, ((DeviceClientBase)((DeviceViewModel)booster.DeviceModel).DeviceClient).BatteryViewModel.BatteryLevel);
+            var battery = Find<Quavatia.Views.BatteryView>(Find<Quavatia.Views.DeviceStatusView>(fixture.App.MainPage));   // the menu header's
+            Assert.True(battery.IsVisible);
+            Assert.Equal(100, ((BatteryViewModel)battery.BindingContext).BatteryLevel);
             config.ChangeNameCommand.Execute("Press 7");
             config.ChangeNamePopup.YesCommand.Execute(null);
             await Until(() => booster.Name.Value == "Press 7");

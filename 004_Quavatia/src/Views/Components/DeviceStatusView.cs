@@ -7,7 +7,7 @@ namespace Quavatia.Views
 {
     /// <summary>
     /// Menu header of a stand-alone device (BindingContext: its device view model):
-    /// the device picture, its name, and an online dot with the connection status.
+    /// the device picture, its name, and an online dot with the connection status and the battery.
     /// </summary>
     public class DeviceStatusView : Grid
     {
@@ -59,6 +59,13 @@ namespace Quavatia.Views
             };
             statusLabel.SetBinding(Label.TextProperty, new Binding("ConnectionStatus", converter: new ConnectionStatusConverter()));
 
+            var battery = new BatteryView
+            {
+                VerticalOptions = LayoutOptions.Center
+            };
+            battery.SetBinding(BindingContextProperty, "BatteryViewModel");
+            battery.SetBinding(IsVisibleProperty, new Binding("BindingContext.ShowBatteryStatus", source: this));
+
             var infoStack = new StackLayout
             {
                 Spacing = 1,
@@ -70,7 +77,7 @@ namespace Quavatia.Views
                     {
                         Orientation = StackOrientation.Horizontal,
                         HorizontalOptions = LayoutOptions.CenterAndExpand,
-                        Children = { onlineDot, statusLabel }
+                        Children = { onlineDot, statusLabel, battery }
                     }
                 }
             };
