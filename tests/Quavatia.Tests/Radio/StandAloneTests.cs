@@ -60,12 +60,14 @@ namespace Quavatia.Tests.Radio
         public async Task CalibrationScreenSendsTheChosenPointToTheSensor()
         {
             var item = await ConnectStandAlone();
-            var calibration = (CalibrationViewModel)item.DeviceModel.MenuView.Single(menu => menu.Label == Resx.AppResources.SensorCalibration).View.BindingContext;
+            var view = item.DeviceModel.MenuView.Single(menu => menu.Label == Resx.AppResources.SensorCalibration).View;
+            var (calibration, send) = ((CalibrationViewModel)view.BindingContext, Find<Quavatia.CustomControls.Button>(view));
+            Assert.False(send.Command.CanExecute(null));   // no measurement chosen: Send is refused
 
             calibration.Measurement.SettingValue = calibration.Measurement.Options.First(m => m.Type == MeasurementType.Strain);
             calibration.CalibrationIndex.SettingValue = 2;
             calibration.CalibrationValue.SettingValue = 150.5f;
-            calibration.SendCalibrationRequest.Execute(null);
+            send.Command.Execute(null);
 
             await Until(() => sensor.GetValue(Strain, At(Strain, 5)).Length > 0, 10);
             Assert.Equal(new byte[] { 0, 2 }.Concat(BitConverter.GetBytes(150.5f)), sensor.GetValue(Strain, At(Strain, 5)));

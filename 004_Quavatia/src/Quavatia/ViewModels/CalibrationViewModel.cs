@@ -33,6 +33,7 @@ namespace Quavatia.ViewModels
 
         public CalibrationViewModel()
         {
+            SendCalibrationRequest = new Command(OnCalibrationRequestAction, () => Measurement.Value != null);
             Measurement = new PickerSetting<MeasurementViewModel>(null)
             {
                 Options = new ObservableCollection<MeasurementViewModel>(),
@@ -42,7 +43,6 @@ namespace Quavatia.ViewModels
             // Five calibration points for each measurement (the motion client's axes are five indices apart).
             CalibrationIndex = new PickerSetting<int>(0) { Options = new ObservableCollection<int> { 0, 1, 2, 3, 4 }, IsEnabled = true };
             CalibrationValue = new NummericEntrySetting<float>(0) { IsEnabled = true };
-            SendCalibrationRequest = new Command(OnCalibrationRequestAction);
             SendReset = new Command(OnResetCommand);
             SubscribeToNotifications();
         }
@@ -89,6 +89,7 @@ namespace Quavatia.ViewModels
 
         void OnMeasurementUpdated(MeasurementViewModel meas)
         {
+            SendCalibrationRequest.ChangeCanExecute();
             if (meas == null) return;
             if (meas.Measurement.Resolution != 0)
             {
