@@ -14,7 +14,9 @@ namespace AndroidHost
 
         public override void Post(SendOrPostCallback d, object state)
         {
-            queue.Add((d, state));
+            lock (queue)
+                if (!queue.IsAddingCompleted)
+                    queue.Add((d, state));
         }
 
         public override void Send(SendOrPostCallback d, object state)
@@ -69,10 +71,11 @@ namespace AndroidHost
             }
         }
 
-        /// <summary>Ends Run once the callbacks posted so far have run.</summary>
+        /// <summary>Ends Run once the callbacks posted so far have run; later posts are dropped, as by Android's quit looper.</summary>
         public void Quit()
         {
-            queue.CompleteAdding();
+            lock (queue)
+                queue.CompleteAdding();
         }
     }
 }
