@@ -14,6 +14,7 @@ namespace Android.Content.PM
     public enum Permission
     {
         Granted = 0,
+        Denied = -1,
     }
 
     [Flags]
