@@ -23,9 +23,9 @@ namespace DalroVex
             CT = new CancellationTokenSource(timeout);
             CT.Token.Register(() =>
             {
-                TrySetResult(defaultValue);
+                bool timedOut = TrySetResult(defaultValue);
                 CT.Dispose();
-                if (LogTimeouts)
+                if (timedOut && LogTimeouts)
                 {
                     Microsoft.AppCenter.Analytics.Analytics.TrackEvent("Task Timed Out", new Dictionary<string, string>()
                     {

@@ -21,6 +21,16 @@ namespace Quavatia.Tests.DalroVex
             Assert.Equal("50 ms", reported.Properties["Time"]);
         }
 
+        [Fact]
+        public async Task AnswerInTimeIsNotReportedAsTimeOut()
+        {
+            var tcs = new TCS<int>("Read Firmware Version", 0, timeout: 50);
+            tcs.SetResult(7);
+
+            await Task.Delay(300);
+            Assert.DoesNotContain(Analytics.TrackedEvents, e => e.Name == "Task Timed Out" && e.Properties["Name"] == "Read Firmware Version");
+        }
+
         static async Task<(string Name, System.Collections.Generic.IDictionary<string, string> Properties)> WaitFor(
             System.Func<(string Name, System.Collections.Generic.IDictionary<string, string> Properties)> find)
         {
