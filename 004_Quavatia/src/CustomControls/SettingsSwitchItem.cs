@@ -39,13 +39,18 @@ namespace Quavatia.CustomControls
 
         public static readonly BindableProperty ChildrenSourceProperty =
             BindableProperty.Create(nameof(ChildrenSource), typeof(IEnumerable), typeof(SettingsSwitchItem), null,
-                propertyChanged: (bindable, oldValue, newValue) =>
-                    BindableLayout.SetItemsSource((bindable as SettingsSwitchItem).ChildrenStack, (IEnumerable)newValue));
+                propertyChanged: (bindable, oldValue, newValue) => (bindable as SettingsSwitchItem).ShowChildren());
 
         public static readonly BindableProperty ChildrenItemTemplateProperty =
             BindableProperty.Create(nameof(ChildrenItemTemplate), typeof(object), typeof(SettingsSwitchItem), null,
-                propertyChanged: (bindable, oldValue, newValue) =>
-                    BindableLayout.SetItemTemplate((bindable as SettingsSwitchItem).ChildrenStack, newValue as DataTemplate));
+                propertyChanged: (bindable, oldValue, newValue) => (bindable as SettingsSwitchItem).ShowChildren());
+
+        // The children's views are made from the template; with none (each would show as its type name) ChildSettings holds them.
+        void ShowChildren()
+        {
+            BindableLayout.SetItemTemplate(ChildrenStack, ChildrenItemTemplate as DataTemplate);
+            BindableLayout.SetItemsSource(ChildrenStack, ChildrenItemTemplate != null ? ChildrenSource : null);
+        }
 
         public string Label
         {

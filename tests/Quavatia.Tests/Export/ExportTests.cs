@@ -14,6 +14,7 @@ using Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration;
 using Quavatia.Views;
 using Quavatia.Views.Components;
 using Quavatia.Views.Components.Settings;
+using Quavatia.Views.SystemSpecific.QE.Bending_Beam_Calibration;
 using Quavatia.Views.SystemSpecific.QE.QE2008;
 using UglyToad.PdfPig;
 using Xamarin.Essentials;
@@ -276,6 +277,17 @@ namespace Quavatia.Tests.Export
             Assert.Contains(report.SerialNumber.SettingValue, text);
             Assert.Contains("Hopper", text);
             Assert.Contains("QE1008-W", text);
+        }
+
+        [Fact]
+        public void ServiceCertificateShowsTheAddressAndContactFieldsWhenPredefinedValuesAreSwitchedOff()
+        {
+            var popup = new ReportCreationPopup { BindingContext = new ReportCreationViewModel("QE1008-W") };   // as the beam tool shows it
+
+            AppFixture.Find<SettingsSwitchItem>(popup).IsOn = false;   // the switch's row tapped
+
+            Assert.Equal(9, AppFixture.All<TextEntrySettingView>(popup).Count(view => view.IsVisible));   // with operator and serial number
+            Assert.DoesNotContain(AppFixture.All<Xamarin.Forms.Label>(popup), label => label.Text == typeof(TextEntrySetting).FullName);
         }
     }
 }

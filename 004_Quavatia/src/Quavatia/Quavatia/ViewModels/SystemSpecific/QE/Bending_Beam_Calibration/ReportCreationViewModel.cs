@@ -363,6 +363,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		{
 			CancelOnCurtainTouch = false;
 			Model.SettingValue = sensorModel;
+			foreach (var setting in new ISettingViewModelBase[] { SubsidiaryName, AddressLine1, AddressLine2, AddressLine3, AddressLine4, Telephone, Email })
+				UseDefaultSubsidiaryValues.Children.Add(setting);
 
 			SerialNumber.OnValueUpdated = (val) =>
 			{
