@@ -228,8 +228,6 @@ namespace Xamarin.Forms
             property.PropertyChanging?.Invoke(this, original, value);
             OnPropertyChanging(property.PropertyName);
             context.Value = value;
-            property.PropertyChanged?.Invoke(this, original, value);
-            OnPropertyChanged(property.PropertyName);
 
             if (!fromBinding && !context.IsApplyingBinding && context.Binding != null)
             {
@@ -243,6 +241,9 @@ namespace Xamarin.Forms
                     context.IsApplyingBinding = false;
                 }
             }
+
+            property.PropertyChanged?.Invoke(this, original, value);
+            OnPropertyChanged(property.PropertyName);
         }
 
         /// <summary>Sets a value given by a style or a visual state: it does not override a value set directly.</summary>

@@ -50,8 +50,13 @@ namespace Quavatia.Tests.Export
         {
             openDialog.Execute(null);
             var popup = AppFixture.Newest<ExportSettingPopup>(fixture.App.MainPage);
+            var save = AppFixture.Find<CircularButton>(popup);
+            foreach (var box in AppFixture.All<CheckBox>(popup))
+                box.IsChecked = false;
+            Assert.False(save.IsEnabled);   // Save follows the ticks
             foreach (var box in AppFixture.All<CheckBox>(popup))
                 box.IsChecked = ((IFileExporter)box.BindingContext).ExtensionShortLabel == extension;
+            Assert.True(save.IsEnabled);
             if (comment != null)
                 AppFixture.All<Editor>(popup).Single(editor => editor.BindingContext is PDFFileExporter).Text = comment;
             ((TextEntrySetting)AppFixture.Find<TextEntrySettingView>(popup).BindingContext).SettingValue = $"export-{Guid.NewGuid():N}";
@@ -66,7 +71,6 @@ namespace Quavatia.Tests.Export
             };
             try
             {
-                var save = AppFixture.Find<CircularButton>(popup);
                 save.Command.Execute(save.CommandParameter);
                 return await shared.Task.WaitAsync(TimeSpan.FromSeconds(60));
             }
