@@ -15,6 +15,7 @@ using Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration;
 using Quavatia.Views;
 using Quavatia.Views.Components;
 using Quavatia.Views.Components.Settings;
+using Quavatia.Views.SystemSpecific.QE.Bending_Beam_Calibration;
 using Quavatia.Views.SystemSpecific.QE.QE2008;
 using UglyToad.PdfPig;
 using Xamarin.Essentials;
@@ -50,8 +51,13 @@ namespace Quavatia.Tests.Export
         {
             openDialog.Execute(null);
             var popup = AppFixture.Newest<ExportSettingPopup>(fixture.App.MainPage);
+            var save = AppFixture.Find<CircularButton>(popup);
+            foreach (var box in AppFixture.All<CheckBox>(popup))
+                box.IsChecked = false;
+            Assert.False(save.IsEnabled);   // Save follows the ticks
             foreach (var box in AppFixture.All<CheckBox>(popup))
                 box.IsChecked = ((IFileExporter)box.BindingContext).ExtensionShortLabel == extension;
+            Assert.True(save.IsEnabled);
             if (comment != null)
                 AppFixture.All<Editor>(popup).Single(editor => editor.BindingContext is PDFFileExporter).Text = comment;
             ((TextEntrySetting)AppFixture.Find<TextEntrySettingView>(popup).BindingContext).SettingValue = $"export-{Guid.NewGuid():N}";
@@ -66,7 +72,6 @@ namespace Quavatia.Tests.Export
             };
             try
             {
-                var save = AppFixture.Find<CircularButton>(popup);
                 save.Command.Execute(save.CommandParameter);
                 return await shared.Task.WaitAsync(TimeSpan.FromSeconds(60));
             }
@@ -289,6 +294,17 @@ namespace Quavatia.Tests.Export
             Assert.Contains(report.SerialNumber.SettingValue, text);
             Assert.Contains("Hopper", text);
             Assert.Contains("QE1008-W", text);
+        }
+
+        [Fact]
+        public void ServiceCertificateShowsTheAddressAndContactFieldsWhenPredefinedValuesAreSwitchedOff()
+        {
+            var popup = new ReportCreationPopup { BindingContext = new ReportCreationViewModel("QE1008-W") };   // as the beam tool shows it
+
+            AppFixture.Find<SettingsSwitchItem>(popup).IsOn = false;   // the switch's row tapped
+
+            Assert.Equal(9, AppFixture.All<TextEntrySettingView>(popup).Count(view => view.IsVisible));   // with operator and serial number
+            Assert.DoesNotContain(AppFixture.All<Xamarin.Forms.Label>(popup), label => label.Text == typeof(TextEntrySetting).FullName);
         }
     }
 }
