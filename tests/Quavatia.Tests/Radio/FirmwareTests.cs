@@ -34,9 +34,11 @@ namespace Quavatia.Tests.Radio
         byte objectType;
         readonly HttpListener server = new HttpListener();
         readonly string setting = QE2008WBuilder.FirmwareURL;
+        readonly AppFixture fixture;
 
         public FirmwareTests(AppFixture fixture)
         {
+            this.fixture = fixture;
             var port = new TcpListener(IPAddress.Loopback, 0);
             port.Start();
             var address = $"http://localhost:{((IPEndPoint)port.LocalEndpoint).Port}/";
@@ -123,7 +125,7 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task ConnectingFetchesTheNewerFirmwareAndItsManifestNamesTheFilesToFlash()
         {
-            var item = await ConnectStandAlone();
+            var item = await ConnectStandAlone(fixture, sensor);
             var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
             try
             {
@@ -145,7 +147,7 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task FlashingTheFirmwareSendsTheInitPacketAndTheApplicationToTheBootloader()
         {
-            var item = await ConnectStandAlone();
+            var item = await ConnectStandAlone(fixture, sensor);
             var settings = ((QEStandAloneClient)item.DeviceModel.DeviceClient).ConfigViewModel;
             var statuses = new List<ProgressTracker.ProgressStatus>();
             settings.FirmwareUpdateResult.PropertyChanged += (sender, e) =>

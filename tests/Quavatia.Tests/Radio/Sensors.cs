@@ -3,8 +3,9 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Android.Bluetooth;
-using Quavatia.Devices;
 using Quavatia.ViewModels;
+using Quavatia.Views;
+using static Quavatia.Tests.AppFixture;
 
 namespace Quavatia.Tests.Radio
 {
@@ -77,17 +78,31 @@ namespace Quavatia.Tests.Radio
         /// <summary>Values as the measurement clients read them: little-endian floats.</summary>
         public static byte[] Floats(params float[] values) => values.SelectMany(BitConverter.GetBytes).ToArray();
 
-        /// <summary>Finds the stand-alone QE2008-W on the radio with its factory and connects it, as its list item does.</summary>
-        public static async Task<DeviceListItemViewModelBase> ConnectStandAlone()
+        /// <summary>Connects a sensor of a set as a user does: scans from the device list, holds the set's item to open
+        /// its sensor list, selects the sensor there and taps its Connect.</summary>
+        public static async Task<DeviceListItemViewModelBase> ConnectStandAlone(AppFixture fixture, Peripheral sensor)
         {
-            var factory = QE2008WBuilder.Factory;
-            var found = new TaskCompletionSource<IDeviceViewModel>();
-            factory.DiscoveredDevice += (sender, device) => found.TrySetResult(device);
-            await App.DeviceScanner.BLEManager.ScanAsyncFor(factory.Filter, 5000);
-            var network = (MultiDeviceViewModelBase)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-            var item = new DeviceListItemViewModelBase(network.StandaloneDevice);
-            await item.ActivateAsync();
+            var scan = Find<ScanListView>(fixture.DeviceList);
+            if (!scan.IsRefreshing)
+                scan.RefreshCommand.Execute(null);   // the list pulled down, unless it is already scanning
+            await Until(() => !scan.IsRefreshing, 20);
+            var sets = (DeviceListView)scan.PullableContent;
+            sets.HoldCommand.Execute((await Select(sets, item => item.DeviceModel is IMultiDeviceViewModel set
+                && set.StandaloneDevicesList.Any(device => device.Key == sensor.Address))).BindingContext);
+            var shown = await Select(Find<DeviceListView>(Newest<MultiDevicePopup>(fixture.App.MainPage)), item => item.Key == sensor.Address);
+            Find<Quavatia.CustomControls.Button>(shown).Command.Execute(null);
+            var item = (DeviceListItemViewModelBase)shown.BindingContext;
+            await Until(() => item.State == ActivityState.Active, 10);
             return item;
+        }
+
+        /// <summary>Selects an item once the list shows it, as a touch does.</summary>
+        static async Task<DeviceListItem> Select(DeviceListView list, Func<DeviceListItemViewModelBase, bool> which)
+        {
+            DeviceListItem shown = null;
+            await Until(() => (shown = All<DeviceListItem>(list).FirstOrDefault(view => which((DeviceListItemViewModelBase)view.BindingContext))) != null);
+            list.SelectedItem = shown.BindingContext;
+            return shown;
         }
     }
 }

@@ -14,23 +14,28 @@ using static Quavatia.Tests.Radio.Sensors;
 
 namespace Quavatia.Tests.Radio
 {
-    /// <summary>A stand-alone QE2008-W over the radio: found by its factory, connected from its list item as its
-    /// network's popup does.</summary>
+    /// <summary>A stand-alone QE2008-W over the radio: scanned and connected from its set's sensor list.</summary>
     [Collection("App")]
     public class StandAloneTests : IDisposable
     {
         readonly Peripheral sensor = QE2008W("1.1", "C0:FF:EE:00:10:01");
+        readonly AppFixture fixture;
 
-        public StandAloneTests(AppFixture fixture) => BluetoothRadio.Add(sensor);
+        public StandAloneTests(AppFixture fixture)
+        {
+            this.fixture = fixture;
+            BluetoothRadio.Add(sensor);
+        }
 
         public void Dispose() => BluetoothRadio.Remove(sensor.Address);
 
         [Fact]
         public async Task ConnectedSensorReadsItsConfigurationAndSendsItsMeasurementsToTheViewModels()
         {
-            var item = await ConnectStandAlone();
+            var item = await ConnectStandAlone(fixture, sensor);
             var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
             Assert.Equal(ActivityState.Active, item.State);
+            Assert.True(item.IsSelected);   // the set's sensor list keeps it selected: its Disconnect stays shown
             Assert.Equal("1.2.3", client.ConfigViewModel.FirmwareVersion);
             Assert.Equal("NETWORK001", client.ConfigViewModel.NetworkID);
 
@@ -59,7 +64,7 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task CalibrationScreenSendsTheChosenPointToTheSensor()
         {
-            var item = await ConnectStandAlone();
+            var item = await ConnectStandAlone(fixture, sensor);
             var calibration = (CalibrationViewModel)item.DeviceModel.MenuView.Single(menu => menu.Label == Resx.AppResources.SensorCalibration).View.BindingContext;
 
             calibration.Measurement.SettingValue = calibration.Measurement.Options.First(m => m.Type == MeasurementType.Strain);
@@ -75,7 +80,7 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task FactoryResetFromTheSettingsWritesTheResetCommand()
         {
-            var item = await ConnectStandAlone();
+            var item = await ConnectStandAlone(fixture, sensor);
             var settings = ((QEStandAloneClient)item.DeviceModel.DeviceClient).ConfigViewModel;
 
             settings.FactoryResetDialogPopup.YesCommand.Execute(null);
@@ -88,7 +93,7 @@ namespace Quavatia.Tests.Radio
         [Fact]
         public async Task LeavingTheNetworkFailsOnceTheSensorIsOutOfRange()
         {
-            var item = await ConnectStandAlone();
+            var item = await ConnectStandAlone(fixture, sensor);
             var client = (QEStandAloneClient)item.DeviceModel.DeviceClient;
 
             BluetoothRadio.Remove(sensor.Address);

@@ -50,7 +50,7 @@ namespace Quavatia.ViewModels.DeviceList
         void OnDeviceListPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "SelectedItem")
-                if (MultiDeviceConnection.Status != ConnectionStatus.Connected)
+                if (MultiDeviceConnection.Status == ConnectionStatus.Connected)
                     MultiDeviceListVM.ReselectAsync(null);
         }
 
