@@ -158,15 +158,19 @@ namespace Xamarin.Forms
             OnBindingContextChanged();
         }
 
+        // Locked: the stand-in has no single UI thread (timers and tests touch views from the thread pool).
         PropertyContext GetOrCreateContext(BindableProperty property)
         {
-            if (!properties.TryGetValue(property, out var context))
+            lock (properties)
             {
-                context = new PropertyContext();
-                context.Value = property.DefaultValueCreator != null ? property.DefaultValueCreator(this) : property.DefaultValue;
-                properties.Add(property, context);
+                if (!properties.TryGetValue(property, out var context))
+                {
+                    context = new PropertyContext();
+                    context.Value = property.DefaultValueCreator != null ? property.DefaultValueCreator(this) : property.DefaultValue;
+                    properties.Add(property, context);
+                }
+                return context;
             }
-            return context;
         }
 
         /// <summary>Sets a value coming from a binding: it keeps the binding and does not push back to the source.</summary>
