@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content.PM;
 using Quavatia.Droid;
+using Quavatia.ViewModels;
 using Quavatia.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -42,6 +43,13 @@ namespace Quavatia.Tests
         {
             for (int i = 0; i < seconds * 50 && !condition(); i++) await Task.Delay(20);
             Assert.True(condition());
+        }
+
+        /// <summary>Taps a device list item's connection toggle and waits until the item is in the given state.</summary>
+        public static async Task Toggle(DeviceListItemViewModelBase item, ActivityState state, int seconds = 5)
+        {
+            item.ConnectionToggleCommand.Execute(null);
+            await Until(() => item.State == state, seconds);
         }
 
         /// <summary>Every element of type T in the element tree under the root, the root first.</summary>

@@ -167,13 +167,10 @@ namespace Quavatia.Tests.Export
         static CircularButton SaveIcon(ApplicationView clamping) => Offline.ChartTests.Button(AppFixture.Find<ChartControls>(clamping.Pages[1].View), 3);
         static CircularButton LoadIcon(ApplicationView clamping) => Offline.ChartTests.Button(AppFixture.Find<ChartControls>(clamping.Pages[1].View), 4);
 
-        // Taps the icon, if any, then the button with the given text in the newest load-file popup.
-        void Tap(CircularButton icon, string text)
-        {
-            icon?.Command.Execute(null);
+        // Taps the button with the given text in the newest load-file popup.
+        internal static void Tap(AppFixture fixture, string text) =>
             AppFixture.All<Quavatia.CustomControls.Button>(AppFixture.Newest<LoadFilePopupContent>(fixture.App.MainPage))
                 .First(button => button.Text == text).Command.Execute(null);
-        }
 
         // Each series' points by time (the last one plotted at a time), as the CSV keeps them: in single precision.
         static List<string> Points(DataLoggerBase chart) => chart.Series
@@ -196,11 +193,12 @@ namespace Quavatia.Tests.Export
                 var (path, _) = await Save(SaveIcon(clamping).Command, "csv", () => 0);
                 FilePicker.NextPick = path;
                 var import = chart.ImportFileViewModel;
-                Tap(LoadIcon(clamping), AppResources.SelectFile);
+                LoadIcon(clamping).Command.Execute(null);
+                Tap(fixture, AppResources.SelectFile);
                 await AppFixture.Until(() => import.ParseFileCommand.CanExecute(null));
-                Tap(null, AppResources.Next);
+                Tap(fixture, AppResources.Next);
                 await AppFixture.Until(() => import.LoadDataCommand.CanExecute(null));
-                Tap(null, AppResources.LoadFile);
+                Tap(fixture, AppResources.LoadFile);
                 File.Delete(path);
 
                 Assert.True(chart.HasOfflineData);

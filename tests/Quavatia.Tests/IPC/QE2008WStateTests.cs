@@ -22,17 +22,11 @@ namespace Quavatia.Tests.IPC
         static Task<IPCMessage> Request(string action) =>
             Controller.ProcessIncomeRequests(new Dictionary<string, object> { { "ACTION", action }, { "IPC Version", "1.0" } });
 
-        static async Task Toggle(DeviceListItemViewModelBase item, ActivityState state)
-        {
-            item.ConnectionToggleCommand.Execute(null);
-            await AppFixture.Until(() => item.State == state);
-        }
-
         [Fact]
         public async Task ConnectedFakeQE2008WAnswersWithItsLiveClampingValuesUntilDisconnected()
         {
             var qe2 = list.OfflineQE2008W;
-            await Toggle(qe2, ActivityState.Active);
+            await AppFixture.Toggle(qe2, ActivityState.Active);
             await Task.Delay(500);   // the fake replays a value every 100 ms
 
             var reply = await Request("GetClampingMeasurements");
@@ -47,15 +41,15 @@ namespace Quavatia.Tests.IPC
             });
             Assert.Equal(4, status["TieBars"].Count());
 
-            await Toggle(qe2, ActivityState.Inactive);
+            await AppFixture.Toggle(qe2, ActivityState.Inactive);
             var actions = (string)(await Controller.ProcessIncomeRequests(new Dictionary<string, object> { { "ACTION", "GetActions" } })).Message["Actions"];
             Assert.Contains("Action: ScanForDevices", actions);
             Assert.DoesNotContain("GetClampingMeasurements", actions);
             Assert.Equal(IPCStatus.OK, (await Request("ScanForDevices")).Status);
 
-            await Toggle(qe2, ActivityState.Active);   // the same list item: its menu is not built again
+            await AppFixture.Toggle(qe2, ActivityState.Active);   // the same list item: its menu is not built again
             Assert.Equal(IPCStatus.OK, (await Request("GetClampingMeasurements")).Status);
-            await Toggle(qe2, ActivityState.Inactive);
+            await AppFixture.Toggle(qe2, ActivityState.Inactive);
             await AppFixture.Until(() => !list.IsScanning, 20);   // the scan asked for lasts 15 s
         }
     }

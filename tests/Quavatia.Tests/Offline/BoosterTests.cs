@@ -18,8 +18,7 @@ namespace Quavatia.Tests.Offline
         public async Task BoosterIsRenamedShowsItsBatteryAndUpdatesItsFirmware()
         {
             var booster = ((ScanListViewModel)fixture.DeviceList.BindingContext).OfflineQEBooster;
-            booster.ConnectionToggleCommand.Execute(null);
-            await Until(() => booster.State == ActivityState.Active);
+            await Toggle(booster, ActivityState.Active);
             var about = booster.DeviceModel.MenuView.Last();
             about.OnClickCommand.Execute(null);
             var config = (QEBoosterConfigViewModel)about.View.BindingContext;
@@ -38,8 +37,7 @@ namespace Quavatia.Tests.Offline
             await Until(() => booster.State == ActivityState.Inactive, 20);   // the booster restarts after its update
             Assert.Equal("2.2.0", config.FirmwareVersion);
 
-            booster.ConnectionToggleCommand.Execute(null);
-            await Until(() => booster.State == ActivityState.Active);
+            await Toggle(booster, ActivityState.Active);
             Assert.True(config.IsFirmwareUptoDate);
             Assert.False(config.FlashFirmwareCommand.CanExecute(null));
             await booster.DeactivateAsync();
@@ -49,8 +47,7 @@ namespace Quavatia.Tests.Offline
         public async Task BoosterSensorIsMappedFromItsContextMenu()
         {
             var booster = ((ScanListViewModel)fixture.DeviceList.BindingContext).OfflineQEBooster;
-            booster.ConnectionToggleCommand.Execute(null);
-            await Until(() => booster.State == ActivityState.Active);
+            await Toggle(booster, ActivityState.Active);
             try
             {
                 var clamping = booster.DeviceModel.MenuView.First().Children[0];

@@ -22,8 +22,7 @@ namespace Quavatia.Tests.Offline
         public static async Task<FakeQE2008W> OpenAsync(AppFixture fixture, int index)
         {
             var set = new FakeQE2008W(((ScanListViewModel)fixture.DeviceList.BindingContext).OfflineQE2008W);
-            set.item.ConnectionToggleCommand.Execute(null);
-            await Until(() => set.item.State == ActivityState.Active);
+            await Toggle(set.item, ActivityState.Active);
             set.Application = set.item.DeviceModel.MenuView.First().Children[index];
             set.Application.OnClickCommand.Execute(null);
             return set;

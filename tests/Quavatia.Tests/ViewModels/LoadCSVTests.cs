@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using Quavatia.ViewModels;
 using Quavatia.Views;
@@ -27,11 +26,10 @@ namespace Quavatia.Tests.ViewModels
                 await using var set = await Offline.FakeQE2008W.OpenAsync(fixture, 0);
                 var controls = AppFixture.Find<ChartControls>(((ApplicationView)set.Application.View).Pages[1].View);
                 Offline.ChartTests.Button(controls, 4).Command.Execute(null);   // the clamping chart's load icon
-                var popup = AppFixture.Newest<LoadFilePopupContent>(fixture.App.MainPage);
-                var csv = (LoadCSVPopupViewModel)popup.BindingContext;
+                var csv = (LoadCSVPopupViewModel)AppFixture.Newest<LoadFilePopupContent>(fixture.App.MainPage).BindingContext;
 
                 FilePicker.NextPick = path;
-                AppFixture.All<Quavatia.CustomControls.Button>(popup).First(button => button.Text == Quavatia.Resx.AppResources.SelectFile).Command.Execute(null);
+                Export.ExportTests.Tap(fixture, Quavatia.Resx.AppResources.SelectFile);
                 await AppFixture.Until(() => csv.CSVInfo != null, 2);
 
                 Assert.Equal(Path.GetFileName(path), csv.FileName.SettingValue);

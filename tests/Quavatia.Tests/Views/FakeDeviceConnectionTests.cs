@@ -39,8 +39,7 @@ namespace Quavatia.Tests.Views
         public async Task ConnectingTheFakeQE2008WSetShowsItsApplicationsAndItsSensorsInAboutOnEachConnect()
         {
             var set = list.OfflineQE2008W;
-            set.ConnectionToggleCommand.Execute(null);
-            await AppFixture.Until(() => set.State == ActivityState.Active, 2);
+            await AppFixture.Toggle(set, ActivityState.Active, 2);
             try
             {
                 var menu = set.DeviceModel.MenuView.ToList();
@@ -52,16 +51,13 @@ namespace Quavatia.Tests.Views
                 Assert.All(about.DevicesInfo, sensor => Assert.True(sensor.IsConnected));
                 Assert.Equal(8, about.DevicesInfo.Select(sensor => sensor.SerialNumber).Distinct().Count());
 
-                set.ConnectionToggleCommand.Execute(null);
-                await AppFixture.Until(() => set.State == ActivityState.Inactive, 2);
-                set.ConnectionToggleCommand.Execute(null);
-                await AppFixture.Until(() => set.State == ActivityState.Active, 2);
+                await AppFixture.Toggle(set, ActivityState.Inactive, 2);
+                await AppFixture.Toggle(set, ActivityState.Active, 2);
                 Assert.Equal(8, about.DevicesInfo.Count);   // not listed again on a reconnect
             }
             finally
             {
-                set.ConnectionToggleCommand.Execute(null);
-                await AppFixture.Until(() => set.State == ActivityState.Inactive, 2);
+                await AppFixture.Toggle(set, ActivityState.Inactive, 2);
             }
             Assert.Null(App.AppModel.LastActiveDevice);
         }
