@@ -97,6 +97,43 @@ namespace Quavatia.Tests.Offline
         }
 
         [Fact]
+        public async Task ATieBarTurnedOnAgainCountsForTheWorstOnceItHasAStrain()
+        {
+            await using var set = await OpenAsync(fixture, 0);
+            var measurement = set.Page<QEMeasurementViewModel>(0);
+            var clamping = measurement.ClampingModel;
+            var page = ((Quavatia.Views.ApplicationView)set.Application.View).Pages[0].View;
+            double tolerance = QEParametersModel.Tolerance.SettingValue;
+            QEParametersModel.Tolerance.SettingValue = 5;
+            try
+            {
+                await Until(() => clamping.WorstTieBar != null);
+                var loaded = clamping.WorstTieBar;   // the tie bar the fake loads most
+                measurement.OnSensorTouchedCommand.Execute(Find(page, loaded));
+                measurement.SensorContextMenuVM.MenuOptions[2].Command.Execute(null);   // Disable
+                await Until(() => loaded.GetMeasurement[MeasurementType.Strain].ValueString == null);
+                clamping.UnsubscribeFromNotifications();   // the next strain update is held back
+                await Task.Delay(200);   // one already under way lands first
+                measurement.OnSensorTouchedCommand.Execute(Find(page, loaded));
+                measurement.SensorContextMenuVM.MenuOptions[2].Command.Execute(null);   // the same entry turns it on again
+                Assert.True(loaded.IsReady && loaded.IsEnabled);
+
+                QEParametersModel.Tolerance.SettingValue = 0.01;   // any deviation picks a worst tie bar
+                await clamping.Update(MeasurementType.Angle);   // a motion update comes first
+
+                Assert.NotNull(clamping.WorstTieBar);
+                Assert.NotSame(loaded, clamping.WorstTieBar);
+                QEParametersModel.Tolerance.SettingValue = 5;
+                clamping.SubscribeToNotifications();
+                await Until(() => clamping.WorstTieBar == loaded);
+            }
+            finally
+            {
+                QEParametersModel.Tolerance.SettingValue = tolerance;
+            }
+        }
+
+        [Fact]
         public async Task MountingCheckMeasuresEachTieBarsAngles()
         {
             await using var set = await OpenAsync(fixture, 0);

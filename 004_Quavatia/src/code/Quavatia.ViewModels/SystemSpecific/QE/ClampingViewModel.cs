@@ -267,7 +267,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
 
             if (tolerance > double.Parse(Deviation.GetMeasurement[MeasurementType.Strain].ValueString)) return null;
 
-            return TieBars.Where(tiebar => tiebar.IsReady && tiebar.IsEnabled)
+            return TieBars.Where(tiebar => tiebar.IsReady && tiebar.IsEnabled && tiebar.GetMeasurement[MeasurementType.Strain].ValueString != null)
                 .OrderByDescending(tiebar => {
                     var tiebarStrain = double.Parse(tiebar.GetMeasurement[MeasurementType.Strain].ValueString);
                     var clampingAverage = double.Parse(Average.GetMeasurement[MeasurementType.Strain].ValueString);
