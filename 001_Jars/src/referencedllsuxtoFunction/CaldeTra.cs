@@ -120,6 +120,7 @@ namespace Com.internals.CaldeTra
     public class VerificationFailedEventArgs : EventArgs
     {
         string p0;
+        public string P0 { get { return p0; } }
         public VerificationFailedEventArgs(string p0)
         {
             this.p0 = p0;
