@@ -23,7 +23,7 @@ namespace DalroVex.Droid
         /// </summary>
         public Func<Task> InitFunc { get; set; } = null;
 
-        public Task Init() => InitFunc?.Invoke();
+        public Task Init() => InitFunc?.Invoke() ?? Task.CompletedTask;
 
         /// <summary>
         /// Check for BLE Permission on Android
