@@ -172,6 +172,7 @@ namespace DalroVex.Droid
                 {
                     ReadTCS.TrySetResult(new byte[0]);
                     TrackFailure(characteristic, "Read Request");
+                    Mutex?.Release();
                 }
             }
             catch (Exception ex)
@@ -201,6 +202,7 @@ namespace DalroVex.Droid
                 {
                     WriteTCS.TrySetResult(false);
                     TrackFailure(characteristic, "Set Local");
+                    Mutex?.Release();
                 }
                 else
                 {
@@ -208,6 +210,7 @@ namespace DalroVex.Droid
                     {
                         WriteTCS.TrySetResult(false);
                         TrackFailure(characteristic, "Write Request");
+                        Mutex?.Release();
                     }
                 }
             }
@@ -232,6 +235,7 @@ namespace DalroVex.Droid
                 {
                     WriteTCS.TrySetResult(false);
                     TrackFailure(characteristic, "Set Local");
+                    Mutex?.Release();
                 }
                 else
                 {
@@ -239,6 +243,7 @@ namespace DalroVex.Droid
                     {
                         WriteTCS.TrySetResult(false);
                         TrackFailure(characteristic, "Write Request");
+                        Mutex?.Release();
                     }
                 }
             }
@@ -271,6 +276,7 @@ namespace DalroVex.Droid
                 {
                     WriteDescriptorTCS.TrySetResult(false);
                     TrackFailure(characteristic, "SetNotification");
+                    Mutex?.Release();
                 }
                 else
                 {
@@ -278,6 +284,7 @@ namespace DalroVex.Droid
                     {
                         WriteDescriptorTCS.TrySetResult(false);
                         TrackFailure(characteristic, "WriteDescriptor");
+                        Mutex?.Release();
                     }
                 }
             }
@@ -303,6 +310,7 @@ namespace DalroVex.Droid
                 {
                     WriteDescriptorTCS.TrySetResult(false);
                     TrackFailure(characteristic, "SetNotification");
+                    Mutex?.Release();
                 }
                 else
                 {
@@ -310,6 +318,7 @@ namespace DalroVex.Droid
                     {
                         WriteDescriptorTCS.TrySetResult(false);
                         TrackFailure(characteristic, "WriteDescriptor");
+                        Mutex?.Release();
                     }
                 }
             }
@@ -335,6 +344,7 @@ namespace DalroVex.Droid
                 {
                     WriteDescriptorTCS.TrySetResult(false);
                     TrackFailure(characteristic, "SetNotification");
+                    Mutex?.Release();
                 }
                 else
                 {
@@ -342,6 +352,7 @@ namespace DalroVex.Droid
                     {
                         WriteDescriptorTCS.TrySetResult(false);
                         TrackFailure(characteristic, "WriteDescriptor");
+                        Mutex?.Release();
                     }
                 }
             }
