@@ -38,9 +38,10 @@ namespace Quavatia.Behaviors
         async Task StartAnimation()
         {
             AnimationStop = new CancellationTokenSource();
+            var token = AnimationStop.Token;
             await Task.Run(async () =>
             {
-                while (!AnimationStop.Token.IsCancellationRequested)
+                while (!token.IsCancellationRequested)
                 {
                     await Label.FadeTo(1, 1000);
                     await Label.FadeTo(0, 2000);
@@ -57,6 +58,8 @@ namespace Quavatia.Behaviors
         protected override void OnDetachingFrom(BindableObject bindable)
         {
             base.OnDetachingFrom(bindable);
+            if (AnimationStop != null)
+                StopAnimation();
             if (Label != null)
             {
                 Label.PropertyChanged -= OnNotificationVisible;
