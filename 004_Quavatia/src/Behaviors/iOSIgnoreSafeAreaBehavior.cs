@@ -14,7 +14,8 @@ namespace Quavatia.Behaviors
 
         public static readonly BindableProperty ExceptionsProperty = BindableProperty
             .CreateAttached("Exceptions", typeof(List<SideExceptions>),
-            typeof(iOSIgnoreSafeAreaBehavior), defaultValue: new List<SideExceptions>(), propertyChanged: AddOrModifyBehavior);
+            typeof(iOSIgnoreSafeAreaBehavior), defaultValue: null, propertyChanged: AddOrModifyBehavior,
+            defaultValueCreator: b => new List<SideExceptions>());
 
         View View;
 
@@ -67,7 +68,7 @@ namespace Quavatia.Behaviors
 
         static void AddOrModifyBehavior(BindableObject bindable, object oldValue, object newValue)
         {
-            if (!(bindable is VisualElement visualElement)) return;
+            if (!(bindable is View visualElement)) return;
 
             var currentBehavior = visualElement.Behaviors.OfType<iOSIgnoreSafeAreaBehavior>();
             if (!currentBehavior.Any()) visualElement.Behaviors.Add(new iOSIgnoreSafeAreaBehavior());
