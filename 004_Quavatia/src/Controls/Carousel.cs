@@ -48,12 +48,14 @@ namespace Quavatia.CustomControls
             }
             else if (propertyName.Equals(nameof(SelectedItem)))
             {
-                SelectedIndex = ItemsSource.Cast<object>().ToList().IndexOf(SelectedItem);
+                var index = ItemsSource?.Cast<object>().ToList().IndexOf(SelectedItem) ?? -1;
+                if (index >= 0)
+                    SelectedIndex = index;
             }
             else if (propertyName.Equals(nameof(ItemsSource)))
             {
                 IsSwiping = false;
-                SelectedItem = ItemsSource?.ElementAt(SelectedIndex);
+                SelectedItem = ItemsSource?.ElementAtOrDefault(SelectedIndex);
             }
             else if(propertyName.Equals(nameof(Duration)))
             {
