@@ -211,7 +211,7 @@ namespace Quavatia.CustomControls
                         startValue, System.Math.Sign(startValue) * 360,
                         Easing.CubicInOut)
                 }
-            }.Commit(this, "IsReturning", length: 2000, rate: 16, finished: (value, cancelled) => StartCycleAnimation(), repeat: () => false);
+            }.Commit(this, "IsReturning", length: 2000, rate: 16, finished: (value, cancelled) => { if (!cancelled) StartCycleAnimation(); }, repeat: () => false);
         }
 
         /// <summary>
