@@ -242,6 +242,13 @@ namespace Quavatia.CustomControls
                 case nameof(ShouldBeTracked):
                     Button.ShouldBeTracked = ShouldBeTracked;
                     break;
+                case nameof(Content):
+                    if (Children.Count == 0 || Children[0] != Content)
+                    {
+                        Children.Clear();
+                        Children.Add(Content);
+                    }
+                    break;
                     #endregion
             }
         }
