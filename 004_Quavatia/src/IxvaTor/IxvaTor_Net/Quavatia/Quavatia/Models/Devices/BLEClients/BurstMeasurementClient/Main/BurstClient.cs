@@ -223,6 +223,7 @@ namespace Quavatia.Models
                             readOK = true;
                         }
                     }
+                    else StoredBursts.Add(null);
                 }
 
                 // Data points will be stored in arrays, and thus indexed explictly, where array index represents the nth burst measurement.
@@ -404,7 +405,7 @@ namespace Quavatia.Models
         private List<DataPoint[]> GetTruncatedBursts(List<DataPoint[]> storedBursts)
         {
             List<DataPoint[]> data = storedBursts.Select((DataPoint[] sb) => sb == null || sb.Count() <= 0 ? null : sb.OrderBy((dp) => dp.Timestamp).ToArray()).ToList();
-            var sharedTime = (Max: (float)data.Where((burst) => burst != null).Select((dpa) => dpa[0].Timestamp).Max().Value, Min: (float)data.Where((burst) => burst != null).Select(dpa => dpa[(int)MaxNumberOfPoints - 1].Timestamp).Min().Value);
+            var sharedTime = (Max: (float)data.Where((burst) => burst != null).Select((dpa) => dpa[0].Timestamp).Max().Value, Min: (float)data.Where((burst) => burst != null).Select(dpa => dpa[dpa.Length - 1].Timestamp).Min().Value);
 
             List<DataPoint[]> truncatedData = new List<DataPoint[]>(storedBursts.Count);
 
