@@ -100,7 +100,7 @@ namespace Quavatia.Models.Devices.BLEClients
         {
             if(XMeasurements != null && YMeasurements != null && ZMeasurements != null)
             {
-                foreach(var measurement in XMeasurements.Concat(YMeasurements).Concat(ZMeasurements))
+                foreach(var measurement in XMeasurements.Concat(YMeasurements).Concat(ZMeasurements).Where(meas => meas != null))
                 {
                     measurement.Ticks = UninitializedMeasurementValue;
                 }
@@ -162,7 +162,8 @@ namespace Quavatia.Models.Devices.BLEClients
         public virtual void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
         {
             double measurement = reader.ReadSingle();
-            sensor.Ticks = NumFormatter.RoundToMultiplesOf(measurement, sensor.Resolution);
+            if (sensor != null)
+                sensor.Ticks = NumFormatter.RoundToMultiplesOf(measurement, sensor.Resolution);
         }
 
         public async Task<bool> Calibrate(int index, float value)
