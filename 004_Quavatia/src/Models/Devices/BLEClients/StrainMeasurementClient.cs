@@ -12,7 +12,8 @@ namespace Quavatia.Models.Devices.BLEClients
 
         public async Task ResetAll()
         {
-            await ResetCharacteristic?.WriteValueAsync(new byte[] { 0x01 });
+            if (ResetCharacteristic != null)
+                await ResetCharacteristic.WriteValueAsync(new byte[] { 0x01 });
         }
         
         public override void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
