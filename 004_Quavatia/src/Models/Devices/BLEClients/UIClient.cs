@@ -107,21 +107,25 @@ namespace Quavatia.Models.Devices.BLEClients
                     countdown.OnCountdownElapsedAction = async () => 
                     {
                         await Mutex.WaitAsync();
-
-                        var configurationRequest = LEDColors.ElementAt(index);
-                        if (configurationRequest == null)
-                            return;
-
-                        configurationRequest.Config = sensor.CurrentLEDConfig;
-                        configurationRequest.HasChanged = true;
-
-                        if (configurationRequest.HasChanged)
+                        try
                         {
-                            await ChangeLEDConfiguration(configurationRequest.Config, index);
-                            configurationRequest.HasChanged = false;
-                        }
+                            var configurationRequest = LEDColors.ElementAt(index);
+                            if (configurationRequest == null)
+                                return;
 
-                        Mutex.Release();
+                            configurationRequest.Config = sensor.CurrentLEDConfig;
+                            configurationRequest.HasChanged = true;
+
+                            if (configurationRequest.HasChanged)
+                            {
+                                await ChangeLEDConfiguration(configurationRequest.Config, index);
+                                configurationRequest.HasChanged = false;
+                            }
+                        }
+                        finally
+                        {
+                            Mutex.Release();
+                        }
                     };
                 }
                 countdown.Start();
