@@ -127,7 +127,7 @@ namespace Quavatia.Models
             var angles = measurements.ToList();
 			double[] deviations = new double[angles.Count()];
 
-			double step = 360 / angles.Count();
+			double step = 360.0 / angles.Count();
 
 			var orderedMeasurements = measurements.OrderBy(measurement => measurement.Ticks);
 			for (int i = 0; i < orderedMeasurements.Count(); i++)
