@@ -29,7 +29,7 @@ namespace Quavatia.Models
 
         private SensorStatus UpdateStatus()
         {
-            switch (Children.Count())
+            switch (Children?.Count() ?? 0)
             {
                 case 0: 
                     return SensorStatus.Disconnected;
