@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Quavatia.Models;
 
@@ -90,6 +91,7 @@ namespace Quavatia.ViewModels
     public async Task<DeviceListItemViewModelBase> AddDevice(IDeviceViewModel deviceViewModel)
     {
       DeviceListItemViewModelBase listItem = null;
+      SynchronizationContext uiContext = SynchronizationContext.Current;
       await Task.Run(() =>
       {
         lock (_lockingObject)
@@ -122,12 +124,12 @@ namespace Quavatia.ViewModels
               {
                 deviceViewModel.Disconnected += OnDeviceDisconnected;
                 listItem = new DeviceListItemViewModelBase(deviceViewModel);
-                DisplayItems.Add(listItem);
+                AddDisplayItem(uiContext, listItem);
               }
               else if(!asMultiDeviceViewModel.BelongsToANetwork)
               {
                 listItem = new DeviceListItemViewModelBase(deviceViewModel) { IsVisible = false };
-                DisplayItems.Add(listItem);
+                AddDisplayItem(uiContext, listItem);
               }
             }
             else
@@ -158,6 +160,12 @@ namespace Quavatia.ViewModels
       });
 
       return listItem;
+    }
+
+    private void AddDisplayItem(SynchronizationContext context, DeviceListItemViewModelBase item)
+    {
+      if (context == null) { DisplayItems.Add(item); }
+      else { context.Send(_ => DisplayItems.Add(item), null); }
     }
 
     protected virtual void OnDeviceDisconnected(object sender, EventArgs e)
