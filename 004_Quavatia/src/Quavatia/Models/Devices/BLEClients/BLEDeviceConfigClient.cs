@@ -54,13 +54,13 @@ namespace Quavatia.Models.Devices.BLEClients
         public async Task<string> GetName()
         {
             var encoding = Encoding.ASCII;
-            var result = await DeviceNameCharacteristic?.ReadValueAsync();
-            return encoding.GetString(result);
+            var result = DeviceNameCharacteristic == null ? null : await DeviceNameCharacteristic.ReadValueAsync();
+            return result == null ? null : encoding.GetString(result);
         }
 
         public async Task SetName(string name)
         {
-            await DeviceNameCharacteristic?.WriteValueAsync(Encoding.ASCII.GetBytes(name));
+            if (DeviceNameCharacteristic != null) await DeviceNameCharacteristic.WriteValueAsync(Encoding.ASCII.GetBytes(name));
         }
 
         /// <summary>
