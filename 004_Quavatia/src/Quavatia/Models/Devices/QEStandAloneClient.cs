@@ -110,23 +110,30 @@ namespace Quavatia.Models.Devices
 
             CalibrationRequestAction = async (MeasurementType type, int index, float value) =>
             {
-                switch (type)
+                try
                 {
-                    case MeasurementType.Strain:
-                        await StrainClient.Calibrate(QE2008WBuilder.NameIndexPairs[DeviceName.Value], index, value);
-                        break;
-                    case MeasurementType.ZAcceleration:
-                        await MotionClient.Calibrate(index, value);
-                        break;
-                    case MeasurementType.YAcceleration:
-                        await MotionClient.Calibrate(index + 5, value);
-                        break;
-                    case MeasurementType.XAcceleration:
-                        await MotionClient.Calibrate(index + 10, value);
-                        break;
-                    default:
-                        await MotionClient.Calibrate(index, value);
-                        break;
+                    switch (type)
+                    {
+                        case MeasurementType.Strain:
+                            await StrainClient.Calibrate(QE2008WBuilder.NameIndexPairs[DeviceName.Value], index, value);
+                            break;
+                        case MeasurementType.ZAcceleration:
+                            await MotionClient.Calibrate(index, value);
+                            break;
+                        case MeasurementType.YAcceleration:
+                            await MotionClient.Calibrate(index + 5, value);
+                            break;
+                        case MeasurementType.XAcceleration:
+                            await MotionClient.Calibrate(index + 10, value);
+                            break;
+                        default:
+                            await MotionClient.Calibrate(index, value);
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex);
                 }
             };
 
