@@ -121,13 +121,13 @@ namespace Quavatia.Models
                 var tempCopy = InactiveClients.ToList();
                 foreach (NetworkClient netClient in tempCopy)
                 {
-                    if (!excludedClients.Contains(netClient.Client)) restartAllOk = restartAllOk && await RestartDisabled(netClient);
+                    if (!excludedClients.Contains(netClient.Client)) restartAllOk = await RestartDisabled(netClient) && restartAllOk;
                 }
             }
             else
             {
                 var tempCopy = InactiveClients.ToList();
-                foreach (NetworkClient netClient in tempCopy) restartAllOk = restartAllOk && await RestartDisabled(netClient);
+                foreach (NetworkClient netClient in tempCopy) restartAllOk = await RestartDisabled(netClient) && restartAllOk;
             }
             return restartAllOk;
         }
