@@ -22,9 +22,9 @@ namespace Quavatia.Behaviors
 
         void OnDropDownOpen(object sender, EventArgs e)
         {
-            ParentScrollView = (VisualElement)Picker.Parent;
+            ParentScrollView = Picker.Parent as VisualElement;
             while (!(ParentScrollView is ScrollView) && ParentScrollView != null)
-                ParentScrollView = (VisualElement)ParentScrollView.Parent;
+                ParentScrollView = ParentScrollView.Parent as VisualElement;
             if (ParentScrollView is ScrollView scrollView)
                 scrollView.Scrolled += OnParentScroll;
         }
