@@ -5,6 +5,6 @@ namespace Quavatia
 {
     class AppStatusBase : IAppState
     {
-        public List<IPCAction> Actions { get; }
+        public List<IPCAction> Actions { get; } = new List<IPCAction>();
     }
 }
