@@ -52,7 +52,7 @@ namespace Quavatia.Models.Devices.BLEClients
             ReadSensorsList();
 
             //redefining sensors base on new descriptors
-            if (Sensors == null) return true; //Sensors is in fact not ready, so fall back to base method
+            if (Sensors == null) return await base.InitClient(); //Sensors is in fact not ready, so fall back to base method
 
             bool startOK = false;
 
@@ -77,7 +77,7 @@ namespace Quavatia.Models.Devices.BLEClients
         public override async Task<bool> StartNotifications()
         {
             bool startOK = await base.StartNotifications();
-            bool statusOK = await StatusCharacteristic.StartNotification();
+            bool statusOK = StatusCharacteristic != null && await StatusCharacteristic.StartNotification();
             return startOK && statusOK;
         }
 
@@ -189,9 +189,10 @@ namespace Quavatia.Models.Devices.BLEClients
             if (!receivedStatusUpdate) //if timeout occured sensors statuses are read manually
             {
                 var readTask = StatusCharacteristic?.ReadValueAsync();
+                if (readTask == null) return false;
                 ProcStatus(await readTask);
             }
-            return AreSensorsSynchronized;
+            return Sensors != null && AreSensorsSynchronized;
         }
     }
 }
