@@ -61,7 +61,7 @@ namespace Quavatia.CustomControls
 		{
 			if (e.Action == TouchAction.Down) {
 				if (this.TrackingID != null && this.ShouldBeTracked)
-					App.AnalyticsManager.ButtonPressed (this.TrackingID + " at " + this.BindingContext.GetType ().Name);
+					App.AnalyticsManager.ButtonPressed (this.TrackingID + " at " + this.BindingContext?.GetType ().Name);
 			}
 
 			this.OnTouchAction?.Invoke (this, e);
