@@ -198,7 +198,12 @@ namespace Quavatia.Models
         {
             if (DFUDevice.Connection.Status == ConnectionStatus.Connected)
             {
-                while (!await FileTransferClient.InitClient()) { }
+                while (!await FileTransferClient.InitClient())
+                {
+                    if (DFUDevice.Connection.Status != ConnectionStatus.Connected || (DFUConnectedSuccessfully != null && DFUConnectedSuccessfully.Task.IsCompleted))
+                        return;
+                    await Task.Delay(100);
+                }
                 if (DFUConnectedSuccessfully != null && !DFUConnectedSuccessfully.Task.IsCompleted) 
                     DFUConnectedSuccessfully?.TrySetResult(true);
             }
