@@ -134,5 +134,33 @@ namespace Quavatia.Tests.Radio
                 await item.DeactivateAsync();
             }
         }
+
+        [Fact]
+        public async Task WirelessSensorSelectionStaysOpenWhenTheBeamFailsToMapIt()
+        {
+            // The beam answers a mapping request with its abort state instead of going back to idle.
+            beam.CharacteristicWritten += (service, characteristic, value) =>
+            {
+                if (characteristic == At(SensorService, 4) && value.Length == 1 && value[0] < 0xFD)
+                    beam.SetValue(SensorService, At(SensorService, 4), new byte[] { 0xFF });
+            };
+            var (item, menu, procedure) = await Activate();
+            try
+            {
+                await Until(() => procedure.CanProceed, 10);
+                procedure.ProcessStepForward.Execute(null);
+                var config = SensorSelection();
+
+                config.SelectSensorCommand.Execute(QESensor.QE1008W);
+
+                await Until(() => !config.IsMappingSensor, 10);
+                Assert.True(config.IsVisible);
+            }
+            finally
+            {
+                menu.IsSelected = false;
+                await item.DeactivateAsync();
+            }
+        }
     }
 }

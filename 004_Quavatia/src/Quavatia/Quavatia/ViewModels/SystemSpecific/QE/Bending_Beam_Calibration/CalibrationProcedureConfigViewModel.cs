@@ -147,7 +147,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 					IsMappingSensor = true;
 					var mappingSuccess = await MapQE1008WirelessSensor(SelectedSensor.Sensor);
 
-					if (!mapWasCanceled)
+					if (!mapWasCanceled && mappingSuccess)
 						FinishCommand?.Execute(null);
 					else
 						mapWasCanceled = false;
