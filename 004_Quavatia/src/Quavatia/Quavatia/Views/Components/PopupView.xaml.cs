@@ -256,7 +256,7 @@ namespace Quavatia.Views
         public static readonly BindableProperty ContentProperty = BindableProperty.Create("Content", typeof(View), typeof(PopupView), null, BindingMode.OneWay,
             propertyChanged: (BindableObject bindable, object oldValue, object newValue) =>
             {
-                (bindable as PopupView).Children.Add(newValue as View);
+                if (newValue is View) (bindable as PopupView).Children.Add(newValue as View);
                 foreach (var child in (bindable as PopupView).Children.ToList()) 
                     if (child != (bindable as PopupView).Curtain && child != newValue as View) 
                         (bindable as PopupView).Children.Remove(child);
