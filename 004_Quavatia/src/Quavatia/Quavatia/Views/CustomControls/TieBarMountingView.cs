@@ -330,7 +330,7 @@ namespace Quavatia.CustomControls
             propertyName: "FontSize", returnType: typeof(float), declaringType: typeof(TieBarMountingView), defaultValue: 20f
         );
 
-        public static readonly BindableProperty RadiusRequestProperty = BindableProperty.Create("RadiusRequest", typeof(float), typeof(TieBarMountingView), null, propertyChanged: (bindable, oldValue, newValue) => (bindable as TieBarMountingView).OnSizeAllocated((bindable as TieBarMountingView).Width, (bindable as TieBarMountingView).Height));
+        public static readonly BindableProperty RadiusRequestProperty = BindableProperty.Create("RadiusRequest", typeof(float), typeof(TieBarMountingView), -1f, propertyChanged: (bindable, oldValue, newValue) => (bindable as TieBarMountingView).OnSizeAllocated((bindable as TieBarMountingView).Width, (bindable as TieBarMountingView).Height));
 
         public float RadiusRequest
         {
@@ -384,6 +384,8 @@ namespace Quavatia.CustomControls
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     Sensors.Clear();
+                    ViewDict.Clear();
+                    InvalidateSurface();
                     break;
                 case NotifyCollectionChangedAction.Replace:
                     throw new NotImplementedException();
