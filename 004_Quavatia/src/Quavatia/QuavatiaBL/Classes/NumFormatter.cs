@@ -92,7 +92,7 @@ namespace Quavatia
 					// point if the delta between 2 measurements is lower than the measurement value. F.e.
 					// for a measurement of 11.653 with a resolution of 1, the number to show without 
 					// any decimal after the comma, the number will be 12.
-					result = Convert.ToInt32(value).ToString("D");
+					result = Convert.ToInt64(value).ToString("D");
 				}
 			}
 			else result = value.ToString("R");
