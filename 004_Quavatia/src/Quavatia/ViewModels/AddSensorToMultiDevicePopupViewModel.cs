@@ -251,7 +251,7 @@ namespace Quavatia.ViewModels
                     }
                 }
                 IsBusy = false;
-            }, () => SelectedNewPosition.Value != "");
+            }, () => !string.IsNullOrEmpty(SelectedNewPosition.Value));
 
             CancelCommand = new Command(async () =>
             {
