@@ -194,7 +194,7 @@ namespace Quavatia.ViewModels
 
         public void OnNotificationChanged(object sender, NotificationEventArgs e)
         {
-            Notification = !e.Notify;
+            Notification = e.Notify;
         }
     }
 }
