@@ -48,7 +48,7 @@ namespace Quavatia.ViewModels
                 if (value != _HasPermission)
                 { 
                     _HasPermission = value;
-                    IsVisible = HasPermission.Value;
+                    IsVisible = HasPermission?.Value ?? IsVisible;
                 }
             }
         }
