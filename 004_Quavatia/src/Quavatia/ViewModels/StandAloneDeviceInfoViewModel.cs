@@ -56,7 +56,7 @@ namespace Quavatia.ViewModels
                 CancelText = AppResources.Cancel,
                 YesCommand = new Command(async () =>
                 {
-                    var success = await (client as INetworkCapable)?.ExitNetwork();
+                    var success = await ((client as INetworkCapable)?.ExitNetwork() ?? Task.FromResult(false));
                     NetResetDialogPopup.CurtainTouchedCommand.Execute(null);
                     if (success)
                         App.AppModel.SetAppPopupContentAction?.Invoke(new DialogPopupContent
