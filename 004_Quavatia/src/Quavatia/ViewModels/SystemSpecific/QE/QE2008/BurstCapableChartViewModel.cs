@@ -62,6 +62,11 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
                     }
                 }
 
+                if (IsPlotting)
+                    StartStopCommand?.Execute(null);
+
+                BurstProcess.Update(BurstStatus.BurstProcessStatus.Finished);
+
                 IsControlPanelOpen = true;
 
                 return false;
