@@ -27,7 +27,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
         {
             Message = AppResources.CheckingMounting;
 
-            var checkTask = MountingCheckAction?.Invoke();
+            var checkTask = MountingCheckAction?.Invoke() ?? Task.CompletedTask;
 
             await Task.Delay(4000);
 
