@@ -569,6 +569,11 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
             };
             ExportMeasurementAction = async (fileRootName) =>
             {
+                if (Exporters.Count == 0 || Exporters.All(exp => !exp.IsSelected))
+                {
+                    return;
+                }
+
                 ClampingModel.UnsubscribeFromNotifications();
                 await Task.Delay(100);
                 saveScreenshot = await Quavatia.Util.Screenshot.MakeViewShot.Invoke(App.AppModel.SelectedMenuItem.View);
