@@ -22,6 +22,7 @@ namespace Quavatia.Util
         public void Start()
         {
             ElapsedTime = TimeSpan.FromMilliseconds(0); // reset
+            Timer.Elapsed -= OnCountdownElapsed;
             Timer.Elapsed += OnCountdownElapsed;
             IsRunning = true;
             Timer.Start();
@@ -32,6 +33,7 @@ namespace Quavatia.Util
             CountdownTarget = countdownTime;
             ElapsedTime = TimeSpan.FromMilliseconds(0); // reset
 
+            Timer.Elapsed -= OnCountdownElapsed;
             Timer.Elapsed += OnCountdownElapsed;
             IsRunning = true;
             Timer.Start();
