@@ -20,7 +20,7 @@ namespace Quavatia.Util
         {
             IDeviceStem stem = BleManager.GetDeviceStem(obj);
 
-            if (stem.Name != "DfuTarg")
+            if (stem == null || stem.Name != "DfuTarg")
                 return null;
 
                 if (stem != null)
