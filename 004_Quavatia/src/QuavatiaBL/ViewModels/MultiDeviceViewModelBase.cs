@@ -63,7 +63,7 @@ namespace Quavatia {
         }
 
         public virtual async Task<bool> JoinNetworkAs (string networkID, string name) {
-            return await (StandaloneDevice.DeviceClient as INetworkCapable)?.JoinNetwork (networkID, name);
+            return await ((StandaloneDevice.DeviceClient as INetworkCapable)?.JoinNetwork (networkID, name) ?? Task.FromResult (false));
         }
 
         public void UpdateDeviceStem (IDeviceStem stem) {
