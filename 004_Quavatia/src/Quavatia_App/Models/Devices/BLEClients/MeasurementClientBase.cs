@@ -106,6 +106,11 @@ namespace Quavatia.Models.Devices.BLEClients
             {
                 try
                 {
+                    if (sensor == null)
+                    {
+                        reader.ReadSingle();
+                        continue;
+                    }
                     ReadValue(sensor, reader);
                 }
                 catch (System.IO.EndOfStreamException)
@@ -114,7 +119,7 @@ namespace Quavatia.Models.Devices.BLEClients
                 }
             }
 
-            HandledMeasurements?.Invoke(this, new MeasurementArgs(Measurements.FirstOrDefault().Type));
+            HandledMeasurements?.Invoke(this, new MeasurementArgs(Measurements.FirstOrDefault(meas => meas != null).Type));
         }
 
         public virtual void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
