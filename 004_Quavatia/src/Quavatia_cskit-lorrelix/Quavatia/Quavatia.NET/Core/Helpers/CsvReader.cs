@@ -85,7 +85,7 @@ namespace Quavatia
 
             foreach (var line in lines)
             {
-                var row = line.Split(new string[] { delimiter }, StringSplitOptions.None);
+                var row = delimiter == "" ? new string[] { line } : line.Split(new string[] { delimiter }, StringSplitOptions.None);
                 parsedData.Add(row);
             }
 
@@ -112,7 +112,7 @@ namespace Quavatia
             var delimiter = "";
 
             var iterator = 0;
-            while (delimiter == "")
+            while (delimiter == "" && iterator < lines.Length)
             {
                 foreach (var item in delimiters)
                 {
@@ -124,7 +124,7 @@ namespace Quavatia
 
             foreach (var line in lines)
             {
-                var row = line.Split(new string[] { delimiter }, StringSplitOptions.None);
+                var row = delimiter == "" ? new string[] { line } : line.Split(new string[] { delimiter }, StringSplitOptions.None);
                 parsedData.Add(row);
             }
 
