@@ -66,8 +66,11 @@ namespace Quavatia.ViewModels.DeviceList
 
         protected virtual void AttachHandlersOnAppearing()
         {
+            Devices.CollectionChanged -= DeviceItems_CollectionChanged;
             Devices.CollectionChanged += DeviceItems_CollectionChanged;
+            MultiDeviceConnection.StatusChanged -= MultiDeviceConnectionStatusChanged;
             MultiDeviceConnection.StatusChanged += MultiDeviceConnectionStatusChanged;
+            MultiDeviceListVM.PropertyChanged -= OnDeviceListPropertyChanged;
             MultiDeviceListVM.PropertyChanged += OnDeviceListPropertyChanged;
         }
 
