@@ -14,9 +14,19 @@ namespace Quavatia.Models
             WriteAsyncCommand = new Command<T>(async (data) =>
             {
                 IsBusy = true;
-                await Setter(data);
-                Value = await Getter();
-                IsBusy = false;
+                try
+                {
+                    await Setter(data);
+                    Value = await Getter();
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex);
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
             }, (data) => { return !IsBusy; });
             OnPropertyChanged("WriteAsyncCommand");
         }
@@ -46,7 +56,7 @@ namespace Quavatia.Models
             get { return _Value; }
             set
             {
-                if (IsWritable && (!value.Equals(_Value)))
+                if (IsWritable && (!object.Equals(value, _Value)))
                 {
                     _Value = value;
                     OnPropertyChanged("Value");
