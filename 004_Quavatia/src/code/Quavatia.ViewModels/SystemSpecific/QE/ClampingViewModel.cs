@@ -201,7 +201,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
             MessagingCenter.Subscribe<DeviceClientBase, MeasurementArgs>(this, "OnStrainValuesUpdated", async (DeviceClientBase s, MeasurementArgs args) => await Update(MeasurementType.Strain));
             MessagingCenter.Subscribe<DeviceClientBase, MeasurementArgs>(this, "OnMotionValuesUpdated", async (DeviceClientBase s, MeasurementArgs args) => await Update(MeasurementType.Angle));
 
-            MessagingCenter.Subscribe<DeviceClientBase>(this, "OnBatteryStatusesUpdated", (DeviceClientBase s) => Sensors.ForEach(sensor => { (sensor as IBatteryStatusViewModel)?.UpdateBatteryStatus(); }));
+            MessagingCenter.Subscribe<DeviceClientBase>(this, "OnBatteryStatusesUpdated", (DeviceClientBase s) => Sensors?.ForEach(sensor => { (sensor as IBatteryStatusViewModel)?.UpdateBatteryStatus(); }));
 
             MessagingCenter.Subscribe<DeviceClientBase, MeasurementArgs>(this, "OnBurstMeasurementsUpdated", async (DeviceClientBase s, MeasurementArgs args) => await (ChartVM as BurstCapableChartViewModel).PopulateBurstMeasurements(args.Type));
 
