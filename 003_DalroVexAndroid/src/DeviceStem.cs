@@ -31,20 +31,20 @@ namespace DalroVex.Droid
 
         public void Update(IDeviceStem obj)
         {
-            if (obj is not DeviceStem throughStem)
+            if (obj is not DeviceStem stem)
             {
                 throw new ArgumentException("DEVICE STEM UPDATE FAILED: Update object is of wrong type");
             }
-            DiscoveredObj = throughStem.DiscoveredObj;
+            DiscoveredObj = stem.DiscoveredObj;
         }
 
         public void Update(IDeviceStemUpdate obj)
         {
-            if (obj is not DeviceStemUpdate throughStem)
+            if (obj is not DeviceStemUpdate stemUpdate)
             {
                 throw new ArgumentException("DEVICE STEM UPDATE FAILED: Update object is of wrong type");
             }
-            DiscoveredObj = throughStem.DiscoveredObj;
+            DiscoveredObj = stemUpdate.DiscoveredObj;
         }
     }
 }

@@ -91,7 +91,7 @@ namespace Quavatia.Behaviors
         {
             base.OnDetachingFrom(bindable);
             View.Effects.Clear();
-            if (PressedCommand != null) PressedCommand.CanExecuteChanged -= OnIsEnabledChanged;
+            if (PressedCommand != null) PressedCommand.CanExecuteChanged -= OnCommandCanExecuteChanged;
         }
 
         #endregion Overrides
@@ -148,20 +148,20 @@ namespace Quavatia.Behaviors
         void UpdateAvailability() =>
              SetVisualState(IsReallyEnabled ? "Normal" : "Disabled");
 
-        void OnIsEnabledChanged(object sender, EventArgs e) => UpdateAvailability();
+        void OnCommandCanExecuteChanged(object sender, EventArgs e) => UpdateAvailability();
 
         static void PressedCommandChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var oldCommand = oldValue as Command;
             if(oldCommand != null)
             {
-                oldCommand.CanExecuteChanged -= (bindable as ButtonBehavior).OnIsEnabledChanged;
+                oldCommand.CanExecuteChanged -= (bindable as ButtonBehavior).OnCommandCanExecuteChanged;
             }
 
             var newCommand = newValue as Command;
             if(newCommand != null)
             {
-                newCommand.CanExecuteChanged += (bindable as ButtonBehavior).OnIsEnabledChanged;
+                newCommand.CanExecuteChanged += (bindable as ButtonBehavior).OnCommandCanExecuteChanged;
                 newCommand.ChangeCanExecute();
             }
         }

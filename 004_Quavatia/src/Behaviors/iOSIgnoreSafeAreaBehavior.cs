@@ -23,7 +23,7 @@ namespace Quavatia.Behaviors
         {
             base.OnAttachedTo(bindable);
             View = bindable as View;
-            if (Device.RuntimePlatform == Device.iOS) View.PropertyChanged += OnMeasureInvalidated;
+            if (Device.RuntimePlatform == Device.iOS) View.PropertyChanged += OnViewPropertyChanged;
         }
 
         public void UpdateMarginValues()
@@ -50,12 +50,12 @@ namespace Quavatia.Behaviors
             }
         }
 
-        void OnMeasureInvalidated(object sender, System.ComponentModel.PropertyChangedEventArgs e) => UpdateMarginValues();
+        void OnViewPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) => UpdateMarginValues();
 
         protected override void OnDetachingFrom(BindableObject bindable)
         {
             base.OnDetachingFrom(bindable);
-            if (Device.RuntimePlatform == Device.iOS) View.PropertyChanged -= OnMeasureInvalidated;
+            if (Device.RuntimePlatform == Device.iOS) View.PropertyChanged -= OnViewPropertyChanged;
         }
 
         public static bool GetIgnore(BindableObject bindable) => (bool?)bindable.GetValue(IgnoreProperty) ?? false;

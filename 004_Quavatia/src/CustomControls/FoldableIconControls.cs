@@ -110,8 +110,8 @@ namespace Quavatia.CustomControls
             base.OnPropertyChanged(propertyName);
             if (propertyName.Equals("Renderer", StringComparison.OrdinalIgnoreCase))
             {
-                var easer = DependencyService.Get<IRendererResolver>();
-                if (easer.HasRenderer(this))
+                var rendererResolver = DependencyService.Get<IRendererResolver>();
+                if (rendererResolver.HasRenderer(this))
                 {
                     var elasticViewBehavior = Behaviors.Where((bh) => bh is ElasticViewBehavior);
                     foreach (var behavior in elasticViewBehavior.ToList())
@@ -316,28 +316,28 @@ namespace Quavatia.CustomControls
         }
         public static readonly BindableProperty IsOpenProperty = BindableProperty.Create(nameof(IsOpen), typeof(bool?), typeof(FoldableIconControls), true, propertyChanged: async (bindable, oldValue, newValue) =>
         {
-            FoldableIconControls chartControls = bindable as FoldableIconControls;
+            FoldableIconControls foldableControls = bindable as FoldableIconControls;
             if (!(bool)newValue)
             {
-                if (chartControls.IsExpandedCommandShown)
+                if (foldableControls.IsExpandedCommandShown)
                 {
-                    await chartControls.ExpandCommand(chartControls.LastPressedIcon);
+                    await foldableControls.ExpandCommand(foldableControls.LastPressedIcon);
                 }
-                Rectangle newBounds = chartControls.GetFoldedControlsBounds();
-                var easingLayout = chartControls.LayoutTo(newBounds, 300);
-                chartControls.IsEasingLayout = true;
+                Rectangle newBounds = foldableControls.GetFoldedControlsBounds();
+                var easingLayout = foldableControls.LayoutTo(newBounds, 300);
+                foldableControls.IsEasingLayout = true;
                 await easingLayout;
-                chartControls.IsEasingLayout = false;
+                foldableControls.IsEasingLayout = false;
             }
             else
             {
                 if (oldValue != null)
                 {
-                    Rectangle newBounds = chartControls.GetExpandedControlsBounds();
-                    var easingLayout = chartControls.LayoutTo(newBounds, 300);
-                    chartControls.IsEasingLayout = true;
+                    Rectangle newBounds = foldableControls.GetExpandedControlsBounds();
+                    var easingLayout = foldableControls.LayoutTo(newBounds, 300);
+                    foldableControls.IsEasingLayout = true;
                     await easingLayout;
-                    chartControls.IsEasingLayout = false;
+                    foldableControls.IsEasingLayout = false;
                 }
             }
         });

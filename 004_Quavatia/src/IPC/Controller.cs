@@ -9,17 +9,17 @@ namespace Quavatia.IPC
 {
     public static class Controller
     {
-        private static Stack<IAppState> StatesQueue = new Stack<IAppState>();
+        private static Stack<IAppState> StateStack = new Stack<IAppState>();
 
         // current state is Head of our queue if not null
-        private static IAppState CurrentState => StatesQueue.Count > 0 ? StatesQueue.Peek() : null;
+        private static IAppState CurrentState => StateStack.Count > 0 ? StateStack.Peek() : null;
 
-        public static void Push(IAppState state) => StatesQueue.Push(state);
+        public static void Push(IAppState state) => StateStack.Push(state);
 
         public static void Pop(IAppState state)
         {
             if (CurrentState == state)
-                StatesQueue.Pop();
+                StateStack.Pop();
         }
 
         /// <summary>

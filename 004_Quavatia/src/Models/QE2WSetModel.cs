@@ -48,16 +48,16 @@ namespace Quavatia.Models
         #endregion
 
 
-        private ClientStatus _IsMotionClientOn;
+        private ClientStatus _MotionClientStatus;
         public event EventHandler MotionClientStatusChanged;
         public ClientStatus MotionClientStatus
         {
-            get { return _IsMotionClientOn; }
+            get { return _MotionClientStatus; }
             set
             {
-                if (value != _IsMotionClientOn) 
+                if (value != _MotionClientStatus) 
                 {
-                    _IsMotionClientOn = value;
+                    _MotionClientStatus = value;
                     MotionClientStatusChanged?.Invoke(this, EventArgs.Empty);
                 }
             }

@@ -14,19 +14,19 @@ namespace Quavatia.Models
         private QEUnitsModel(bool convert)
         {
             if (!convert) return;
-            (Kilonewtons.Transformation as LinearTransformation).Factor = dtc;
-            (Tons.Transformation as LinearTransformation).Factor = () => (float)(1 / 9.80665) * dtc();
-            (TonsUS.Transformation as LinearTransformation).Factor = () => (float)(1 / (0.90718474 * 9.80665)) * dtc();
-            (TonsUK.Transformation as LinearTransformation).Factor = () => (float)(1 / (1.0160469088 * 9.80665)) * dtc();
+            (Kilonewtons.Transformation as LinearTransformation).Factor = KilonewtonsPerMicrostrain;
+            (Tons.Transformation as LinearTransformation).Factor = () => (float)(1 / 9.80665) * KilonewtonsPerMicrostrain();
+            (TonsUS.Transformation as LinearTransformation).Factor = () => (float)(1 / (0.90718474 * 9.80665)) * KilonewtonsPerMicrostrain();
+            (TonsUK.Transformation as LinearTransformation).Factor = () => (float)(1 / (1.0160469088 * 9.80665)) * KilonewtonsPerMicrostrain();
         }
 
-        internal static double dtc()
+        internal static double KilonewtonsPerMicrostrain()
         {
             double d = QEParametersModel.BarDiameter.Value;
-            double dExt = QEParametersModel.BoreholeDiameter.IsEnabled ? QEParametersModel.BoreholeDiameter.Value : 0;
-            double s = System.Math.PI * d * d / 4 - System.Math.PI * dExt * dExt / 4;
+            double boreholeDiameter = QEParametersModel.BoreholeDiameter.IsEnabled ? QEParametersModel.BoreholeDiameter.Value : 0;
+            double crossSectionArea = System.Math.PI * d * d / 4 - System.Math.PI * boreholeDiameter * boreholeDiameter / 4;
             double E = QEParametersModel.YoungsModulus.Value;
-            return E * s / 1e6;
+            return E * crossSectionArea / 1e6;
         }
 
         public static QEUnitsModel GetNonConversionHandlingModel() => new QEUnitsModel(false);

@@ -14,7 +14,7 @@ namespace DalroVex.Bluetooth
 
         TCS<bool> ConnectTCS { get; set; }
 
-        protected bool ConnectionTimeoutElapsed => ConnectTCS?.Task?.IsCompleted == true && ConnectTCS.Task.Result;
+        protected bool ConnectionSucceeded => ConnectTCS?.Task?.IsCompleted == true && ConnectTCS.Task.Result;
 
         protected BLEDeviceBase(IDeviceStem stem)
         {

@@ -36,7 +36,7 @@ namespace Quavatia.Behaviors
             Entry = bindable as Entry;
             if (Entry != null)
             {
-                Entry.Unfocused += OnEntryCompleted;
+                Entry.Unfocused += OnEntryUnfocused;
                 Entry.BindingContextChanged += OnEntryBindingContextChanged;
             }
         }
@@ -47,7 +47,7 @@ namespace Quavatia.Behaviors
 
             if (Entry != null)
             {
-                Entry.Unfocused -= OnEntryCompleted;
+                Entry.Unfocused -= OnEntryUnfocused;
                 Entry.BindingContextChanged -= OnEntryBindingContextChanged;
             }
         }
@@ -68,7 +68,7 @@ namespace Quavatia.Behaviors
             BindingContext = Entry.BindingContext;
         }
 
-        private void OnEntryCompleted(object sender, EventArgs e)
+        private void OnEntryUnfocused(object sender, EventArgs e)
         {
             // Only store if text has changed
             if (Entry.Text != null && !Entry.Text.Equals(StoredValue as string))

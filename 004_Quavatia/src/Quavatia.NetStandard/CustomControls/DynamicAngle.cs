@@ -26,29 +26,29 @@ namespace Quavatia.CustomControls
             var surface = e.Surface;
             var canvas = surface.Canvas;
 
-            float cssWidth = (float)(info.Width / Width);
+            float canvasScale = (float)(info.Width / Width);
 
             canvas.Clear();
-            var h = info.Width / 2;
-            var k = info.Height / 2;
+            var centerX = info.Width / 2;
+            var centerY = info.Height / 2;
 
             canvas.Save();
-            canvas.Translate(h, k);
+            canvas.Translate(centerX, centerY);
 
 
-            canvas.Scale(cssWidth);
+            canvas.Scale(canvasScale);
             var thickness = 0.04f * Radius;
 
-            var Circleking = new SKRect(-(Radius + thickness / 4), -(Radius + thickness / 4), (Radius + thickness / 4), (Radius + thickness / 4));
+            var circleBounds = new SKRect(-(Radius + thickness / 4), -(Radius + thickness / 4), (Radius + thickness / 4), (Radius + thickness / 4));
 
             SKPoint[] pts = new SKPoint[]
             {
-                new SKPoint (Circleking.Right            , Circleking.MidY),
-                new SKPoint (Circleking.Right + thickness, Circleking.MidY + 2 * thickness),
-                new SKPoint (Circleking.Right - thickness, Circleking.MidY + 2 * thickness),
-                new SKPoint (Circleking.Right            , Circleking.MidY),
-                new SKPoint (Circleking.Right - 0.6F * thickness    , Circleking.MidY),
-                new SKPoint (Circleking.Right + 0.6F * thickness    , Circleking.MidY),
+                new SKPoint (circleBounds.Right            , circleBounds.MidY),
+                new SKPoint (circleBounds.Right + thickness, circleBounds.MidY + 2 * thickness),
+                new SKPoint (circleBounds.Right - thickness, circleBounds.MidY + 2 * thickness),
+                new SKPoint (circleBounds.Right            , circleBounds.MidY),
+                new SKPoint (circleBounds.Right - 0.6F * thickness    , circleBounds.MidY),
+                new SKPoint (circleBounds.Right + 0.6F * thickness    , circleBounds.MidY),
             };
 
             using var circleBorderPaint = new SKPaint
@@ -79,10 +79,10 @@ namespace Quavatia.CustomControls
 
                 if (angle != 0f)
                 {
-                    canvas.DrawLine(Circleking.Right, Circleking.MidY, Circleking.Right * 0.92F, Circleking.MidY, circleBorderPaint);
-                    canvas.DrawArc(Circleking, 0, -angle, false, circleBorderPaint);
+                    canvas.DrawLine(circleBounds.Right, circleBounds.MidY, circleBounds.Right * 0.92F, circleBounds.MidY, circleBorderPaint);
+                    canvas.DrawArc(circleBounds, 0, -angle, false, circleBorderPaint);
 
-                    pts = RotateSetOfPoints(pts, -angle, new SKPoint(Circleking.MidX, Circleking.MidY));
+                    pts = RotateSetOfPoints(pts, -angle, new SKPoint(circleBounds.MidX, circleBounds.MidY));
 
                     canvas.DrawPoints(SKPointMode.Lines, pts, arcArrowPaint);
                 }

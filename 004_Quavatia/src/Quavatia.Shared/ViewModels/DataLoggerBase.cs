@@ -363,15 +363,15 @@ namespace Quavatia.ViewModels
     {
     }
 
-    string _OfflineDataInfo;
+    string _FileName;
     public string FileName
     {
-      get => _OfflineDataInfo;
+      get => _FileName;
       set
       {
-        if (value == _OfflineDataInfo) { return; }
+        if (value == _FileName) { return; }
 
-        _OfflineDataInfo = value;
+        _FileName = value;
 
         OnPropertyChanged(nameof(FileName));
       }

@@ -21,14 +21,14 @@ namespace Quavatia
 
 		public StorageModelAsync<string> NameAsync { get; } = new StorageModelAsync<string>();
 
-		public DeviceViewModel(DeviceConstructorArgs deviceEvent, string model)
+		public DeviceViewModel(DeviceConstructorArgs constructorArgs, string model)
 		{
-			Stem = deviceEvent.Stem;
+			Stem = constructorArgs.Stem;
 			Name.Value = Stem.Name;
-			DeviceConstructor = deviceEvent.DeviceConstructor;
-			ClientConstructor = deviceEvent.ClientConstructor;
-			MenuHeaderConstructor = deviceEvent.HeaderConstructor;
-			GuiConstructor = deviceEvent.GuiConstructor;
+			DeviceConstructor = constructorArgs.DeviceConstructor;
+			ClientConstructor = constructorArgs.ClientConstructor;
+			MenuHeaderConstructor = constructorArgs.HeaderConstructor;
+			GuiConstructor = constructorArgs.GuiConstructor;
 			Model = model;
 		}
 

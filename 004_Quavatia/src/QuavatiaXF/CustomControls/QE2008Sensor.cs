@@ -143,7 +143,7 @@ namespace Quavatia.CustomControls
 
             SKPoint translate = new SKPoint(-bounds.MidX, info.Height / (rescaleFactor * scaling) / 2 - bounds.Height);
 
-            using (var stroke = new SKPaint
+            using (var picturePaint = new SKPaint
             {
                 IsAntialias = true,
                 Style = SKPaintStyle.Fill
@@ -163,7 +163,7 @@ namespace Quavatia.CustomControls
                 IsAntialias = true,
                 StrokeWidth = strokeWidth / 3
             })
-            using (var keyholestroke = new SKPaint
+            using (var keyholeFill = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = HighlightColor.MultiplyAlpha(0.5).ToSKColor(),
@@ -172,18 +172,18 @@ namespace Quavatia.CustomControls
             })
             {
                 if (HasShadow)
-                    stroke.ImageFilter = SKImageFilter.CreateDropShadowOnly(0, 5, 20f, 20f, this.ShadowColor.ToSKColor());
+                    picturePaint.ImageFilter = SKImageFilter.CreateDropShadowOnly(0, 5, 20f, 20f, this.ShadowColor.ToSKColor());
 
-                canvas.DrawPicture(SensorSVG.Picture, translate, stroke);
+                canvas.DrawPicture(SensorSVG.Picture, translate, picturePaint);
 
                 if (HasShadow)
-                    stroke.ImageFilter = SKImageFilter.CreateDropShadow(0, 5, 20f, 20f, this.ShadowColor.ToSKColor());
+                    picturePaint.ImageFilter = SKImageFilter.CreateDropShadow(0, 5, 20f, 20f, this.ShadowColor.ToSKColor());
 
-                canvas.DrawPicture(SensorSVG.Picture, translate, stroke);
+                canvas.DrawPicture(SensorSVG.Picture, translate, picturePaint);
 
                 InnerEdgePath.Offset(-bounds.MidX, translate.Y);
                 canvas.DrawPath(InnerEdgePath, keyhole);
-                canvas.DrawPath(InnerEdgePath, keyholestroke);
+                canvas.DrawPath(InnerEdgePath, keyholeFill);
                 InnerEdgePath.Offset(bounds.MidX, -translate.Y);
 
                 if (SensorLabel != null)

@@ -23,13 +23,13 @@ namespace Quavatia.Views.Components
 
 			if (propertyName.Equals("Renderer", StringComparison.OrdinalIgnoreCase))
 			{
-				var ReSolver = DependencyService.Get<Quavatia.Util.IRendererResolver>();
+				var rendererResolver = DependencyService.Get<Quavatia.Util.IRendererResolver>();
 
-				if (ReSolver.HasRenderer(this))
+				if (rendererResolver.HasRenderer(this))
 				{
-					var Behaviors = this.Behaviors.Where(bh => bh is Quavatia.Behaviors.ElasticViewBehavior).ToList();
+					var elasticBehaviors = this.Behaviors.Where(bh => bh is Quavatia.Behaviors.ElasticViewBehavior).ToList();
 
-					foreach (var Item in Behaviors)
+					foreach (var Item in elasticBehaviors)
 						this.Behaviors.Remove(Item);
 
 					this.Behaviors.Add(new Quavatia.Behaviors.ElasticViewBehavior());

@@ -20,9 +20,9 @@ namespace Quavatia.Views.Components.ChartComponents {
             base.OnPropertyChanged(propertyName);
 
             if (propertyName.Equals("Renderer")) {
-                var rr = DependencyService.Get<IRendererResolver>();
+                var rendererResolver = DependencyService.Get<IRendererResolver>();
 
-                if (rr.HasRenderer(this)) {
+                if (rendererResolver.HasRenderer(this)) {
                     var remvBehaviors = Behaviors.Where((bh) => ((bh as ElasticViewBehavior) != null)).ToList();
                     
                     foreach(var remvBehavior in remvBehaviors)

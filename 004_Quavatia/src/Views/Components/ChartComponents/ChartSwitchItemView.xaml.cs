@@ -20,8 +20,8 @@ namespace Quavatia.Views.Components.ChartComponents
             base.OnPropertyChanged(propertyName);
             if (propertyName.Equals("Renderer", StringComparison.OrdinalIgnoreCase))
             {
-                var renderer = DependencyService.Get<IRendererResolver>();
-                if (renderer.HasRenderer(this))
+                var rendererResolver = DependencyService.Get<IRendererResolver>();
+                if (rendererResolver.HasRenderer(this))
                 {
                     var remove = Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
                     foreach (var r in remove) Behaviors.Remove(r);

@@ -27,10 +27,10 @@ namespace Quavatia.Views.SystemSpecific.QE.Bending_Beam_Calibration
                 if (rendererResolver.HasRenderer(this))
                 {
                     // First remove if there is already an ElasticViewBehavior
-                    var elasticViews = Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
-                    foreach (var view in elasticViews)
+                    var elasticViewBehaviors = Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
+                    foreach (var behavior in elasticViewBehaviors)
                     {
-                        Behaviors.Remove(view);
+                        Behaviors.Remove(behavior);
                     }
 
                     Behaviors.Add(new ElasticViewBehavior());
