@@ -297,8 +297,8 @@ namespace Quavatia.CustomControls {
         void ScaleImportedPathsForConsistenPaintSizes(List<SKPath> paths) {
             foreach (var path in paths) {
                 var bounds = path.Bounds;
-                var minDim = Math.Max(bounds.Width, bounds.Height);
-                path.Transform(SKMatrix.CreateScale(500.0f / minDim, 500.0f / minDim));
+                var maxDim = Math.Max(bounds.Width, bounds.Height);
+                path.Transform(SKMatrix.CreateScale(500.0f / maxDim, 500.0f / maxDim));
             }
         }
     }

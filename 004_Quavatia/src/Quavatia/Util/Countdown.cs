@@ -12,9 +12,9 @@ namespace Quavatia.Util
 
         public static Countdown StartNew(TimeSpan countdownTime)
         {
-            var stopwatch = new Countdown();
-            stopwatch.Start(countdownTime);
-            return stopwatch;
+            var countdown = new Countdown();
+            countdown.Start(countdownTime);
+            return countdown;
         }
 
         public Action OnCountdownElapsedAction { get; set; }

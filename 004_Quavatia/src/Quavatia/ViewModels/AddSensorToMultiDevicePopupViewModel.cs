@@ -169,7 +169,7 @@ namespace Quavatia.ViewModels
             LoopThroughUnassignedDevicesCommand = new Command(async () =>
             {
                 CancelPendingTasks = new CancellationTokenSource(TimeSpan.FromSeconds(30));
-                CancellationToken isCancelled = CancelPendingTasks.Token;
+                CancellationToken cancellationToken = CancelPendingTasks.Token;
 
                 if (AppealingUnassignedDevices.Count() > 1)
                 {
@@ -188,12 +188,12 @@ namespace Quavatia.ViewModels
                 IsBusyStatus = AppResources.VirginDeviceConnect;
                 DialogViewModel = AddSensorPromptDialog;
 
-                while ((isCancelled.IsCancellationRequested == false) && (await UnassignedDeviceCandidate.StandaloneDevice.StartUpAsync() == false))
+                while ((cancellationToken.IsCancellationRequested == false) && (await UnassignedDeviceCandidate.StandaloneDevice.StartUpAsync() == false))
                 {
                 }
 
                 IsBusy = false;
-                if (isCancelled.IsCancellationRequested)
+                if (cancellationToken.IsCancellationRequested)
                 {
                     AddSensorPromptDialog.MessageText = AppResources.VirginConnectionFailedHint + ". " + AppResources.TryAgainQuestion;
                     UnassignedDeviceCandidate = null;

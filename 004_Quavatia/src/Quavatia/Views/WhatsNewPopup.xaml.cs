@@ -17,10 +17,10 @@ namespace Quavatia.Views {
         protected override void OnPropertyChanged([CallerMemberName]string propertyName = null) {
             base.OnPropertyChanged(propertyName);
             if (propertyName.Equals("Renderer", StringComparison.CurrentCultureIgnoreCase)) {
-                IRendererResolver r = DependencyService.Get<IRendererResolver>();
-                if (r.HasRenderer(this)) {
-                    var DisabledBehaviors = Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
-                    foreach (Behavior bh in DisabledBehaviors) Behaviors.Remove(bh);
+                IRendererResolver rendererResolver = DependencyService.Get<IRendererResolver>();
+                if (rendererResolver.HasRenderer(this)) {
+                    var elasticBehaviors = Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
+                    foreach (Behavior bh in elasticBehaviors) Behaviors.Remove(bh);
                     Behaviors.Add(new ElasticViewBehavior());
                 }
             }

@@ -159,11 +159,11 @@ namespace Quavatia.Models.Devices.BLEClients
             HandledMeasurements?.Invoke(this, new MeasurementArgs(measurements.FirstOrDefault(meas => meas != null).Type));
         }
 
-        public virtual void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
+        public virtual void ReadValue(MeasurementModel measurement, System.IO.BinaryReader reader)
         {
-            double measurement = reader.ReadSingle();
-            if (sensor != null)
-                sensor.Ticks = NumFormatter.RoundToMultiplesOf(measurement, sensor.Resolution);
+            double value = reader.ReadSingle();
+            if (measurement != null)
+                measurement.Ticks = NumFormatter.RoundToMultiplesOf(value, measurement.Resolution);
         }
 
         public async Task<bool> Calibrate(int index, float value)

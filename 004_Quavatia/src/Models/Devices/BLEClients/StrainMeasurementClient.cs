@@ -16,11 +16,11 @@ namespace Quavatia.Models.Devices.BLEClients
                 await ResetCharacteristic.WriteValueAsync(new byte[] { 0x01 });
         }
         
-        public override void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
+        public override void ReadValue(MeasurementModel measurement, System.IO.BinaryReader reader)
         {
             // Strain sensor does NOT send its resolution, it is hardcoded
-            sensor.Resolution = 0.1;
-            base.ReadValue(sensor, reader);
+            measurement.Resolution = 0.1;
+            base.ReadValue(measurement, reader);
         }
     }
 }

@@ -45,16 +45,16 @@ namespace Quavatia
         //throw exception and propagate if even the default code is bad
         //neutral culture contains localized terms, while other culture often contains information like date, time & currency formatting
         private CultureInfo GetCurrentNeutralCultureInfo()
-            { var a = GetCurrentCultureInfo(); return a.IsNeutralCulture ? a : a.Parent; }
+            { var culture = GetCurrentCultureInfo(); return culture.IsNeutralCulture ? culture : culture.Parent; }
 
         //called by Xamarin XAML at compiletime
         public CultureInfo GetCurrentCultureInfo()
         {
             //Xamarin Essentials provides platform locale string like "en-US", subsequently converted to "CultureInfo" object
             //CultureString must be supplied by Plugin, TwoLetterLanguageName is ISO format used to identify translations like in "AppResources.en.resx"
-            string languageCode = GetCurrentPlatformCulture().CultureString;
+            string cultureString = GetCurrentPlatformCulture().CultureString;
             string twoLetterLanguageName = GetCurrentPlatformCulture().LanguageCode;
-            var culture = AllCultures.FirstOrDefault(c => c.Name.Equals(languageCode)) ??
+            var culture = AllCultures.FirstOrDefault(c => c.Name.Equals(cultureString)) ??
                 AllCultures.FirstOrDefault(c => c.TwoLetterISOLanguageName.Equals(twoLetterLanguageName));
             return culture ?? new CultureInfo(DefaultLanguageCode); //in case none available, use default
         }

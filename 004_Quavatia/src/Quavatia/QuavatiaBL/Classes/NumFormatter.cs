@@ -48,8 +48,8 @@ namespace Quavatia
 				string valueString = value.ToString("R");
 				Match match = SigFigsFilter.Match(valueString);
 				string matchString = match.Value;
-				int numDecimals = matchString.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? matchString.Length - 1 : matchString.Length;
-				return numDecimals;
+				int significantFigureCount = matchString.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? matchString.Length - 1 : matchString.Length;
+				return significantFigureCount;
 			}
 			else
 			{
@@ -76,14 +76,14 @@ namespace Quavatia
 
 			//basically our code is counting the number of sig.figs the input number has
 			string matchString = match.Value;
-			int numDecimals = matchString.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? matchString.Length - 1 : matchString.Length;
+			int significantFigureCount = matchString.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ? matchString.Length - 1 : matchString.Length;
 
-            if (numDecimals != SignificantFigures)
+            if (significantFigureCount != SignificantFigures)
 			{
 				string[] valueStrings = valueString.Replace("-", "").Split(new string[] { CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator }, StringSplitOptions.None);
 				int numDecimalsAfter = valueStrings.Length > 1 ? valueStrings[1].Length : 0;
 
-				int numDecimalsToShow = numDecimalsAfter + (SignificantFigures - numDecimals);
+				int numDecimalsToShow = numDecimalsAfter + (SignificantFigures - significantFigureCount);
 
 				if (numDecimalsToShow >= 0) result = value.ToString("F" + numDecimalsToShow.ToString());
 				else

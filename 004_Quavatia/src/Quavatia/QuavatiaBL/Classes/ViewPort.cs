@@ -11,10 +11,10 @@ namespace Quavatia
 		Orientation _Shape;
 		public void OnMainSizeChanged(object sender, EventArgs e)
 		{
-			var _Rect = new Rectangle();
-			_Rect.Width = (float)(sender as Page).Width;
-			_Rect.Height= (float)(sender as Page).Height;
-			Rect = _Rect;
+			var rect = new Rectangle();
+			rect.Width = (float)(sender as Page).Width;
+			rect.Height= (float)(sender as Page).Height;
+			Rect = rect;
 		}
 		public event EventHandler SizeChanged;
 		public event EventHandler ShapeChanged;

@@ -75,10 +75,10 @@ namespace Quavatia.Views.Components
         protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
         {
             Size buttonMeasures = new Size(0, 0);
-            foreach(View bt in MenuOptions.Children) {
-                Size mis = bt.Measure(double.PositiveInfinity, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request;
-                buttonMeasures = new Size( System.Math.Max(mis.Width, buttonMeasures.Width),
-                                                System.Math.Max(mis.Height, buttonMeasures.Height) );
+            foreach(View button in MenuOptions.Children) {
+                Size measuredSize = button.Measure(double.PositiveInfinity, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request;
+                buttonMeasures = new Size( System.Math.Max(measuredSize.Width, buttonMeasures.Width),
+                                                System.Math.Max(measuredSize.Height, buttonMeasures.Height) );
             }
 
             double width = buttonMeasures.Width * 1.1f;

@@ -25,7 +25,7 @@ namespace Quavatia.Models.Devices.BLEClients
         public void ReadBatteriesList()
         {
             Batteries = GetBatteries?.Invoke();
-            if (Batteries != null && Batteries.All(meas => meas == null)) Batteries = null;
+            if (Batteries != null && Batteries.All(battery => battery == null)) Batteries = null;
         }
 
 

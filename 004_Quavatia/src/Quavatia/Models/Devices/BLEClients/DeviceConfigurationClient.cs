@@ -212,8 +212,8 @@ namespace Quavatia.Models.Devices.BLEClients
 
             if (PCArevCharacteristic != null)
             {
-                var serBytes = await PCArevCharacteristic.ReadValueAsync();
-                var reader = BTNotification.GetReader(serBytes);
+                var hardwareVersionBytes = await PCArevCharacteristic.ReadValueAsync();
+                var reader = BTNotification.GetReader(hardwareVersionBytes);
                 foreach (var configViewModel in DeviceConfigViewModels)
                 {
                     if (configViewModel == null)
@@ -239,8 +239,8 @@ namespace Quavatia.Models.Devices.BLEClients
 
             if (FirmwareVersionCharacteristic != null)
             {
-                var serBytes = await FirmwareVersionCharacteristic.ReadValueAsync();
-                var reader = BTNotification.GetReader(serBytes);
+                var firmwareVersionBytes = await FirmwareVersionCharacteristic.ReadValueAsync();
+                var reader = BTNotification.GetReader(firmwareVersionBytes);
                 foreach (var configViewModel in DeviceConfigViewModels)
                 {
                     if (configViewModel == null)
@@ -284,9 +284,9 @@ namespace Quavatia.Models.Devices.BLEClients
 
             while (!cancellationToken.IsCancellationRequested)
             {
-                var isReady = await ReadAllCharacteristic?.ReadValueAsync();
+                var readAllStatus = await ReadAllCharacteristic?.ReadValueAsync();
 
-                if (isReady.SequenceEqual(ReadAllFinished))
+                if (readAllStatus.SequenceEqual(ReadAllFinished))
                 {
                     return true;
                 }

@@ -102,16 +102,16 @@ namespace Quavatia.Models.Devices.BLEClients
 
             var reader = BTNotification.GetReader(notification.Bytes);
 
-            foreach (var sensor in Measurements)
+            foreach (var measurement in Measurements)
             {
                 try
                 {
-                    if (sensor == null)
+                    if (measurement == null)
                     {
                         reader.ReadSingle();
                         continue;
                     }
-                    ReadValue(sensor, reader);
+                    ReadValue(measurement, reader);
                 }
                 catch (System.IO.EndOfStreamException)
                 {
@@ -122,15 +122,15 @@ namespace Quavatia.Models.Devices.BLEClients
             HandledMeasurements?.Invoke(this, new MeasurementArgs(Measurements.FirstOrDefault(meas => meas != null).Type));
         }
 
-        public virtual void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
+        public virtual void ReadValue(MeasurementModel measurement, System.IO.BinaryReader reader)
         {
-            double measurement = reader.ReadSingle();
-            sensor.Ticks = NumFormatter.RoundToMultiplesOf(measurement, sensor.Resolution);
+            double value = reader.ReadSingle();
+            measurement.Ticks = NumFormatter.RoundToMultiplesOf(value, measurement.Resolution);
         }
-        public virtual void ReadResolution(MeasurementModel sensor, System.IO.BinaryReader reader)
+        public virtual void ReadResolution(MeasurementModel measurement, System.IO.BinaryReader reader)
         {
             double resolution = reader.ReadDouble();
-            sensor.Resolution = resolution;
+            measurement.Resolution = resolution;
         }
 
         public async Task<bool> Calibrate(int sensorIndex, int calIndex, float value)

@@ -57,12 +57,12 @@ namespace Quavatia.Views
             if (RelativePositionView != null)
             {
                 var popupReference = this.Children.FirstOrDefault(child => child != Curtain);
-                AbsoluteLayout.SetLayoutBounds(popupReference, CalculateAndSetPopupOffsets(popupReference, RelativePositionView, RelativePosition, PositionPriorities, OffsetX, OffsetY));
+                AbsoluteLayout.SetLayoutBounds(popupReference, CalculatePopupBounds(popupReference, RelativePositionView, RelativePosition, PositionPriorities, OffsetX, OffsetY));
             }
             base.LayoutChildren(x, y, width, height);
         }
 
-        public Rectangle CalculateAndSetPopupOffsets(View view, View relativeView, RelativePosition relativePosition, ICollection<RelativePosition> positionPriorities, double constantOffsetX, double constantOffsetY)
+        public Rectangle CalculatePopupBounds(View view, View relativeView, RelativePosition relativePosition, ICollection<RelativePosition> positionPriorities, double constantOffsetX, double constantOffsetY)
         {
             var viewRectSize = view.Measure(double.PositiveInfinity, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request;
             var viewRect = new Rectangle(0, 0, viewRectSize.Width, viewRectSize.Height);
@@ -205,15 +205,15 @@ namespace Quavatia.Views
             }
         }
 
-        ICollection<RelativePosition> _name;
+        ICollection<RelativePosition> _PositionPriorities;
         public ICollection<RelativePosition> PositionPriorities
         {
-            get => _name;
+            get => _PositionPriorities;
             set
             {
-                if (value != _name)
+                if (value != _PositionPriorities)
                 {
-                    _name = value;
+                    _PositionPriorities = value;
                     OnPropertyChanged();
                 }
             }

@@ -359,51 +359,51 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
         {
             var tieBarSensorModels = tieBarViewModels.Select(tbvm => tbvm.Sensor).ToList();
             var tieBarStrainVMs = tieBarViewModels.Select(tbvm => tbvm.GetMeasurement[MeasurementType.Strain]).ToList();
-            var tieBarStrainMeasurementModels = tieBarStrainVMs.Select(tbmvm => tbmvm.Measurement).ToList();
+            var tieBarStrainMeasurementModels = tieBarStrainVMs.Select(strainVM => strainVM.Measurement).ToList();
 
-            var tieBarAverageMeasurement = new SensorListModel();
-            tieBarAverageMeasurement.Measurements.Add(new MeasurementListModel()
+            var averageSensor = new SensorListModel();
+            averageSensor.Measurements.Add(new MeasurementListModel()
             {
                 Type = MeasurementType.Strain,
                 Proc = MeasurementListModel.Average,
                 Children = tieBarStrainMeasurementModels
             });
-            tieBarAverageMeasurement.Children = tieBarSensorModels;
-            return new SensorListViewModel(tieBarAverageMeasurement, tieBarViewModels.AsReadOnly()) { Label = AppResources.Average };
+            averageSensor.Children = tieBarSensorModels;
+            return new SensorListViewModel(averageSensor, tieBarViewModels.AsReadOnly()) { Label = AppResources.Average };
         }
 
         private ISensorListViewModel GetSum(List<ISensorViewModel> tieBarViewModels)
         {
             var tieBarSensorModels = tieBarViewModels.Select(tbvm => tbvm.Sensor).ToList();
             var tieBarStrainVMs = tieBarViewModels.Select(tbvm => tbvm.GetMeasurement[MeasurementType.Strain]).ToList();
-            var tieBarStrainMeasurementModels = tieBarStrainVMs.Select(tbmvm => tbmvm.Measurement).ToList();
+            var tieBarStrainMeasurementModels = tieBarStrainVMs.Select(strainVM => strainVM.Measurement).ToList();
 
-            var tieBarSumMeasurement = new SensorListModel();
-            tieBarSumMeasurement.Measurements.Add(new MeasurementListModel()
+            var sumSensor = new SensorListModel();
+            sumSensor.Measurements.Add(new MeasurementListModel()
             {
                 Type = MeasurementType.Strain,
                 Proc = MeasurementListModel.Sum,
                 Children = tieBarStrainMeasurementModels
             });
-            tieBarSumMeasurement.Children = tieBarSensorModels;
-            return new SensorListViewModel(tieBarSumMeasurement, tieBarViewModels.AsReadOnly()) { Label = AppResources.Total };
+            sumSensor.Children = tieBarSensorModels;
+            return new SensorListViewModel(sumSensor, tieBarViewModels.AsReadOnly()) { Label = AppResources.Total };
         }
 
         private ISensorListViewModel GetDeviation(List<ISensorViewModel> tieBarViewModels)
         {
             var tieBarSensorModels = tieBarViewModels.Select(tbvm => tbvm.Sensor).ToList();
             var tieBarStrainVMs = tieBarViewModels.Select(tbvm => tbvm.GetMeasurement[MeasurementType.Strain]).ToList();
-            var tieBarStrainMeasurementModels = tieBarStrainVMs.Select(tbmvm => tbmvm.Measurement).ToList();
+            var tieBarStrainMeasurementModels = tieBarStrainVMs.Select(strainVM => strainVM.Measurement).ToList();
 
-            var tieBarDeviationMeasurement = new SensorListModel();
-            tieBarDeviationMeasurement.Measurements.Add(new MeasurementListModel()
+            var deviationSensor = new SensorListModel();
+            deviationSensor.Measurements.Add(new MeasurementListModel()
             {
                 Type = MeasurementType.Strain,
                 Proc = MeasurementListModel.PercentageDeviation,
                 Children = tieBarStrainMeasurementModels
             });
-            tieBarDeviationMeasurement.Children = tieBarSensorModels;
-            return new SensorListViewModel(tieBarDeviationMeasurement, tieBarViewModels.AsReadOnly()) { Label = AppResources.Deviation };
+            deviationSensor.Children = tieBarSensorModels;
+            return new SensorListViewModel(deviationSensor, tieBarViewModels.AsReadOnly()) { Label = AppResources.Deviation };
         }
         #endregion
     }

@@ -49,13 +49,13 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
         public static QEMeasurementViewModel DU4X(ClampingViewModel model)
             => new QEMeasurementViewModel(model)
             {
-                WriteFileString = (a, units, singleSensor) => FileUtil.ClampingMeasurementFileStringReduced(a, units)
+                WriteFileString = (clampingModel, units, singleSensor) => FileUtil.ClampingMeasurementFileStringReduced(clampingModel, units)
             };
 
         #endregion Factory
 
         public List<IFileExporter> Exporters { get; set; } = new List<IFileExporter>();
-        protected Func<ClampingViewModel, QEStrainUnitsViewModel, bool, string> WriteFileString { get; set; } = (b, units, storeSingleSensorValues) => FileUtil.ClampingMeasurementFileString(b, units, storeSingleSensorValues);
+        protected Func<ClampingViewModel, QEStrainUnitsViewModel, bool, string> WriteFileString { get; set; } = (clampingModel, units, storeSingleSensorValues) => FileUtil.ClampingMeasurementFileString(clampingModel, units, storeSingleSensorValues);
 
         private QEMeasurementViewModel(ClampingViewModel model)
         {
@@ -661,7 +661,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
                         await (ClampingModel.QESetModel as QE2WSetModel).StopMotionClient();
 
                         ClampingModel.QESetModel.Sensors.ForEach(
-                            a => (a as ILEDConfigurableSensor).CurrentLEDConfig = (a as ILEDConfigurableSensor).DefaultLEDConfig);
+                            sensor => (sensor as ILEDConfigurableSensor).CurrentLEDConfig = (sensor as ILEDConfigurableSensor).DefaultLEDConfig);
 
                         RefreshStatus();
                     });

@@ -13,8 +13,8 @@ namespace Quavatia.Converters
         {
             if (value is bool)
             {
-                var isMain = (bool)value;
-                if (isMain)
+                var isHighlighted = (bool)value;
+                if (isHighlighted)
                     return FrameStyles.Hilighted;
                 return FrameStyles.Invisible;
             }

@@ -11,9 +11,9 @@ namespace Quavatia.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is SensorStatus sensorType)
+            if (value is SensorStatus sensorStatus)
             {
-                switch (sensorType)
+                switch (sensorStatus)
                 {
                     case SensorStatus.Disconnected:
                         return false;

@@ -22,10 +22,10 @@ namespace Quavatia.Views
 
             if (propertyName.Equals("Renderer", System.StringComparison.OrdinalIgnoreCase))
             {
-                var bs = DependencyService.Get<IRendererResolver>()
+                var hasRenderer = DependencyService.Get<IRendererResolver>()
                                           .HasRenderer(this);
 
-                if (bs)
+                if (hasRenderer)
                 {
                     var behaviourToRemove = Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
 

@@ -381,13 +381,13 @@ namespace Quavatia
             }
         }
 
-        public void ReadValue(MeasurementModel sensor, System.IO.BinaryReader reader)
+        public void ReadValue(MeasurementModel measurement, System.IO.BinaryReader reader)
         {
-            if (reader != null && sensor != null)
+            if (reader != null && measurement != null)
             {
                 var b = reader.ReadInt16();
-                sensor.Resolution = 1.0;
-                sensor.Ticks = b;
+                measurement.Resolution = 1.0;
+                measurement.Ticks = b;
             }
         }
     }

@@ -38,7 +38,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
                     burstPair.DataSource.GetMeasurement[MeasurementType.Strain].Measurement.Timestamp = null;
                 }
 
-                var succeededAcquiring = (QESetModel as QE2WSetModel)!.AcquireBurst(seconds);
+                var acquisitionTask = (QESetModel as QE2WSetModel)!.AcquireBurst(seconds);
 
                 BurstProcess.Update(BurstStatus.BurstProcessStatus.Acquiring);
 
@@ -46,7 +46,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
 
                 StartStopCommand?.Execute(null);
 
-                if (await succeededAcquiring)
+                if (await acquisitionTask)
                 {
                     StartStopCommand?.Execute(null);
 

@@ -24,8 +24,8 @@ namespace Quavatia.Views.SystemSpecific.QE.QE2008
                 var rendererResolver = DependencyService.Get<Util.IRendererResolver>();
                 if (rendererResolver.HasRenderer(this))
                 {
-                    var removed = this.Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
-                    foreach(ElasticViewBehavior trigger in removed) this.Behaviors.Remove(trigger);
+                    var elasticBehaviors = this.Behaviors.Where(bh => bh is ElasticViewBehavior).ToList();
+                    foreach(ElasticViewBehavior behavior in elasticBehaviors) this.Behaviors.Remove(behavior);
                     this.Behaviors.Add(new ElasticViewBehavior());
                 }
             }

@@ -123,18 +123,18 @@ namespace Quavatia.Models
                             try
                             {
                                 // Wait for a burst length report to come in.
-                                var x = (await InfoDataChannel.Reader.ReadAsync(cancellation.Token))?.Bytes;
+                                var infoBytes = (await InfoDataChannel.Reader.ReadAsync(cancellation.Token))?.Bytes;
 
                                 // If data can be read...
-                                if (x != null && x.Length == DataInfo.NotificationLength)
+                                if (infoBytes != null && infoBytes.Length == DataInfo.NotificationLength)
                                 {
                                     // Specifically, we need to read bytes 7-10 to determine the total burst length.
-                                    if (x[1] == 2)
+                                    if (infoBytes[1] == 2)
                                     {
                                         // Assuming the burst length from the sensors is more or less global, the first will do.
-                                        BurstLengths[x[0]] = BitConverter.ToUInt32(x.Skip(6).Take(4).ToArray(), 0) + 1;
+                                        BurstLengths[infoBytes[0]] = BitConverter.ToUInt32(infoBytes.Skip(6).Take(4).ToArray(), 0) + 1;
 
-                                        if (sensors.Contains(Sensors.ElementAt(x[0])))
+                                        if (sensors.Contains(Sensors.ElementAt(infoBytes[0])))
                                             ++counter;
                                     }
                                     else break;

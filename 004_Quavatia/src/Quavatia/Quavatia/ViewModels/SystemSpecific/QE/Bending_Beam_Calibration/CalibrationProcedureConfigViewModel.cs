@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using IDevice = Quavatia.ViewModels.IDeviceViewModel;
 
 namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 {
@@ -19,8 +18,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 		private SensorViewModelBase _SelectedSensor;
 		private QESensor _SelectedSensorType;
 		private bool _IsMappingSensor;
-		private IList<Tuple<string, IDevice>> _QE2008WDiscoveredDevices;
-		private Tuple<string, IDevice> _SelectedQE2008W;
+		private IList<Tuple<string, IDeviceViewModel>> _QE2008WDiscoveredDevices;
+		private Tuple<string, IDeviceViewModel> _SelectedQE2008W;
 		private bool _IsScanning;
 		private bool _IsSelectingSensor = true;
 
@@ -90,7 +89,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 				}
 			}
 		}
-		public IList<Tuple<string, IDevice>> QE2008WDiscoveredDevices
+		public IList<Tuple<string, IDeviceViewModel>> QE2008WDiscoveredDevices
 		{
 			get => _QE2008WDiscoveredDevices;
 			set
@@ -103,7 +102,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 				FinishCommand?.ChangeCanExecute();
 			}
 		}
-		public Tuple<string, IDevice> SelectedQE2008W
+		public Tuple<string, IDeviceViewModel> SelectedQE2008W
 		{
 			get => _SelectedQE2008W;
 			set
@@ -161,7 +160,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 				async () =>
 				{
 					IsScanning = true;
-					QE2008WDiscoveredDevices = new List<Tuple<string, IDevice>>();
+					QE2008WDiscoveredDevices = new List<Tuple<string, IDeviceViewModel>>();
 					SelectedQE2008W = null;
 
 					var scanner = new DeviceScanner()
@@ -182,7 +181,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 					while (multiDeviceScanList.IsScanning)
 						await Task.Delay(500);
 
-					var foundDevices = new List<Tuple<string, IDevice>> { };
+					var foundDevices = new List<Tuple<string, IDeviceViewModel>> { };
 					foreach (var listItem in multiDeviceScanList.DisplayItems)
 					{
 						
@@ -190,7 +189,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 							.StandaloneDevicesList))
 						{
 							foundDevices
-								.Add(new Tuple<string, IDevice>((listItem.DeviceModel as IMultiDeviceViewModel).GroupKey, deviceStandAlone));
+								.Add(new Tuple<string, IDeviceViewModel>((listItem.DeviceModel as IMultiDeviceViewModel).GroupKey, deviceStandAlone));
 						}
 							
 						
