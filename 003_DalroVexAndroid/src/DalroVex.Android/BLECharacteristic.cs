@@ -30,8 +30,7 @@ namespace DalroVex.Droid
 
         public void OnValueChange()
         {
-            var arg = new BTNotification(NativeCharacteristic.GetValue());
-            OnNotification(arg);
+            OnNotification(new BTNotification(NativeCharacteristic.GetValue()));
         }
 
         public override async Task<bool> StartNotification() => await GattWrapper.StartNotification(NativeCharacteristic);

@@ -52,7 +52,7 @@ namespace Quavatia.Behaviors
 
         public object PressedCommandParameter
         {
-            get { return (object)GetValue(PressedCommandParameterProperty); }
+            get { return GetValue(PressedCommandParameterProperty); }
             set { SetValue(PressedCommandParameterProperty, value); }
         }
 

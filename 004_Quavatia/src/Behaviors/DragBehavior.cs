@@ -93,8 +93,7 @@ namespace Quavatia.Behaviors
         void OnDragStatusUpdated()
         {
             var bounds = ScreenCoordinates.GetAbsoluteBounds(DraggedElement);
-            var args = new DraggedViewEventArgs(bounds) { IsReceived = IsElementReceived, DataPackage = DataPackage };
-            DraggedEventArgs = args;
+            DraggedEventArgs = new DraggedViewEventArgs(bounds) { IsReceived = IsElementReceived, DataPackage = DataPackage };
             MessagingCenter.Send(DraggedElement, "InternalDragBroadcast", DraggedEventArgs);
         }
 

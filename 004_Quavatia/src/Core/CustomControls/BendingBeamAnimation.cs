@@ -154,7 +154,7 @@ namespace Quavatia.CustomControls
                         SKRect rectBounds = SKRect.Create(bounds.Left * 0.99f,
                                                           bounds.Top * 1.1f + (bounds.Height * 1.2f) * (1 - Progress / 360),
                                                           bounds.Width * 1.5f,
-                                                          ((float)bounds.Height * 1.3f) * Progress / 360);
+                                                          (bounds.Height * 1.3f) * Progress / 360);
 
                         arrowPath.AddRect(rectBounds);
 
@@ -176,9 +176,9 @@ namespace Quavatia.CustomControls
                     {
                         SKRect bounds = DownArrowPath.Bounds;
                         SKRect rectBounds = SKRect.Create(bounds.Left * 0.99f,
-                                                          bounds.Top * 1.1f + ((float)bounds.Height * 1.3f) * Progress / 360,
+                                                          bounds.Top * 1.1f + (bounds.Height * 1.3f) * Progress / 360,
                                                           bounds.Width * 1.5f,
-                                                          ((float)bounds.Height * 1.3f));
+                                                          (bounds.Height * 1.3f));
 
                         arrowPath.AddRect(rectBounds);
 

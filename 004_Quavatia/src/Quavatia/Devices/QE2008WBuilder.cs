@@ -108,9 +108,7 @@ namespace Quavatia.Devices
 
         public static ComImplConstructor DeviceConstructor => new ComImplConstructor(stem =>
         {
-            var device = App.DeviceScanner.BLEManager.GetBleDevice(stem);
-
-            return device;
+            return App.DeviceScanner.BLEManager.GetBleDevice(stem);
         });
         public static DeviceFactory.MenuHeaderConstructor NetworkMenuHeaderConstructor(string imageSource) =>
            new DeviceFactory.MenuHeaderConstructor(() => new MultiDeviceStatusView

@@ -130,8 +130,7 @@ namespace Quavatia.Devices
         {
             get => new DalroVex.ComImplConstructor((stem) =>
             {
-                var device = App.DeviceScanner.BLEManager.GetBleDevice(stem);
-                return device;
+                return App.DeviceScanner.BLEManager.GetBleDevice(stem);
             });
         }
 

@@ -185,9 +185,8 @@ namespace Quavatia.ViewModels
                 {
                     return null;
                 }
-                CSVInfo.TryGetValue("DetectedDelimiter", out object id);
-                string s = id as string;
-                return s;
+                CSVInfo.TryGetValue("DetectedDelimiter", out object delimiter);
+                return delimiter as string;
             }
         }
 
@@ -199,9 +198,8 @@ namespace Quavatia.ViewModels
                 {
                     return null;
                 }
-                CSVInfo.TryGetValue("DetectedLineFeed", out object id);
-                string s = id as string;
-                return s;
+                CSVInfo.TryGetValue("DetectedLineFeed", out object lineFeed);
+                return lineFeed as string;
             }
         }
 

@@ -23,7 +23,7 @@ namespace Quavatia.Util
         /// <returns> A copy of <paramref name="label"/>.</returns>
         public static Label Copy(this Label label)
         {
-            var result = new Label
+            return new Label
             {
                 AnchorX = label.AnchorX,
                 AnchorY = label.AnchorY,
@@ -67,8 +67,6 @@ namespace Quavatia.Util
                 IsVisible=label.IsVisible,
                 IsEnabled=label.IsEnabled
             };
-
-            return result;
         }
     }
 }

@@ -111,7 +111,7 @@ namespace Quavatia.Util
                 }
             }
 
-            return (owner is WTextBox) ? (owner as WTextBox) : null;
+            return owner as WTextBox;
         }
 
         public static MemoryStream SaveDocumentAsPDF(this WordDocument doc, FontRequest fontRequest = null)

@@ -78,9 +78,7 @@ namespace DalroVex.Droid
 
             while (!Gatt?.RequestMtu(RequestedMTU) == true);
 
-            var success = await MTUTCS.Task;
-    
-            return success;
+            return await MTUTCS.Task;
         }
 
         public override void OnMtuChanged(BluetoothGatt gatt, int mtu, [GeneratedEnum] GattStatus status)

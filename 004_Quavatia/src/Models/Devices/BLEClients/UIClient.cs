@@ -171,8 +171,7 @@ namespace Quavatia.Models.Devices.BLEClients
                     return false;
             }
 
-            var result = await LEDCharacteristic.WriteValueAsync(msg);
-            return result;
+            return await LEDCharacteristic.WriteValueAsync(msg);
         }
 
         /// <summary>
@@ -192,8 +191,7 @@ namespace Quavatia.Models.Devices.BLEClients
                                              Convert.ToByte(color.G * 255),
                                              Convert.ToByte(color.B * 255)});
 
-            var result = await LEDCharacteristic.WriteValueAsync(msg);
-            return result;
+            return await LEDCharacteristic.WriteValueAsync(msg);
         }
 
         private Byte[] Concat(Byte[] firstArray, Byte[] secondArray)

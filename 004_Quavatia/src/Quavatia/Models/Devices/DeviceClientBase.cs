@@ -77,8 +77,7 @@ namespace Quavatia.Models.Devices
             if (!CanLoadFirmware || Connectivity.NetworkAccess != NetworkAccess.Internet)
                 return null;
 
-            string versionName = await BLEFirmwareClient.FetchFirmwareAsync(FirmwareURL, FirmwareCachePath);
-            return versionName;
+            return await BLEFirmwareClient.FetchFirmwareAsync(FirmwareURL, FirmwareCachePath);
         }
 
         protected virtual async void OnInternetConnectionChanged(object sender, ConnectivityChangedEventArgs e)

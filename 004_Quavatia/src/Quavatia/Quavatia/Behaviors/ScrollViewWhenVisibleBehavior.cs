@@ -30,7 +30,7 @@ namespace Quavatia.Behaviors
             if (e.PropertyName.Equals("IsVisible") && ViewElement.IsVisible)
             {
                 Element parent = ViewElement.Parent;
-                while (parent != null && !(parent as ScrollView is ScrollView))
+                while (parent != null && !(parent is ScrollView))
                 {
                     parent = parent.Parent;
                 }

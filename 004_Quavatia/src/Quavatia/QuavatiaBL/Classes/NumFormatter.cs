@@ -25,14 +25,12 @@ namespace Quavatia
 			if (scale == decimal.Zero) return 0;
 
 			//Round to scale - using MidpointRoudning.AwayFromZero 
-			double result = (double)(scale * Math.Round((decimal)value / scale, significantFigures, MidpointRounding.AwayFromZero));
-
-			return result;
+			return (double)(scale * Math.Round((decimal)value / scale, significantFigures, MidpointRounding.AwayFromZero));
 		}
         public static double RoundToMultiplesOf(this double value, double factor) => factor != 0 ? (int)Math.Round(value / factor, MidpointRounding.AwayFromZero) * factor : value;
 
         public static double MinimumSignificantStep(this double number, int significantFigures)
-			=> (double)Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(number))) - significantFigures + 1);
+			=> Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(number))) - significantFigures + 1);
 
 		#region NumberFormat
 

@@ -43,7 +43,7 @@ namespace Quavatia.Views
             (bindable, oldValue, newValue) =>
             {
                 if(bindable.BindingContext is ISensorViewModel viewModel) {
-                    (bindable.BindingContext as ISensorViewModel).IsEnabled = (bool)newValue;
+                    viewModel.IsEnabled = (bool)newValue;
                 }
             });
         public SensorView()

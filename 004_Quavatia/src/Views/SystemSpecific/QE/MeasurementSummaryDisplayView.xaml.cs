@@ -43,9 +43,9 @@ namespace Quavatia.Views
             Padding = Parameters.ThinMarginLR;
             MinimumWidthRequest = Parameters.SensorListWidth;
 
-            float fsTiny = (float)Parameters.ConvertForOrientation(Parameters.MeasurementFontSizeTiny);
-            float fsMed = (float)Parameters.ConvertForOrientation(Parameters.MeasurementFontSizeMedium);
-            float fsLarge = (float)Parameters.ConvertForOrientation(Parameters.MeasurementFontSizeLarge);
+            float fsTiny = Parameters.ConvertForOrientation(Parameters.MeasurementFontSizeTiny);
+            float fsMed = Parameters.ConvertForOrientation(Parameters.MeasurementFontSizeMedium);
+            float fsLarge = Parameters.ConvertForOrientation(Parameters.MeasurementFontSizeLarge);
 
             AverageLabel.FontSize = fsMed;
             SumLabel.FontSize = fsMed;

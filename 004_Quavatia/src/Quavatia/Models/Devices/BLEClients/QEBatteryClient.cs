@@ -13,9 +13,7 @@ namespace Quavatia.Models.Devices.BLEClients
 
         public override async Task<bool> InitClient()
         {
-            var initOK = await base.InitClient();
-
-            return initOK;
+            return await base.InitClient();
         }
 
         public override async Task StopClient()

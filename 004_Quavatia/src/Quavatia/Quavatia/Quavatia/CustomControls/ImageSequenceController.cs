@@ -10,8 +10,7 @@ namespace Quavatia.CustomControls
 		private void UpdateLayout ()
 		{
 			if (NewFeaturesList != null) {
-				int listCount = NewFeaturesList.Count;
-				if (listCount > 0)
+				if (NewFeaturesList.Count > 0)
 					foreach (NewFeatureAnnouncement feature in this.NewFeaturesList) {
 						feature.Update (this.Progress);
 					}

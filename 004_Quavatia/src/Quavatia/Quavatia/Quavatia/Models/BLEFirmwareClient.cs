@@ -49,7 +49,7 @@ namespace Quavatia.Models
 
         private static System.Net.Http.HttpClient HttpClient => App.HttpClient;
 
-        public DFUFilter Filter = new DFUFilter(App.DeviceScanner.BLEManager, new DeviceProfile { ManufacturerID = (DeviceProfile.Manufacturer)DeviceProfile.Manufacturer.Intrummit});
+        public DFUFilter Filter = new DFUFilter(App.DeviceScanner.BLEManager, new DeviceProfile { ManufacturerID = DeviceProfile.Manufacturer.Intrummit});
         public static async Task<string> FetchFirmwareAsync(string firmwareURL, string firmwareStorePath)
         {
             string firmwareFileName = null;

@@ -69,7 +69,6 @@ namespace Quavatia.Views
             var relativeViewRect = ScreenCoordinates.GetAbsoluteBounds(relativeView, this);
 
             Rect desiredRect = default;
-            Rectangle result;
             if (relativePosition != RelativePosition.NonDefined || positionPriorities is null)
             {
                 if (relativePosition == RelativePosition.NonDefined) relativePosition = RelativePosition.AlignCenter;
@@ -87,8 +86,7 @@ namespace Quavatia.Views
                 }
             }
 
-            result = new Rectangle(desiredRect.X + constantOffsetX, desiredRect.Y + constantOffsetY, viewRectSize.Width, viewRectSize.Height);
-            return result;
+            return new Rectangle(desiredRect.X + constantOffsetX, desiredRect.Y + constantOffsetY, viewRectSize.Width, viewRectSize.Height);
         }
 
         private Rect GetDesiredRect(Rect viewRect, Rect relativeViewRect, RelativePosition relativePosition)

@@ -158,9 +158,7 @@ namespace Quavatia.ViewModels
                 sensors.ElementAt(i).IsAligned = alignedSensorsCheck[i];
             }
 
-            bool allAreAligned = alignedSensorsCheck.All(aligned => aligned);
-
-            return allAreAligned;
+            return alignedSensorsCheck.All(aligned => aligned);
         }
 
         private void SetOrientations(bool[] orientations)

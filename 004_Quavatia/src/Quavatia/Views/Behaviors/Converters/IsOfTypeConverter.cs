@@ -14,8 +14,7 @@ namespace Quavatia.Converters
             {
                 if (value != null)
                 {
-                    bool result = type.IsAssignableFrom(value.GetType());
-                    return result;
+                    return type.IsAssignableFrom(value.GetType());
                 }
                 else
                 {

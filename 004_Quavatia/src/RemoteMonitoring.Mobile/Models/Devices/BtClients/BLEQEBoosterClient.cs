@@ -314,8 +314,7 @@ namespace Quavatia
 
         protected void HandleSensorStatus(object sender, BTNotification notification)
         {
-            var bytes = notification.Bytes;
-            ProcStatus(bytes);
+            ProcStatus(notification.Bytes);
         }
 
         private void ProcStatus(byte[] bytes)

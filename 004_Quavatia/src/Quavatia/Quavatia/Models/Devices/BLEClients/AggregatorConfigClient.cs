@@ -92,8 +92,7 @@ namespace Quavatia.Models.Devices.BLEClients
 
         private void HandleSensorStatus(object sender, BTNotification notification)
         {
-            byte[] bytes = notification.Bytes;
-            ProcStatus(bytes);
+            ProcStatus(notification.Bytes);
         }
 
         private void ProcStatus(byte[] bytes)

@@ -83,8 +83,8 @@ namespace Quavatia.Models
             if (!Message.Response.Status.Equals(DFUConstants.ACKSuccess) || Message.Response.Data.Length != 3 * 4)
                 return false;
 
-            MaxPayloadSize = (int)BitConverter.ToInt32(Message.Response.Data, 0);
-            Offset = (int)BitConverter.ToInt32(Message.Response.Data, 4);
+            MaxPayloadSize = BitConverter.ToInt32(Message.Response.Data, 0);
+            Offset = BitConverter.ToInt32(Message.Response.Data, 4);
             CRC32 = BitConverter.ToUInt32(Message.Response.Data, 8);
 
             return true;
@@ -164,7 +164,7 @@ namespace Quavatia.Models
             await Message.SendMessageWithResponse(CPCharacteristic);
             if (!Message.Response.Status.Equals(DFUConstants.ACKSuccess) || Message.Response.Data.Length != 2 * 4)
                 return false;
-            Offset = (int)BitConverter.ToInt32(Message.Response.Data, 0);
+            Offset = BitConverter.ToInt32(Message.Response.Data, 0);
             CRC32 = BitConverter.ToUInt32(Message.Response.Data, 4);
             if (Offset < File.Length && !(CRC32 == Crc32Algorithm.Compute(File, 0, Offset)))
                 return false;

@@ -224,7 +224,7 @@ namespace Quavatia.Views
                 else
                     Grid.SetColumn(view, view.Equals(views.Last()) ? 1 : 0);
                 
-                Grid.SetRow(view, (int)Math.Round(Convert.ToDouble((views.IndexOf(view) / 2))));
+                Grid.SetRow(view, views.IndexOf(view) / 2);
                 Grid.SetColumnSpan(view, 2);
 
             }

@@ -50,9 +50,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.QE2008
             if (DiscoveredUnassignedDevice)
                 await UnassignedSensorMappingToolFireAsync();
 
-            var systemStartUp = await base.StartUpAsync();
-
-            return systemStartUp;
+            return await base.StartUpAsync();
         }
 
         async Task UnassignedSensorMappingToolFireAsync()

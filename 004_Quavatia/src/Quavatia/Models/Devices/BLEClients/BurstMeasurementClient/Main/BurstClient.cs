@@ -83,7 +83,7 @@ namespace Quavatia.Models
         {
             MeasurementType = type;
 
-            using (var cancellation = new System.Threading.CancellationTokenSource((int)(seconds * 5) * 1000))
+            using (var cancellation = new System.Threading.CancellationTokenSource(seconds * 5 * 1000))
             {
                 // Tries to wait for each sensor to be synced.
                 while (!cancellation.Token.IsCancellationRequested && !(await SynchronizeSensors?.Invoke()))

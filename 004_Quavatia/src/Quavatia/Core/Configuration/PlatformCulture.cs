@@ -34,9 +34,7 @@ namespace Quavatia
         {
             get
             {
-                string netLanguage;
-                netLanguage = CultureString;
-                return netLanguage;
+                return CultureString;
             }
         }
     }
