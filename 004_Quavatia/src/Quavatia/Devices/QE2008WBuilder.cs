@@ -171,12 +171,12 @@ namespace Quavatia.Devices
                             {
                                 new ApplicationPageViewModel
                                 {
-                                    Name = AppResources.MeasureMenuItem, Icon = "\uF8F4", IconFontFamily = "CustomIcons",
+                                    Name = AppResources.MeasureMenuItem, Icon = CustomIcons.ClampUnit_Close, IconFontFamily = "CustomIcons",
                                     View = new Views.QEMeasurementView { BindingContext = clampingModel.MeasurementVM }
                                 },
                                 new ApplicationPageViewModel
                                 {
-                                    Name = AppResources.ChartMenuItem, Icon = "\uF8F2", IconFontFamily = "CustomIcons",
+                                    Name = AppResources.ChartMenuItem, Icon = CustomIcons.StatsDots, IconFontFamily = "CustomIcons",
                                     View = new ChartWidget { BindingContext = clampingModel.ChartVM }
                                 },
 
@@ -213,7 +213,7 @@ namespace Quavatia.Devices
                             {
                                 new ApplicationPageViewModel
                                 {
-                                    Name = AppResources.Bending, Icon = "\uF8F1", IconFontFamily = "CustomIcons",
+                                    Name = AppResources.Bending, Icon = CustomIcons.Bending, IconFontFamily = "CustomIcons",
                                     View = new BendingView(){ BindingContext = bendingModel }
                                 },
                                 new ApplicationPageViewModel
@@ -247,7 +247,7 @@ namespace Quavatia.Devices
                         {
                             Pages = new System.Collections.ObjectModel.ObservableCollection<ApplicationPageViewModel>
                             {
-                                new ApplicationPageViewModel{ Name = AppResources.ChartMenuItem, View = new ChartWidget{BindingContext = cppModel}, Icon = "\uF8F2", IconFontFamily = "CustomIcons"},
+                                new ApplicationPageViewModel{ Name = AppResources.ChartMenuItem, View = new ChartWidget{BindingContext = cppModel}, Icon = CustomIcons.StatsDots, IconFontFamily = "CustomIcons"},
 
                                 new ApplicationPageViewModel
                                 {

@@ -4,6 +4,7 @@ using Quavatia.ViewModels;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.Views;
 using System.Collections.Generic;
+using Quavatia.Util;
 
 namespace Quavatia.Devices
 {
@@ -79,12 +80,12 @@ namespace Quavatia.Devices
                                 Pages = new System.Collections.ObjectModel.ObservableCollection<ApplicationPageViewModel>
                                 {
                                     new ApplicationPageViewModel {
-                                        Icon = "\uF8F4",
+                                        Icon = CustomIcons.ClampUnit_Close,
                                         IconFontFamily = "CustomIcons",
                                         Name = Resx.AppResources.MeasureMenuItem,
                                         View = new QEMeasurementView { BindingContext = clampingModel.MeasurementVM } },
                                     new ApplicationPageViewModel {
-                                        Icon = "\uF8F2",
+                                        Icon = CustomIcons.StatsDots,
                                         IconFontFamily = "CustomIcons",
                                         Name = Resx.AppResources.ChartMenuItem,
                                         View = new ChartWidget { BindingContext = clampingModel.ChartVM } },

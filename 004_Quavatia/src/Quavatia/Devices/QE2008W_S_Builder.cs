@@ -11,6 +11,7 @@ using Quavatia.CustomControls;
 using Quavatia.Resx;
 using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.Views.SystemSpecific.QE.QE2008;
+using Quavatia.Util;
 
 namespace Quavatia.Devices
 {
@@ -85,12 +86,12 @@ namespace Quavatia.Devices
                             {
                                 new ApplicationPageViewModel
                                 {
-                                    Name = AppResources.MeasureMenuItem, Icon = "\uF8F4", IconFontFamily = "CustomIcons",
+                                    Name = AppResources.MeasureMenuItem, Icon = CustomIcons.ClampUnit_Close, IconFontFamily = "CustomIcons",
                                     View = new Views.QEMeasurementView { BindingContext = clampingModel.MeasurementVM }
                                 },
                                 new ApplicationPageViewModel
                                 {
-                                    Name = AppResources.ChartMenuItem, Icon = "\uF8F2", IconFontFamily = "CustomIcons",
+                                    Name = AppResources.ChartMenuItem, Icon = CustomIcons.StatsDots, IconFontFamily = "CustomIcons",
                                     View = new ChartWidget { BindingContext = clampingModel.ChartVM }
                                 },
 

@@ -4,6 +4,7 @@ using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.Views;
 using System.Collections.Generic;
 using System.Text;
+using Quavatia.Util;
 
 namespace Quavatia.Devices
 {
@@ -83,12 +84,12 @@ namespace Quavatia.Devices
                                 Pages = new System.Collections.ObjectModel.ObservableCollection<ApplicationPageViewModel>
                                 {
                                     new ApplicationPageViewModel {
-                                        Icon = "\uF8F4",
+                                        Icon = CustomIcons.ClampUnit_Close,
                                         IconFontFamily = "CustomIcons",
                                         Name = Resx.AppResources.MeasureMenuItem,
                                         View = new QEMeasurementView { BindingContext = clampingModel.MeasurementVM } },
                                     new ApplicationPageViewModel {
-                                        Icon = "\uF8F2",
+                                        Icon = CustomIcons.StatsDots,
                                         IconFontFamily = "CustomIcons",
                                         Name = Resx.AppResources.ChartMenuItem,
                                         View = new ChartWidget { BindingContext = clampingModel.ChartVM } },
@@ -120,7 +121,7 @@ namespace Quavatia.Devices
             get => new DeviceFactory.DeviceClientConstructor((device) =>
             {
                 var client = new BLEQEBoosterClient(device as DalroVex.Bluetooth.BLEDeviceBase);
-                client.Identifier = "QE B";
+                client.Identifier = DeviceModelID;
                 client.ConfigViewModel.SupportedNameLength = 12;
                 return client;
             });

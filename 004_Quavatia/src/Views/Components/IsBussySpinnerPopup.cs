@@ -28,8 +28,8 @@ namespace Quavatia.Views.Components
         public IsBussySpinnerPopup()
         {
             IsBusyLogo.Color = Color;
-            IsBusyLogo.WidthRequest = Parameters.MinDimension / 3;
-            IsBusyLogo.HeightRequest = Parameters.MinDimension / 3;
+            IsBusyLogo.WidthRequest = Parameters.DialogPopupMinimumDimension;
+            IsBusyLogo.HeightRequest = Parameters.DialogPopupMinimumDimension;
             InputTransparent = true;
             Content = IsBusyLogo;
             this.SetBinding(IsVisibleProperty, "IsVisible");

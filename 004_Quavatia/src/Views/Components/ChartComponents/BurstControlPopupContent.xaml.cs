@@ -36,7 +36,7 @@ namespace Quavatia.Views.Components.ChartComponents {
         public void Resize() {
             Padding = Parameters.ThickMargin;
 
-            var minDim = Math.Min(App.ViewPort.Rect.Width, App.ViewPort.Rect.Height);
+            var minDim = Parameters.MinDimension;
 
             IsBusyLogo.HeightRequest = minDim / 1.3f;
             IsBusyLogo.WidthRequest = minDim / 1.3f;

@@ -7,6 +7,7 @@ using Quavatia.ViewModels.SystemSpecific.QE;
 using Quavatia.ViewModels.SystemSpecific.QE.QE2008;
 using Quavatia.Views;
 using Quavatia.Views.SystemSpecific.QE.QE2008;
+using Quavatia.Util;
 
 namespace Quavatia.Models.Devices.FakeDevice
 {
@@ -72,7 +73,7 @@ namespace Quavatia.Models.Devices.FakeDevice
                                         {
                                             new ApplicationPageViewModel()
                                             {
-                                                Icon = "\uF8F4"
+                                                Icon = CustomIcons.ClampUnit_Close
                                                 ,IconFontFamily = "CustomIcons"
                                                 ,Name = Resx.AppResources.MeasureMenuItem
                                                 ,View = new QEMeasurementView()
@@ -82,7 +83,7 @@ namespace Quavatia.Models.Devices.FakeDevice
                                             }
                                             ,new ApplicationPageViewModel()
                                             {
-                                                Icon = "\uF8F2"
+                                                Icon = CustomIcons.StatsDots
                                                 ,IconFontFamily = "CustomIcons"
                                                 ,Name = Resx.AppResources.ChartMenuItem
                                                 ,View = new ChartWidget()
@@ -126,7 +127,7 @@ namespace Quavatia.Models.Devices.FakeDevice
                                         {
                                             new ApplicationPageViewModel()
                                             {
-                                                Icon = "\uF8F1"
+                                                Icon = CustomIcons.Bending
                                                 ,IconFontFamily = "CustomIcons"
                                                 ,Name = Resx.AppResources.Bending
                                                 ,View = new BendingView()
@@ -170,7 +171,7 @@ namespace Quavatia.Models.Devices.FakeDevice
                                         {
                                             new ApplicationPageViewModel()
                                             {
-                                                Icon = "\uF8F2"
+                                                Icon = CustomIcons.StatsDots
                                                 ,IconFontFamily = "CustomIcons"
                                                 ,Name = Resx.AppResources.ChartMenuItem
                                                 ,View = new ChartWidget()
@@ -224,7 +225,7 @@ namespace Quavatia.Models.Devices.FakeDevice
         {
             get
             {
-                return (device) => new FakeQE2Client(device) { Identifier = "QE2 Fake" };
+                return (device) => new FakeQE2Client(device) { Identifier = DeviceModelID };
             }
         }
 

@@ -52,7 +52,7 @@ namespace Quavatia.Models.Devices.FakeDevice
                                         {
                                             new ApplicationPageViewModel()
                                             {
-                                                Icon = "\uF8F4"
+                                                Icon = CustomIcons.ClampUnit_Close
                                                 ,IconFontFamily = "CustomIcons"
                                                 ,Name = Resx.AppResources.MeasureMenuItem
                                                 ,View = new QEMeasurementView()
@@ -62,7 +62,7 @@ namespace Quavatia.Models.Devices.FakeDevice
                                             }
                                             ,new ApplicationPageViewModel()
                                             {
-                                                Icon = "\uF8F2"
+                                                Icon = CustomIcons.StatsDots
                                                 ,IconFontFamily = "CustomIcons"
                                                 ,Name = Resx.AppResources.ChartMenuItem
                                                 ,View = new ChartWidget()
@@ -117,7 +117,7 @@ namespace Quavatia.Models.Devices.FakeDevice
             {
                 return (device) =>
                 {
-                    FakeQEClient client = new FakeQEClient(device) { Identifier = "QE Fake" };
+                    FakeQEClient client = new FakeQEClient(device) { Identifier = DeviceModelID };
                     client.ConfigViewModel.SupportedNameLength = 12;
                     return client;
                 };

@@ -604,7 +604,7 @@ namespace Quavatia.ViewModels.SystemSpecific.QE
                 List<ContextMenuOptionViewModel> options = new List<ContextMenuOptionViewModel>(baseOptions);
                 options.Add(new ContextMenuOptionViewModel()
                 {
-                    Icon = "\uF8F6",
+                    Icon = CustomIcons.QE2Unmounted,
                     IconFontFamily = "CustomIcons",
                     Text = Resx.AppResources.MountingViewer,
                     TextColor = (sensor as IAlignableSensorList).AreSensorsAligned ? Styles.Colors.Text : Styles.Colors.Warning,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Quavatia.Resx;
 using Xamarin.Forms;
+using Quavatia.Util;
 
 namespace Quavatia.Converters
 {
@@ -12,11 +13,11 @@ namespace Quavatia.Converters
         
         private static Dictionary<string, string> UnitToIconString = new Dictionary<string, string>()
         {
-            {AppResources.Microstrains    , "\uF8F8"},
-            {AppResources.Kilonewtons     , "\uF8F7"},
-            {AppResources.Tons            , "\uF8F9"},
-            {AppResources.TonsUS          , "\uF8FB"},
-            {AppResources.TonsUK          , "\uF8FA"}
+            {AppResources.Microstrains    , CustomIcons.MicroStrain},
+            {AppResources.Kilonewtons     , CustomIcons.KN},
+            {AppResources.Tons            , CustomIcons.Tons},
+            {AppResources.TonsUS          , CustomIcons.TonsUS},
+            {AppResources.TonsUK          , CustomIcons.TonsUK}
         };
 
         #endregion

@@ -40,7 +40,7 @@ namespace Quavatia.Views.SystemSpecific.QE.QE2008
         public void Resize()
         {
             this.MessageLabel.FontSize = Parameters.FontSizeMedium;
-            float ScreenSize = Math.Min(App.ViewPort.Rect.Width, App.ViewPort.Rect.Height);
+            float ScreenSize = Parameters.MinDimension;
 
             this.IsBusyAnimation.HeightRequest = ScreenSize / 1.3f;
             this.IsBusyAnimation.WidthRequest = ScreenSize / 1.3f;

@@ -32,7 +32,7 @@ namespace Quavatia.Models
         private byte[] File { get; set; }
         private uint Length => (uint)(File != null ? File.Length : 0);
 
-        private byte ObjectType => (Type == DFUConstants.FirmwareType.Unknown) ? (byte)0x01 : (byte)0x02;
+        private byte ObjectType => (Type == DFUConstants.FirmwareType.Unknown) ? (byte)DFUConstants.ObjectType.Command : (byte)DFUConstants.ObjectType.Data;
 
         private int Offset { get; set; }
 

@@ -237,10 +237,10 @@ namespace Quavatia.Views
             {
                 case TouchAction.Down:
                 case TouchAction.HoverEnter:
-                    MountingCheckButton.Text = "\uF8F5";
+                    MountingCheckButton.Text = CustomIcons.QE2Mounted;
                     break;
                 default:
-                    MountingCheckButton.Text = "\uF8F6";
+                    MountingCheckButton.Text = CustomIcons.QE2Unmounted;
                     break;
             }
         }

@@ -165,10 +165,10 @@ namespace Quavatia.Views.SystemSpecific.QE.QE2008
             {
                 case TouchAction.Up:
                 case TouchAction.Cancelled:
-                    MountingCheckButton.Text = "\uf8f6";
+                    MountingCheckButton.Text = CustomIcons.QE2Unmounted;
                     break;
                 default:
-                    MountingCheckButton.Text = "\uf8f5";
+                    MountingCheckButton.Text = CustomIcons.QE2Mounted;
                     break;
             }
         }

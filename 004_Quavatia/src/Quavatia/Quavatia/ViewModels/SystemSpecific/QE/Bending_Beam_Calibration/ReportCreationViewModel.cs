@@ -421,8 +421,8 @@ namespace Quavatia.ViewModels.SystemSpecific.QE.Bending_Beam_Calibration
 						{
 							CancelOnCurtainTouch = false
 						},
-						WidthRequest = Parameters.MinDimension / 3,
-						HeightRequest = Parameters.MinDimension / 3,
+						WidthRequest = Parameters.DialogPopupMinimumDimension,
+						HeightRequest = Parameters.DialogPopupMinimumDimension,
 						HorizontalOptions = LayoutOptions.Center,
 						VerticalOptions = LayoutOptions.Center,
 					};
