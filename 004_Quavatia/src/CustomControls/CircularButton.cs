@@ -145,16 +145,7 @@ namespace Quavatia.CustomControls
         public View Content
         {
             get => (View)GetValue(ContentProperty);
-            set
-            {
-                SetValue(ContentProperty, value);
-
-                if (Children.Count == 0 || Children[0] != Content)
-                {
-                    Children.Clear();
-                    Children.Add(Content);
-                }
-            }
+            set => SetValue(ContentProperty, value);
         }
         #endregion
 
