@@ -135,13 +135,16 @@ namespace Quavatia.Tests.Radio
             }
         }
 
-        [Fact]
-        public async Task WirelessSensorSelectionStaysOpenWhenTheBeamFailsToMapIt()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task WirelessSensorSelectionStaysOpenWhenTheBeamFailsToMapIt(bool beamAnswers)
         {
-            // The beam answers a mapping request with its abort state instead of going back to idle.
+            // The beam answers a mapping request with its abort state instead of going back to idle, or not at all
+            // (the mapping then times out).
             beam.CharacteristicWritten += (service, characteristic, value) =>
             {
-                if (characteristic == At(SensorService, 4) && value.Length == 1 && value[0] < 0xFD)
+                if (beamAnswers && characteristic == At(SensorService, 4) && value.Length == 1 && value[0] < 0xFD)
                     beam.SetValue(SensorService, At(SensorService, 4), new byte[] { 0xFF });
             };
             var (item, menu, procedure) = await Activate();
@@ -153,7 +156,7 @@ namespace Quavatia.Tests.Radio
 
                 config.SelectSensorCommand.Execute(QESensor.QE1008W);
 
-                await Until(() => !config.IsMappingSensor, 10);
+                await Until(() => !config.IsMappingSensor, 40);
                 Assert.True(config.IsVisible);
             }
             finally

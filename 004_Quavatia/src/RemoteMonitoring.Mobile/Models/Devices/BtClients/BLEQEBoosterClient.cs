@@ -165,7 +165,7 @@ namespace Quavatia
         private static TaskCompletionSource<bool> InitTCS()
         {
             var tcs = new TaskCompletionSource<bool>();
-            var timeout = new System.Threading.CancellationTokenSource();
+            var timeout = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(30));
             timeout.Token.Register(() => tcs.TrySetResult(false), false);
             return tcs;
         }
