@@ -156,7 +156,7 @@ namespace Quavatia.Tests.Radio
 
                 config.SelectSensorCommand.Execute(QESensor.QE1008W);
 
-                await Until(() => !config.IsMappingSensor, 40);
+                await Until(() => !config.IsMappingSensor, beamAnswers ? 10 : 40);
                 Assert.True(config.IsVisible);
             }
             finally
